@@ -1,0 +1,157 @@
+using Microsoft.Win32;
+
+namespace utils.helpers
+{	
+	public abstract class LeafRegistryManager
+	{
+		private static RegistryKey key = null; 
+
+		public static bool InitializeRegistry()
+		{			
+			RegistryKey key1 = null;
+			RegistryKey key2 = null;
+			try
+			{
+				key1 = LocationToKey(RegistryLocation.Machine);
+				key2 = LocationToKey(RegistryLocation.User);
+				return (key1!=null && key2!=null);
+			}
+			finally
+			{
+				if(key1!=null)
+					key1.Close();
+				if(key2!=null)
+					key2.Close();
+			}
+		}
+		public static string GetValue(RegistryLocation loc, string name)
+		{
+			try
+			{
+				key = LocationToKey(loc);				
+				return (string)(key == null ? null : key.GetValue(name));
+			}
+			finally
+			{	
+				if(key!=null)
+					key.Close();
+			}
+		}
+		public static string GetValue(RegistryLocation loc, string subKey, string name)
+		{
+			try
+			{
+				key = GetSubKey(LocationToKey(loc),subKey,false);				
+				return (string)(key == null ? null : key.GetValue(name));
+			}
+			finally
+			{
+				if(key!=null)
+					key.Close();	
+			}
+		}
+		public static string GetValue(RegistryLocation loc,string name, object defaultValue)
+		{
+			try
+			{
+				key = LocationToKey(loc);				
+				return (string)(key == null ? null : key.GetValue(name, defaultValue));
+			}
+			finally
+			{	
+				if(key!=null)
+					key.Close();	
+			}
+		}
+
+		public static void SetValue(RegistryLocation loc, string name, object value)
+		{
+			try
+			{
+				key = LocationToKey(loc);
+				key.SetValue(name, value);
+			}
+			finally	
+			{
+				key.Close();	
+			}
+		}
+
+		public static void SetValue(RegistryLocation loc, string subKey, string name, object value)
+		{
+			try
+			{
+				key = GetSubKey(LocationToKey(loc),subKey,true);
+				key.SetValue(name, value);
+			}
+			finally
+			{
+				key.Close();	
+			}
+		}
+
+
+		public static void DeleteValue(RegistryLocation loc,string name)
+		{
+			try
+			{
+				key = LocationToKey(loc);				
+				key.DeleteValue(name, false);
+			}
+			finally
+			{
+				key.Close();	
+			}
+		}	
+		public static void DeleteValue(RegistryLocation loc, string subKey,string name)
+		{
+			try
+			{
+				key = GetSubKey(LocationToKey(loc),subKey,false);				
+				key.DeleteValue(name, false);
+			}
+			finally
+			{
+				key.Close();	
+			}
+		}
+
+
+
+		private static RegistryKey LocationToKey(RegistryLocation loc)
+		{
+			RegistryKey key=null;
+			switch (loc)
+			{
+				case RegistryLocation.Machine:
+					key = GetSubKey(Registry.LocalMachine,KEY_LEAFCLIENT,true);									
+					break;
+				case RegistryLocation.User:					
+					key = GetSubKey(Registry.CurrentUser,KEY_LEAFCLIENT,true);
+					break;
+				case RegistryLocation.WINCurVersion:
+					key = GetSubKey(Registry.CurrentUser,KEY_WINCURVERSION,true);
+					break;
+				default:
+					break;
+			}
+			return key;
+		}
+
+		private static RegistryKey GetSubKey(RegistryKey key, string subkey,bool create)
+		{
+			RegistryKey reg_key = key.OpenSubKey(subkey,true);
+			if(reg_key==null)
+			{
+				if(create)
+					key.CreateSubKey(subkey);
+			}
+			return key.OpenSubKey(subkey,true);			
+
+		}
+
+		public	const string KEY_LEAFCLIENT = @"SOFTWARE\ZalnoRix\Leaf";		
+		public	const string KEY_WINCURVERSION = @"Software\Microsoft\Windows\CurrentVersion";
+
+	}	
+}
