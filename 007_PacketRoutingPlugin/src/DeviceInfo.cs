@@ -1,5 +1,4 @@
 using p2p.Plugin;
-using p2p.Constants;
 using p2p.Utilities;
 using p2pclient;
 

@@ -1,14 +1,11 @@
 using System;
 
 using p2p.Plugin;
-using p2p.Constants;
 using p2p.Utilities;
 using p2pclient;
 
 using System.Collections;
 using ShareManager.p2p.Share;
-using ShareManager.p2p.Share.FolderType;
-using ShareManager.p2p.Service;
 
 namespace PacketRoutingPlugin
 {

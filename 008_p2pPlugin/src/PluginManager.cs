@@ -24,7 +24,7 @@ namespace p2p.Plugin {
 		/// <summary>
 		/// Appended to the base path, so BasePath should have no trailing separator.
 		/// </summary>
-		private static string PLUGINS_LIST_DIR = "\\plugins\\list";
+		private static string PLUGINS_LIST_DIR = Path.DirectorySeparatorChar + "plugins" + Path.DirectorySeparatorChar + "list";
 		private static string PLUGIN_NAME = "Name";
 		private static string PLUGIN_DESCRIPTION = "Description";
 		private static string PLUGIN_CLASS = "Class";

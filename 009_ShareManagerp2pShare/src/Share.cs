@@ -8,14 +8,14 @@ namespace ShareManager.p2p.Share
 		private System.String name = System.String.Empty;
 		private int type = 0;
 		private bool populated = false;
-		private ShareManager.p2p.Share.AccessList alist = null;
+		private global::ShareManager.p2p.Share.AccessList alist = null;
 		public Share()
 		{
 			// Destroy relies on the access list existing from construction.
-			alist = new ShareManager.p2p.Share.AccessList();
+			alist = new global::ShareManager.p2p.Share.AccessList();
 		}
 
-        public ShareManager.p2p.Share.AccessList Alist
+        public global::ShareManager.p2p.Share.AccessList Alist
         {
             get { return alist; }
             set { alist = value; }
@@ -30,6 +30,14 @@ namespace ShareManager.p2p.Share
 			{
 				name = value;
 			}
+		}
+		/// <summary>
+		/// The network of the share, kept by each kind of share as IShare.NetId.
+		/// </summary>
+		public string NetId
+		{
+			get { return ((DataModelBase.Beans.IShare)this).NetId; }
+			set { ((DataModelBase.Beans.IShare)this).NetId = value; }
 		}
 		public int Type
 		{

@@ -8,8 +8,7 @@ using System.Net.Sockets;
 using DataModelBase.Beans;
 using DataModelBase.Beans.Colections;
 using utils.helpers;
-using ShareManager.p2p.User;
-using LeafThreadPool;
+using Leaf.ThreadPool;
 
 namespace ShareManager.p2p.Share
 {

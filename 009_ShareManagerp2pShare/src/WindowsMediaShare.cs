@@ -8,7 +8,7 @@ namespace ShareManager.p2p.Share
 	/// <summary>
 	/// WindowsMediaShare
 	/// </summary>
-	public class WindowsMediaShare : utils.code.Share , IShare
+	public class WindowsMediaShare : Share , IShare
 	{
 		private string NetId_ = String.Empty;
 		private string path_ = String.Empty;

@@ -8,7 +8,7 @@ namespace ShareManager.p2p.Share
 	/// <summary>
 	/// XboxShare
 	/// </summary>
-	public class XboxShare : utils.code.Share , IShare
+	public class XboxShare : Share , IShare
 	{
 		private string NetId_ = String.Empty;
 		private string path_ = String.Empty;

@@ -27,7 +27,12 @@ namespace utils.controls
         WARNING,
         MESSAGE,
         QUESTION,
-        NONE
+        NONE,
+        Error = ERROR,
+        Warning = WARNING,
+        Information = MESSAGE,
+        INFORMATION = MESSAGE,
+        Question = QUESTION
     }
     #endregion
 

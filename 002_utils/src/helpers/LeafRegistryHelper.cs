@@ -4,7 +4,6 @@ namespace utils.helpers
 	using System.Windows.Forms;
 	using System.Drawing;
 	using System.Resources;
-	using DataModels;
 
 	/// <summary>
 	/// Registry-backed application settings

@@ -27,6 +27,26 @@ namespace utils.helpers
 
         private const string WTSAPI32 = "wtsapi32.dll";
 
+        /// <summary>
+        /// Window messages, commands and flags the forms test for or send.
+        /// </summary>
+        public const int WM_CLOSE = 0x0010;
+        public const int WM_QUERYENDSESSION = 0x0011;
+        public const int WM_SHOWWINDOW = 0x0018;
+        public const int WM_INITDIALOG = 0x0110;
+        public const int WM_SYSCOMMAND = 0x0112;
+        public const int WM_VSCROLL = 0x0115;
+        public const int SC_RESTORE = 0xF120;
+        public const int SB_BOTTOM = 7;
+        public const int SWP_HWND_TOPMOST = -1;
+        public const uint SWP_NOACTIVATE = 0x0010;
+
+        public enum WindowShowStyle
+        {
+            SW_NORMAL = 1,
+            SW_SHOWNOACTIVATE = 4
+        }
+
         #endregion
 
         #region Imports

@@ -2,8 +2,6 @@ using System.Windows.Forms;
 
 using DataModelBase;
 using DataModelBase.plugin.IM;
-using DataModelBase.plugin.Message;
-using DataModelBase.plugin.Chat;
 
 namespace LeafMessenger.windows
 {

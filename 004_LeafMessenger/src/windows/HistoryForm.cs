@@ -330,7 +330,7 @@ namespace LeafMessenger.windows
 		private void listView_ColumnClick(object sender, ColumnClickEventArgs e)
 		{
 			// Each header click replaces the comparer with one for that column, then re-sorts.
-			listView.ListViewItemSorter = new Helpers.ListViewItemComparer(e.Column);
+			listView.ListViewItemSorter = new utils.controls.Helpers.ListViewItemComparer(e.Column);
 			listView.Sort();
 		}
 

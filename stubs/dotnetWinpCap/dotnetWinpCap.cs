@@ -1,0 +1,158 @@
+// Stand-in for the dotnetWinpCap wrapper of WinPcap: only the members PacketRoutingPlugin calls,
+// handed on to SharpPcap over libpcap.
+using System;
+using System.Collections;
+using SharpPcap;
+using SharpPcap.LibPcap;
+
+namespace p2p.Utilities
+{
+	/// <summary>
+	/// One capture adapter as FindAllDevs lists it.
+	/// </summary>
+	public class Device
+	{
+		private string name;
+		private string description;
+		private string address;
+
+		public Device(string name, string description, string address)
+		{
+			this.name = name;
+			this.description = description;
+			this.address = address;
+		}
+
+		public string Name
+		{
+			get { return name; }
+		}
+
+		public string Description
+		{
+			get { return description; }
+		}
+
+		public string Address
+		{
+			get { return address; }
+		}
+	}
+
+	/// <summary>
+	/// The capture time and length of one received frame.
+	/// </summary>
+	public class PacketHeader
+	{
+		public DateTime Timestamp;
+		public int Caplength;
+		public int Length;
+	}
+
+	public class dotnetWinpCap
+	{
+		public delegate void ReceivePacket(object sender, PacketHeader p, byte[] s);
+
+		public event ReceivePacket OnReceivePacket;
+
+		private ILiveDevice device;
+
+		/// <summary>
+		/// Every adapter libpcap can open, or null when libpcap is missing.
+		/// </summary>
+		public static ArrayList FindAllDevs()
+		{
+			try
+			{
+				ArrayList list = new ArrayList();
+				foreach (ILiveDevice dev in CaptureDeviceList.New())
+				{
+					string address = string.Empty;
+					LibPcapLiveDevice pcap = dev as LibPcapLiveDevice;
+					if (pcap != null)
+						foreach (PcapAddress addr in pcap.Addresses)
+							if (addr.Addr != null && addr.Addr.ipAddress != null)
+							{
+								address = addr.Addr.ipAddress.ToString();
+								break;
+							}
+					list.Add(new Device(dev.Name, dev.Description == null ? dev.Name : dev.Description, address));
+				}
+				return list;
+			}
+			catch (Exception ex)
+			{
+				Console.WriteLine("libpcap: " + ex.Message);
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// Opens the adapter in promiscuous mode when flags is 1; snaplen is the whole frame here.
+		/// </summary>
+		public bool Open(string source, int snaplen, int flags, int read_timeout)
+		{
+			try
+			{
+				device = CaptureDeviceList.New()[source];
+				if (device == null)
+					return false;
+				device.Open(flags == 1 ? DeviceModes.Promiscuous : DeviceModes.None, read_timeout);
+				device.OnPacketArrival += new PacketArrivalEventHandler(Arrived);
+				return true;
+			}
+			catch (Exception ex)
+			{
+				Console.WriteLine("libpcap: " + ex.Message);
+				device = null;
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// WinPcap's kernel buffer setting; libpcap has none.
+		/// </summary>
+		public bool SetMinToCopy(int size)
+		{
+			return false;
+		}
+
+		public void StartListen()
+		{
+			if (device != null && !device.Started)
+				device.StartCapture();
+		}
+
+		public void StopListen()
+		{
+			if (device != null && device.Started)
+				device.StopCapture();
+		}
+
+		public bool SendPacket(byte[] data)
+		{
+			try
+			{
+				device.SendPacket(data);
+				return true;
+			}
+			catch (Exception ex)
+			{
+				Console.WriteLine("libpcap: " + ex.Message);
+				return false;
+			}
+		}
+
+		private void Arrived(object sender, PacketCapture e)
+		{
+			RawCapture raw = e.GetPacket();
+			PacketHeader header = new PacketHeader();
+			header.Timestamp = raw.Timeval.Date;
+			header.Caplength = raw.Data.Length;
+			header.Length = raw.PacketLength;
+			ReceivePacket handler = OnReceivePacket;
+			if (handler != null)
+				handler(this, header, raw.Data);
+		}
+	}
+}
