@@ -95,7 +95,7 @@ namespace lnservinstaller
 				// RuntimeEnvironment.GetRuntimeDirectory() gives folder for running framework
 				
 				// We first need to locate "InstallUtil.exe"
-				string utilPath = String.Format("{0}{1}",RuntimeEnvironment.GetRuntimeDirectory(),"InstallUtil.exe");
+				string utilPath = Path.Combine(RuntimeEnvironment.GetRuntimeDirectory(),"InstallUtil.exe");
 				Console.WriteLine(utilPath);
 
 				FileInfo fileInfo = new FileInfo(utilPath);

@@ -52,7 +52,7 @@ namespace ShareManager.p2p.Share
 		{
 			try
 			{
-				string[] filesPath = Directory.GetFiles(string.Format("{0}\\{1}", DefaultPath, "shares\\config\\types"));
+				string[] filesPath = Directory.GetFiles(string.Format("{0}/{1}", DefaultPath, "shares/config/types"));
 
 				for(int j = 0 ; j < filesPath.Length ; j++)
 				{                    
@@ -77,7 +77,7 @@ namespace ShareManager.p2p.Share
 			try
 			{
 				Share share = null;
-				string[] folders = Directory.GetDirectories(string.Format("{0}\\{1}",DefaultPath, "shares\\list"));
+				string[] folders = Directory.GetDirectories(string.Format("{0}/{1}",DefaultPath, "shares/list"));
 
 				for (int i = 0; i < folders.Length; i++)
 				{
@@ -103,7 +103,7 @@ namespace ShareManager.p2p.Share
 							{
 								share.fromXml(document.OuterXml);
 
-								string fileAccess = string.Format("{0}\\{1}{2}",subfolder[j], ((IShare)share).NetId, "access.xml");
+								string fileAccess = string.Format("{0}/{1}{2}",subfolder[j], ((IShare)share).NetId, "access.xml");
 								if(File.Exists(fileAccess))
 								{
 									document.Load(fileAccess);
@@ -245,12 +245,12 @@ namespace ShareManager.p2p.Share
 
 		public bool AllowShare(Share share, string username)
 		{
-			string path = string.Format("{0}\\{1}\\{2}", DefaultPath, "shares\\list", share.Type);
+			string path = string.Format("{0}/{1}/{2}", DefaultPath, "shares/list", share.Type);
             
 			if(share != null && share.Type != (int)ShareTypes.NONE && share.Name != null)
 			{
-				string shareRootPath = string.Format("{0}\\{1}",path,share.Name);
-				string fileAccessName = string.Format("{0}\\{1}{2}",shareRootPath, share.NetId,"access.xml");
+				string shareRootPath = string.Format("{0}/{1}",path,share.Name);
+				string fileAccessName = string.Format("{0}/{1}{2}",shareRootPath, share.NetId,"access.xml");
 
 				if( !this.VerifyFile(shareRootPath, fileAccessName) )
 					return false;
@@ -264,12 +264,12 @@ namespace ShareManager.p2p.Share
 		
 		public bool DisallowShare(Share share, string username)
 		{
-			string path = string.Format("{0}\\{1}\\{2}", DefaultPath, "shares\\list", share.Type);
+			string path = string.Format("{0}/{1}/{2}", DefaultPath, "shares/list", share.Type);
             
 			if(share != null && share.Type != (int)ShareTypes.NONE && share.Name != null)
 			{
-				string shareRootPath = string.Format("{0}\\{1}",path,share.Name);
-				string fileAccessName = string.Format("{0}\\{1}{2}",shareRootPath, share.NetId,"access.xml");
+				string shareRootPath = string.Format("{0}/{1}",path,share.Name);
+				string fileAccessName = string.Format("{0}/{1}{2}",shareRootPath, share.NetId,"access.xml");
                 
 				if( !this.VerifyFile(shareRootPath, fileAccessName) )
 					return false;
@@ -283,12 +283,12 @@ namespace ShareManager.p2p.Share
 
 		public bool DisallowAllShare(Share share)
 		{
-			string path = string.Format("{0}\\{1}\\{2}", DefaultPath, "shares\\list", share.Type);
+			string path = string.Format("{0}/{1}/{2}", DefaultPath, "shares/list", share.Type);
             
 			if(share != null && share.Type != (int)ShareTypes.NONE && share.Name != null)
 			{
-				string shareRootPath = string.Format("{0}\\{1}",path,share.Name);
-				string fileAccessName = string.Format("{0}\\{1}{2}",shareRootPath, share.NetId,"access.xml");
+				string shareRootPath = string.Format("{0}/{1}",path,share.Name);
+				string fileAccessName = string.Format("{0}/{1}{2}",shareRootPath, share.NetId,"access.xml");
 
 				if( !this.VerifyFile(shareRootPath, fileAccessName) )
 					return false;
@@ -322,18 +322,18 @@ namespace ShareManager.p2p.Share
 		{
 			try
 			{
-				string[] folders = Directory.GetDirectories(string.Format("{0}\\{1}",DefaultPath, "shares\\list"));
+				string[] folders = Directory.GetDirectories(string.Format("{0}/{1}",DefaultPath, "shares/list"));
 				for (int i = 0; i < folders.Length; i++)
 				{
 					if(share.Type.ToString() == this.GetNameFolder(folders[i]))
 					{
-						string shareRootPath = string.Format("{0}\\{1}", folders[i],share.Name);
+						string shareRootPath = string.Format("{0}/{1}", folders[i],share.Name);
 						
 						if(!Directory.Exists(shareRootPath))
 							Directory.CreateDirectory(shareRootPath);
 
-						string fileShareName = string.Format("{0}\\{1}{2}",shareRootPath, ((IShare)share).NetId, "share.xml");
-						string fileAccessName = string.Format("{0}\\{1}{2}",shareRootPath, ((IShare)share).NetId, "access.xml");
+						string fileShareName = string.Format("{0}/{1}{2}",shareRootPath, ((IShare)share).NetId, "share.xml");
+						string fileAccessName = string.Format("{0}/{1}{2}",shareRootPath, ((IShare)share).NetId, "access.xml");
 						
 						if( this.VerifyFile(shareRootPath, fileShareName) )
 							this.CreateXml(fileShareName, share.toXml());
@@ -351,17 +351,17 @@ namespace ShareManager.p2p.Share
 		{
 			try
 			{
-				string[] folders = Directory.GetDirectories(string.Format("{0}\\{1}",DefaultPath, "shares\\list"));
+				string[] folders = Directory.GetDirectories(string.Format("{0}/{1}",DefaultPath, "shares/list"));
 				for (int i = 0; i < folders.Length; i++)
 				{
 					if(share.Type.ToString() == this.GetNameFolder(folders[i]))
 					{
-						string shareRootPath = string.Format("{0}\\{1}", folders[i],share.Name);
+						string shareRootPath = string.Format("{0}/{1}", folders[i],share.Name);
 
 						if(Directory.Exists(shareRootPath))
 						{						
-							string fileShareName = string.Format("{0}\\{1}{2}", shareRootPath, ((IShare)share).NetId, "share.xml");
-							string fileAccessName = string.Format("{0}\\{1}{2}",shareRootPath, ((IShare)share).NetId, "access.xml");
+							string fileShareName = string.Format("{0}/{1}{2}", shareRootPath, ((IShare)share).NetId, "share.xml");
+							string fileAccessName = string.Format("{0}/{1}{2}",shareRootPath, ((IShare)share).NetId, "access.xml");
 
 							this.VerifyFile(shareRootPath, fileShareName);
 							this.VerifyFile(shareRootPath, fileAccessName);
@@ -380,7 +380,7 @@ namespace ShareManager.p2p.Share
 		{
 			try
 			{
-				foreach (string folderRoot in Directory.GetDirectories(string.Format("{0}\\{1}",DefaultPath, "shares\\list")))
+				foreach (string folderRoot in Directory.GetDirectories(string.Format("{0}/{1}",DefaultPath, "shares/list")))
 				{
 					string[] folders = Directory.GetDirectories(folderRoot);
 
@@ -420,7 +420,7 @@ namespace ShareManager.p2p.Share
 
 			for(int i = path.Length -1; i > 0; i-- )
 			{
-				delim = path.IndexOf("\\", i, 1);
+				delim = path.IndexOf(Path.DirectorySeparatorChar, i, 1);
 				if(delim != -1)
 					break;
 			}
@@ -850,7 +850,7 @@ namespace ShareManager.p2p.Share
                     
 				}
 
-				string path = string.Format("{0}\\RSCfg.xml", appData);
+				string path = string.Format("{0}/RSCfg.xml", appData);
 				FileStream file = null;
 				
 				if(!System.IO.File.Exists(path))

@@ -185,13 +185,13 @@ namespace utils.helpers
 		{
 			// Must run before ApplicationData is read; until then the path is empty.
 			APP_DATA_PATH= 
-				string.Format(  "{0}\\{1}", 
+				string.Format(  "{0}/{1}", 
 								Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), 
 								APP_NAME);
 
 			//old leaf versione
 			string oldleafpath = 
-				string.Format(  "{0}\\{1}", 
+				string.Format(  "{0}/{1}", 
 								Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), 
 								"Leaf 2006");
 
@@ -249,7 +249,7 @@ namespace utils.helpers
 				
 				RESOURCES_PATH = 
 					string.Format(  
-					"{0}\\{1}\\bin", 
+					"{0}/{1}/bin", 
 					LeafRegistryHelper.InstallDir,
 					APP_NAME);   
 
@@ -257,7 +257,7 @@ namespace utils.helpers
 				// Settings live in "<InstallDir>\Leaf\bin\UIConfig.xml".
 				properties = ConfigFileReader.XMLDeserializeConfig(
 					string.Format(  
-					"{0}\\{1}",
+					"{0}/{1}",
 					RESOURCES_PATH,
 					DEFAULT_PATHTOCONFIG));
 
@@ -346,7 +346,7 @@ namespace utils.helpers
 			{
 				if(!GetString(key).Equals(string.Empty))
 				{
-					filename = string.Format("{0}\\{1}", RESOURCES_PATH, GetString(key));
+					filename = string.Format("{0}/{1}", RESOURCES_PATH, GetString(key));
 					buffer =  Image.FromFile(filename) as Bitmap;
 
 				}
@@ -375,7 +375,7 @@ namespace utils.helpers
 				try
 				{
 
-					filename = string.Format("{0}\\{1}", RESOURCES_PATH, f);
+					filename = string.Format("{0}/{1}", RESOURCES_PATH, f);
 					result.Add(Image.FromFile(filename) as Bitmap);
 
 				}
@@ -452,7 +452,7 @@ namespace utils.helpers
 				if(!GetString(key).Equals(string.Empty))
 				{
 
-					filename = string.Format("{0}\\{1}", RESOURCES_PATH, GetString(key));
+					filename = string.Format("{0}/{1}", RESOURCES_PATH, GetString(key));
 					
 					using(Image oldimg = Image.FromFile(filename))
 					using( Bitmap newimage = new Bitmap(oldimg, newwidth, newhight))

@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using System.Data.OleDb;
+using JetOleDb;
 using System.Windows.Forms;
 using System.IO;
 using System.Collections;

@@ -62,7 +62,7 @@ namespace utils.plugins
                 //Load the assembly from the file/ The full name may need altering
                 System.Reflection.Assembly assembly = 
                     System.Reflection.Assembly.LoadFrom(
-                    string.Format("{0}\\{1}",
+                    string.Format("{0}/{1}",
                     helpers.ConfigurationManager.DefaultPath,
                     helpers.ConfigurationManager.GetString(key)) );
                 //Get all the types contained in the class
