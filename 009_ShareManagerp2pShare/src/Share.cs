@@ -39,6 +39,20 @@ namespace ShareManager.p2p.Share
 			get { return ((DataModelBase.Beans.IShare)this).NetId; }
 			set { ((DataModelBase.Beans.IShare)this).NetId = value; }
 		}
+		public string Path
+		{
+			get { return ((DataModelBase.Beans.IShare)this).Path; }
+			set { ((DataModelBase.Beans.IShare)this).Path = value; }
+		}
+		public bool Access
+		{
+			get { return ((DataModelBase.Beans.IShare)this).Access; }
+			set { ((DataModelBase.Beans.IShare)this).Access = value; }
+		}
+		public System.Collections.ICollection Contacts
+		{
+			get { return ((DataModelBase.Beans.IShare)this).Contacts; }
+		}
 		public int Type
 		{
 			get

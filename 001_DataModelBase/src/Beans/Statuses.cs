@@ -3,7 +3,19 @@ namespace DataModelBase.Beans
 	/// <summary>
 	/// Share kinds by the number stored in Share.Type and in the shares/list folder names.
 	/// </summary>
-	public enum ShareTypes { NONE = 0, AUDIO_VIDEO = 1, SharedFolder = AUDIO_VIDEO, XBOX = 2, WINDOWS_MEDIA = 3 };
+	public abstract class ShareTypes
+	{
+		public const int NONE = 0;
+		public const int AUDIO_VIDEO = 1;
+		public const int SharedFolder = AUDIO_VIDEO;
+		public const int XBOX = 2;
+		public const int WINDOWS_MEDIA = 3;
+	}
+
+	/// <summary>
+	/// Share kinds served by a p2p plug-in rather than by a shared folder.
+	/// </summary>
+	public enum TypeOfShareList { SHARE_FILE = ShareTypes.AUDIO_VIDEO, SHARE_PLUGIN = ShareTypes.XBOX };
 
 	/// <summary>
 	/// IContact.Status values.

@@ -10,7 +10,6 @@ using utils.controls;
 using utils.controls.Helpers;
 using utils.helpers;
 
-using PluginManager.pluginTree;
 using ShareManager.p2p.Share;
 
 using DataModelBase.Beans;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using utils.controls;
 using utils.controls.Helpers;
 using ShareManager.p2p.Share;
-using ShareManager.p2p.Acces;
 using DataModelBase.Beans;
 using DataModelBase.BaseCollection;
 using DataModelBase.Beans.Colections;
