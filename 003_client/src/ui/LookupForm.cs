@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
-using LeafClientApp.Locker;
-using Leaf.DataModels.Queries;
 using utils.helpers;
 using utils.controls;
 using client.CalmeTrovc;
@@ -612,7 +610,7 @@ namespace client.ui
 				this.UpdateProgressBar(false);
 				
 				//check if local p2p node has been initialized
-				P2PLocker.Check();
+				LeafClientApp.Locker.P2PLocker.Check();
 					
 				// This runs on a pool thread. Every control update after this point must go
 				// through Invoke.

@@ -7,12 +7,9 @@ using System.Data;
 using System.Windows.Forms;
 
 using client.ui.helpers;
-using utils.database.DataProvider;
-using utils.database.BCPSyncronizer;
 using utils.helpers;
 using utils.controls;
 using utils.controls.Helpers;
-using utils.xmlhelper;
 
 namespace client.ui
 {

@@ -9,12 +9,9 @@ using System.Text;
 using System.Xml;
 using System.Windows.Forms;
 
-using client.utils;
-using client.net.p2p;
 using client.ui.helpers;
 
 using utils.helpers;
-using utils.net.icons;
 using utils.controls;
 using utils.plugins;
 
@@ -24,7 +21,6 @@ using DataModelBase.Beans.Colections;
 using vbAccelerator.Components.Controls;
 
 using DataModelBase.plugin.IM;
-using DataModelBase.plugin.BrileTroworking;
 
 
 namespace client.ui.controls

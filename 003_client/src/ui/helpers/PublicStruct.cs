@@ -2,63 +2,6 @@ using System;
 
 namespace client.ui.helpers
 {
-    /// <summary>
-    /// Stages of the connection workflow; the member order follows the startup sequence, so take
-    /// care when inserting.
-    /// </summary>
-    public enum CURRENT_TASK
-    {
-        NONE,
-        INIT_WEB,
-        INIT_CONN,
-        LOGIN,
-        INIT_P2P,
-        INIT_NET_LIST,
-        VRF_P2P_CONN,
-        VRF_NET_CONN,
-        VRF_WEB_CONN,
-        VRF_DBSIZE,
-        VRF_VERSION,
-        LOST_NET_CONN,
-        ERROR_NET_CONN,
-        ERROR_WEB_CONN,
-        MSG_RECEIVING,
-        MSG_LOOP,
-        STOPING,
-        STOPED
-    }
-
-    /// <summary>
-    /// Each value is a distinct power of two so several errors can be combined and tested with
-    /// bitwise AND; a new member needs the next unused bit, 8192.
-    /// </summary>
-    [Flags()]
-    public enum TYPE_ERROR
-    {
-        /// <summary>
-        /// NONE must stay zero so an empty set of flags compares equal to it.
-        /// </summary>
-        NONE            = 0,
-        LOGIN           = 1,
-        CONNECTION      = 2,
-        INIT_P2P        = 4,
-        REM_P2P         = 8,
-        WAIT_INIT_P2P   = 16,
-        ENVIRONMENT     = 32,
-        INIT_SERV_6887 = 64,
-        VRF_NET_CONN    = 128,
-        VERSION         = 256,
-        WEB_CONN        = 512,
-        NET_CONN        = 1024,
-        WEB_METHOD = 2048,
-        WEB_CONN_RESTORE = 4096
-    }
-
-    public enum USER_TASK
-    {
-        NONE,EXIT,STOP
-    }
-
     public interface IEventP2PStarter
     {
         void ErrorP2P();
