@@ -1,4 +1,4 @@
-// Stand-in for the vbAccelerator PanelExt control: a Panel that draws a one-pixel border line when
+// Stand-in for the vbAccelerator PanelExt control (the ExplorerBar stand-in is in acclExplorerBar.cs): a Panel that draws a one-pixel border line when
 // PanelType is Line, with only the members LeafMessenger's MessengerForm sets.
 using System.Drawing;
 using System.Drawing.Drawing2D;
