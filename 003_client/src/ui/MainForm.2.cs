@@ -13,7 +13,9 @@ namespace client.ui
     {
         Login,     
         Main,
-        None
+        None,
+        LogIn = Login,
+        NORMAL = Main
     }
 
     /// <summary>
