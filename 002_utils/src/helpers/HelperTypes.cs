@@ -25,6 +25,18 @@ namespace utils.helpers
         WM_SHOWWINDOW = 0x0018,
         WM_SYSCOMMAND = 0x0112
     }
+    public enum WMESSAGES
+    {
+        WM_CLOSE = 0x0010,
+        WM_QUERYENDSESSION = 0x0011,
+        WM_ENDSESSION = 0x0016,
+        WM_SYSCOMMAND = 0x0112,
+        WM_POWERBROADCAST = 0x0218
+    }
+    public enum SYSCOMMAND
+    {
+        Close = 0xF060
+    }
     public enum SC
     {
         SC_MOVE = 0xF010

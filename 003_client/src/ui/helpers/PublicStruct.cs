@@ -2,6 +2,37 @@ using System;
 
 namespace client.ui.helpers
 {
+    /// <summary>
+    /// MESSAGE_TYPE of a member added or removed: for the member himself, or for the others of the
+    /// network.
+    /// </summary>
+    public enum CONTACT_MESSAGE_TYPE
+    {
+        ADD_MEMBER_MESSAGE,
+        ADD_MEMBER_MESSAGE_FOR_BROADCAST,
+        DEL_MEMBER_MESSAGE,
+        DEL_MEMBER_MESSAGE_FOR_BROADCAST
+    }
+
+    /// <summary>
+    /// MESSAGE_TYPE of a deleted network: for its members, or for the owner when another client
+    /// deleted it.
+    /// </summary>
+    public enum NETWORK_MESSAGE_TYPE
+    {
+        DEL_NETWORK_MESSAGE,
+        DEL_NETWORK_MESSAGE_FOR_HIMSELF_BY_ANOTHER
+    }
+
+    /// <summary>
+    /// How the engine reached a peer: directly (routed) or through a relay.
+    /// </summary>
+    public enum NAT_TRAVERSAL_TYPE
+    {
+        RouteConnection,
+        ProxyConnection
+    }
+
     public interface IEventP2PStarter
     {
         void ErrorP2P();
