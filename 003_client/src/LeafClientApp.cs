@@ -9,6 +9,7 @@ using NetAdapter = utils.helpers.NetAdapter;
 using dialogs = utils.controls.ConnectionErrorForm;
 using cfg = utils.helpers.ConfigurationManager;
 using client.services;
+using LeafService = client.services.LeafService;
 using Leaf.ThreadPool; 
 using client.ui;
 using client.ui.helpers;

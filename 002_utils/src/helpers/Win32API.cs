@@ -168,9 +168,9 @@ namespace utils.helpers
         #endregion
 
         #region USER32
-        public static int SendMessageHelper(IntPtr hWnd, int msg, int wParam, int lParam)
+        public static int SendMessageHelper(IntPtr hWnd, uint msg, int wParam, int lParam)
         {
-            return SendMessage( hWnd, msg, wParam, lParam );
+            return SendMessage( hWnd, (int)msg, wParam, lParam );
         }
 
         public static bool FlashWindowHelper( IntPtr hwnd, bool bInvert)
