@@ -79,7 +79,11 @@ namespace client.ui.helpers
 		/// </summary>
 		public static string[] GetUserProxySettings(ProxyType type)
 		{
-			string value = (string)proxies[type.ToString().ToLower()];
+			return SplitProxy((string)proxies[type.ToString().ToLower()]);
+		}
+
+		private static string[] SplitProxy(string value)
+		{
 			if (value == null || value == string.Empty)
 				return new string[0];
 			int colon = value.LastIndexOf(':');
@@ -115,7 +119,7 @@ namespace client.ui.helpers
 
 		private static void SetProxy(string key, bool address, string value)
 		{
-			string[] current = GetUserProxySettings((ProxyType)Enum.Parse(typeof(ProxyType), key, true));
+			string[] current = SplitProxy((string)proxies[key]);
 			string host = current.Length > 0 ? current[0] : string.Empty;
 			string portValue = current.Length > 1 ? current[1] : string.Empty;
 			if (address)
