@@ -22,6 +22,7 @@ namespace LeafShareContainer
 
 		private static global::ShareManager.p2p.Share.ShareManager shareManager = null;
 		private static p2p.Plugin.PluginManager pluginManager = null;
+		private static NetworkCollection networks = new NetworkCollection(false);
 
 		static SCManager()
 		{
@@ -42,6 +43,34 @@ namespace LeafShareContainer
 		public static void DestroyPluginManager()
 		{
 			pluginManager = null;
+		}
+
+		/// <summary>
+		/// The networks on the main panel; the share manager serves them while it runs.
+		/// </summary>
+		public static void AddNetwork(INetwork network)
+		{
+			networks.Add(network);
+			if (shareManager != null) shareManager.AddNetwork(network);
+		}
+
+		public static void RemoveNetwork(INetwork network)
+		{
+			networks.Remove(network);
+			if (shareManager != null) shareManager.RemoveNetwork(network);
+		}
+
+		/// <summary>
+		/// The user ids of a network's members.
+		/// </summary>
+		public static ArrayList GetUserList(string netId)
+		{
+			ArrayList users = new ArrayList();
+			INetwork network = networks.GetObjectById(netId);
+			if (network != null)
+				foreach (IContact contact in network.SyncContacts)
+					users.Add(contact.UserID);
+			return users;
 		}
 
 		public static void EnableGuest()

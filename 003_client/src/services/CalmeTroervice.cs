@@ -12,6 +12,7 @@ namespace client.services
 
 		private CalmeTroervice()
 		{
+			this.Url = utils.helpers.ConfigurationManager.GetString("LINK_WEB_SERVICE");
 			this.Proxy = Options.WebProxy;
 			utils.helpers.ConfigurationManager.ToConsole("WebProxy settings - {0}", new String[] {Proxy.ToString()});
 		}

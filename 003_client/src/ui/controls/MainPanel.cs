@@ -73,6 +73,13 @@ namespace client.ui.controls
 
         #region Construction
 
+        public MainPanel()
+        {
+            hitcounter = new Hashtable();
+            InitializeComponent();
+            LoadResources();
+        }
+
         /// <summary>
         /// The finalizer calls Dispose(true) because Dispose(true) is what unsubscribes the
         /// handlers.
@@ -774,6 +781,7 @@ namespace client.ui.controls
             viewer.NetworkOwner = netOwner;
             viewer.NetworkName = netName;
             viewer.AutoConnect = autoconnect;
+            LeafShareContainer.SCManager.AddNetwork(viewer);
 
             exBar.ToolTipText = string.Format("{0} network", netName);
             exBar.IsSpecial = true;
