@@ -116,7 +116,7 @@ namespace client.ui
 			catch (Exception ex)
 			{
 				ConfigurationManager.ToConsole("Registration of {0} failed: {1}", userId, ex.Message);
-				return ex.Message;
+				return ex.Message.Split('\n')[0];
 			}
 		}
 
