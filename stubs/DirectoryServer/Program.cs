@@ -48,6 +48,7 @@ namespace DirectoryServer
 			HttpListenerResponse response = context.Response;
 			string path = request.Url.AbsolutePath;
 			byte[] body;
+			Console.WriteLine("{0} {1}", request.HttpMethod, path);
 
 			if (path.StartsWith(SERVICES) && request.HttpMethod == "POST")
 			{
