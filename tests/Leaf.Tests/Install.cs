@@ -20,7 +20,7 @@ namespace Leaf.Tests
 				{
 					if (bin == null)
 					{
-						string dir = AppDomain.CurrentDomain.BaseDirectory;
+						string dir = Path.GetDirectoryName(typeof(Install).Assembly.Location);
 						while (!File.Exists(Path.Combine(dir, "Leaf.slnx")))
 							dir = Path.GetDirectoryName(dir);
 						string root = Path.Combine(Path.GetTempPath(), "leaf-tests-" + Guid.NewGuid().ToString("N"));

@@ -1,0 +1,95 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using client;
+using client.ui;
+using client.ui.helpers;
+using Xunit;
+
+namespace Leaf.Tests
+{
+	/// <summary>
+	/// The program as the README starts it: the directory-server stand-in on a port of its own
+	/// (the test install's UIConfig.xml points there), then LeafClientApp.Main on a UI thread, up
+	/// to its main window. Main ends by killing its process, so it is left running for the test
+	/// host to end.
+	/// </summary>
+	public class Session : IDisposable
+	{
+		public const string SERVER = "http://127.0.0.1:18080/";
+
+		private Process server;
+		private Thread ui;
+
+		public MainForm Form;
+
+		public Session()
+		{
+			string bin = Install.Bin;
+			string config = Path.Combine(bin, "UIConfig.xml");
+			File.WriteAllText(config, File.ReadAllText(config).Replace("http://127.0.0.1:8080/", SERVER));
+
+			string dir = Path.GetDirectoryName(typeof(Install).Assembly.Location);
+			while (!File.Exists(Path.Combine(dir, "Leaf.slnx")))
+				dir = Path.GetDirectoryName(dir);
+			server = Process.Start(new ProcessStartInfo("mono", "DirectoryServer.exe " + SERVER)
+				{ WorkingDirectory = Path.Combine(dir, "install", "DirectoryServer", "bin"), UseShellExecute = false, RedirectStandardOutput = true });
+			Until(() => { try { new WebClient().DownloadString(SERVER + "version.xml"); return true; } catch { return false; } });
+
+			Environment.CurrentDirectory = bin;
+			ui = new Thread(() => typeof(LeafClientApp).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic)
+				.Invoke(null, new object[] { new string[] { "/nosplash" } }));
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.IsBackground = true;
+			ui.Start();
+			Until(() => (Form = LeafClientApp.MainWindow as MainForm) != null && Form.IsHandleCreated && Form.Visible);
+		}
+
+		public static void Until(Func<bool> condition)
+		{
+			DateTime end = DateTime.Now.AddSeconds(60);
+			while (!condition())
+			{
+				if (DateTime.Now > end) throw new TimeoutException();
+				Thread.Sleep(100);
+			}
+		}
+
+		public T OnUI<T>(Func<T> call)
+		{
+			return (T)Form.Invoke(call);
+		}
+
+		/// <summary>
+		/// The dialog of type T once it is open.
+		/// </summary>
+		public Form Dialog<T>()
+		{
+			Form found = null;
+			Until(() => (found = OnUI(() => { foreach (Form f in Application.OpenForms) if (f is T && f.Visible) return f; return null; })) != null);
+			return found;
+		}
+
+		/// <summary>
+		/// Sends the main window a message, as the local control service and the workers do.
+		/// </summary>
+		public void Post(Messages message, params string[] keyValues)
+		{
+			UIEventArgs args = new UIEventArgs((int)message);
+			for (int i = 0; i < keyValues.Length; i += 2) args.hash[keyValues[i]] = keyValues[i + 1];
+			Form.UpdateBInvoke(args);
+		}
+
+		public void Dispose()
+		{
+			server.Kill();
+		}
+	}
+
+	[CollectionDefinition("session")]
+	public class SessionCollection : ICollectionFixture<Session> {}
+}

@@ -1,0 +1,86 @@
+using System.Linq;
+using System.Windows.Forms;
+using client;
+using client.ui;
+using client.ui.msgwindow;
+using DataModelBase.Beans;
+using utils.helpers;
+using Messages = client.ui.Messages;
+using Xunit;
+
+namespace Leaf.Tests
+{
+	[Collection("session")]
+	public class SessionTests
+	{
+		private Session session;
+
+		public SessionTests(Session session)
+		{
+			this.session = session;
+		}
+
+		private static string Password(string userId)
+		{
+			return ConfigurationManager.Constraint.GetRemotePassword(userId);
+		}
+
+		private void LogIn(string userId, string password)
+		{
+			session.Post(Messages.Loggin, "userid", userId, "password", password);
+		}
+
+		private void LogOut()
+		{
+			session.Post(Messages.ChangeAccount);
+			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Login && !session.Form.MsgMap.IsAlive);
+		}
+
+		[Fact]
+		public void StartsToTheLoginPanelWithItsMenus()
+		{
+			Assert.Equal(DISPLAY_MODE.Login, session.Form.DISPLAY_MODE);
+			Assert.Equal(new[] { "&File", "&Actions", "&Help" },
+				session.OnUI(() => session.Form.Menu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray()));
+		}
+
+		[Fact]
+		public void RegistersAnAccountOnceAndRefusesTheSameIdAgain()
+		{
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "dora", "Dora;Duck", "dora@example.com"));
+			Assert.False(RegistrationForm.Run(session.Form.LoginManager, "dora", "Other;Name", "other@example.com"));
+		}
+
+		[Fact]
+		public void AWrongPasswordShowsTheLoginErrorAndStaysLoggedOut()
+		{
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "eve", "Eve;E", "eve@example.com"));
+			LogIn("eve", "not-her-password");
+
+			Form error = session.Dialog<LoginErrorForm>();
+			session.OnUI(() => error.DialogResult = DialogResult.Cancel);
+			Assert.Equal(DISPLAY_MODE.Login, session.Form.DISPLAY_MODE);
+		}
+
+		[Fact]
+		public void LogInShowsTheUsersNetworksFromTheServerAndLogOutReturnsToTheLoginPanel()
+		{
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "carol", "Carol;Cat", "carol@example.com"));
+			LogIn("carol", Password("carol"));
+			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);
+			Assert.Equal("Carol", ConfigurationManager.UserSettings.FirstName);
+
+			string netId = (string)new UserManager().CreateNetwork("garage");
+			Session.Until(() => session.OnUI(() => session.Form.Data.Networks.GetObjectById(netId)) != null);
+			LogOut();
+			Assert.Equal(0, session.OnUI(() => session.Form.Data.Networks.Count));
+
+			LogIn("carol", Password("carol"));
+			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);
+			Session.Until(() => session.OnUI(() => session.Form.Data.Networks.GetObjectById(netId)) != null);
+			INetwork network = session.OnUI(() => session.Form.Data.Networks.GetObjectById(netId));
+			Assert.Equal("My garage", network.FullNetworkName);
+			LogOut();
+		}
+	}
+}
