@@ -1885,7 +1885,7 @@ namespace client.ui.controls
         {
             // Settings are read from NetConfig.xml in the user's local settings folder. A missing
             // or empty file leaves the network's defaults in place.
-            string Filename = String.Format(@"{0}\{1}", ConfigurationManager.UserSettings.LocalSettings, @"NetConfig.xml");
+            string Filename = Path.Combine(ConfigurationManager.UserSettings.LocalSettings, @"NetConfig.xml");
 
             XmlDocument document = new XmlDocument();
             // Setting XmlResolver to null stops the document from loading external entities or
@@ -1925,7 +1925,7 @@ namespace client.ui.controls
         //save the autoconnect option of networks (i.e., check/uncheck)
         private void SaveNetConfig(ReadOnlyNetworkCollection nets)
         {
-            string Filename = String.Format(@"{0}\{1}", ConfigurationManager.UserSettings.LocalSettings, @"NetConfig.xml");
+            string Filename = Path.Combine(ConfigurationManager.UserSettings.LocalSettings, @"NetConfig.xml");
 
             XmlDocument document = new XmlDocument();
             document.XmlResolver = null;

@@ -388,6 +388,9 @@ namespace client.ui.msgwindow
 
         private void InviteForm_Closed(object sender, EventArgs e)
         {
+            // Mono closes a modal form without a WM_CLOSE through WndProc, so the form leaves the
+            // active list here as well.
+            PreCloseForm();
             // dispose for removing unmanaged objects
             Dispose();
         }

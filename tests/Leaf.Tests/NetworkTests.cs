@@ -1,0 +1,188 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using client;
+using client.CalmeTrovc;
+using client.services;
+using client.ui;
+using client.ui.helpers;
+using client.ui.msgwindow;
+using DataModelBase.Beans;
+using utils.helpers;
+using Xunit;
+using Messages = client.ui.Messages;
+
+namespace Leaf.Tests
+{
+	/// <summary>
+	/// Networks, members and invitations between the logged-in program and a second user, who
+	/// talks to the directory server through the program's own service class.
+	/// </summary>
+	[Collection("session")]
+	public class NetworkTests
+	{
+		private Session session;
+
+		public NetworkTests(Session session)
+		{
+			this.session = session;
+		}
+
+		private static string Password(string userId)
+		{
+			return ConfigurationManager.Constraint.GetRemotePassword(userId);
+		}
+
+		/// <summary>
+		/// Logs the program in as a new user, and makes a second user who is online.
+		/// </summary>
+		private CalmeTroervice Start(string me, string other)
+		{
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, me, me + ";Me", me + "@example.com"));
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, other, other + ";Other", other + "@example.com"));
+			session.Post(Messages.Loggin, "userid", me, "password", Password(me));
+			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);
+			CalmeTroervice service = CalmeTroervice.InitializeService(other, Password(other));
+			service.vrfyLogin();
+			return service;
+		}
+
+		private void LogOut()
+		{
+			session.Post(Messages.ChangeAccount);
+			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Login && !session.Form.MsgMap.IsAlive);
+		}
+
+		/// <summary>
+		/// Answers the invitation window with its Accept button.
+		/// </summary>
+		private void Accept()
+		{
+			Form invite = session.Dialog<InviteForm>();
+			Button accept = (Button)typeof(InviteForm).GetField("btnAccept", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(invite);
+			session.OnUI(() => { accept.PerformClick(); return 0; });
+		}
+
+		private INetwork Network(string netId)
+		{
+			return session.OnUI(() => session.Form.Data.Networks.GetObjectById(netId));
+		}
+
+		private IContact Member(string netId, string userId)
+		{
+			return session.OnUI(() => { INetwork n = session.Form.Data.Networks.GetObjectById(netId); return n == null ? null : n.SyncContacts.GetObjectById(userId); });
+		}
+
+		private static Notification[] Notifications(CalmeTroervice service, string userId)
+		{
+			Notification[] found = new Notification[0];
+			Session.Until(() => (found = service.getNotifications(userId).Cast<Notification>().ToArray()).Length > 0);
+			return found;
+		}
+
+		/// <summary>
+		/// The user form's add, as after a look-up: the member is invited to the user's network.
+		/// </summary>
+		private void Invite(string netId, string userId)
+		{
+			Assert.True(session.OnUI(() =>
+			{
+				UserForm form = new UserForm(TypeWindow.AddRemUser, string.Empty, session.Form.Data.Networks);
+				return form.OnLookup(new Contact { username = userId, fname = userId, lname = "Other", email = userId + "@example.com" });
+			}));
+		}
+
+		[Fact]
+		public void AnInvitedMemberWhoAcceptsShowsAsJoinedAndRemovingHimTellsHim()
+		{
+			CalmeTroervice ida = Start("hank", "ida");
+			string netId = (string)new UserManager().CreateNetwork("den");
+			Session.Until(() => Network(netId) != null);
+
+			Invite(netId, "ida");
+			Assert.Equal(1, Member(netId, "ida").InviteStatus);
+			Assert.IsType<InviteNetworkNotification>(Notifications(ida, "ida").Single());
+			ida.acceptNetworkInvite(Convert.ToInt64(netId), "ida");
+			Session.Until(() => Member(netId, "ida") != null && Member(netId, "ida").InviteStatus == 0);
+			Assert.Equal(1, Member(netId, "ida").Status);
+
+			session.Form.MsgMap.AddMessage(new LocalDeleteMemberNotification { network = Convert.ToInt32(netId), username = "ida" });
+			Session.Until(() => Member(netId, "ida") == null);
+			Assert.Equal("ida", ((DeleteNetworkMemberNotification)Notifications(ida, "ida").Single()).member);
+			Assert.Empty(ida.getNetworks("ida"));
+			LogOut();
+		}
+
+		[Fact]
+		public void ADeclinedInvitationTakesTheMemberOff()
+		{
+			CalmeTroervice jon = Start("kim", "jon");
+			string netId = (string)new UserManager().CreateNetwork("loft");
+			Session.Until(() => Network(netId) != null);
+
+			Invite(netId, "jon");
+			Notifications(jon, "jon");
+			jon.declineNetworkInvite(Convert.ToInt64(netId), "jon");
+			Session.Until(() => Member(netId, "jon") == null);
+			LogOut();
+		}
+
+		[Fact]
+		public void AnInvitationFromAnotherUserIsAcceptedAndLeavingTellsTheOwner()
+		{
+			CalmeTroervice lea = Start("max", "lea");
+			Network network = lea.addNetwork("yard", "lea", new object[] { "lea" });
+			lea.inviteNetworkMember(network.id, "max");
+
+			Accept();
+			string netId = network.id.ToString();
+			Session.Until(() => Network(netId) != null);
+			Assert.Equal("max", ((AddNetworkMemberNotification)Notifications(lea, "lea").Single()).member);
+			Assert.Equal("lea's yard", Network(netId).FullNetworkName);
+
+			session.Form.MsgMap.AddMessage(new LocalDeleteMemberNotification { network = Convert.ToInt32(netId), username = "max" });
+			Session.Until(() => Network(netId) == null);
+			Assert.Equal("max", ((DeleteNetworkMemberNotification)Notifications(lea, "lea").Single()).member);
+			LogOut();
+		}
+
+		[Fact]
+		public void ADeletedNetworkLeavesEveryMembersPanel()
+		{
+			CalmeTroervice ned = Start("olga", "ned");
+			Network theirs = ned.addNetwork("shed", "ned", new object[] { "ned" });
+			ned.inviteNetworkMember(theirs.id, "olga");
+			Accept();
+			Session.Until(() => Network(theirs.id.ToString()) != null);
+			Notifications(ned, "ned");
+
+			ned.deleteNetwork(theirs.id);
+			Session.Until(() => Network(theirs.id.ToString()) == null);
+
+			string mine = (string)new UserManager().CreateNetwork("attic");
+			Session.Until(() => Network(mine) != null);
+			Invite(mine, "ned");
+			Notifications(ned, "ned");
+			ned.acceptNetworkInvite(Convert.ToInt64(mine), "ned");
+			Session.Until(() => Member(mine, "ned") != null && Member(mine, "ned").InviteStatus == 0);
+			session.Form.MsgMap.AddMessage(new LocalDeleteNetworkNotification { network = Convert.ToInt32(mine) });
+			Session.Until(() => Network(mine) == null);
+			Assert.IsType<DeleteNetworkNotification>(Notifications(ned, "ned").Single());
+			LogOut();
+		}
+
+		[Fact]
+		public void LookUpFindsAUserByIdByNameOrByEMailAndNobodyElse()
+		{
+			Start("pia", "quin");
+			CalmeTroervice service = LeafClientApp.CalmeTroervice;
+			Func<Contact, string[]> lookup = c => service.lookupContacts(c).Cast<Contact>().Select(f => f.username).ToArray();
+
+			Assert.Equal(new[] { "quin" }, lookup(new Contact { username = "quin" }));
+			Assert.Equal(new[] { "quin" }, lookup(new Contact { fname = "quin", lname = "Other" }));
+			Assert.Equal(new[] { "quin" }, lookup(new Contact { email = "QUIN@example.com" }));
+			Assert.Empty(lookup(new Contact { username = "nobody" }));
+			LogOut();
+		}
+	}
+}
