@@ -40,6 +40,9 @@ namespace Leaf.Tests
 				{ WorkingDirectory = Path.Combine(dir, "install", "DirectoryServer", "bin"), UseShellExecute = false, RedirectStandardOutput = true });
 			Until(() => { try { new WebClient().DownloadString(SERVER + "version.xml"); return true; } catch { return false; } });
 
+			// No automatic log-in left from an earlier run.
+			utils.helpers.LeafRegistryHelper.AutoLogin = false;
+			utils.helpers.LeafRegistryHelper.LastUser = string.Empty;
 			Environment.CurrentDirectory = bin;
 			ui = new Thread(() => typeof(LeafClientApp).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic)
 				.Invoke(null, new object[] { new string[] { "/nosplash" } }));

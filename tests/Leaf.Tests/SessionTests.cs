@@ -1,9 +1,12 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using client;
 using client.ui;
 using client.ui.msgwindow;
 using DataModelBase.Beans;
+using utils.controls;
 using utils.helpers;
 using Messages = client.ui.Messages;
 using Xunit;
@@ -42,6 +45,39 @@ namespace Leaf.Tests
 			Assert.Equal(DISPLAY_MODE.Login, session.Form.DISPLAY_MODE);
 			Assert.Equal(new[] { "&File", "&Actions", "&Help" },
 				session.OnUI(() => session.Form.Menu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray()));
+		}
+
+		[Fact]
+		public void ARememberedIdAndPasswordComeBackAtTheNextStartForTheAutomaticLogIn()
+		{
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "rita", "Rita;R", "rita@example.com"));
+			session.Form.LoginManager.OnChangeSettings("rita", Password("rita"), true, true);
+			LogIn("rita", Password("rita"));
+			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);
+
+			LoginManager next = new LoginManager();
+			next.LoadRegistrySettings();
+			Assert.Equal("rita", next.UserId);
+			Assert.Equal(Password("rita"), next.Password);
+			Assert.True(next.AutoLogin);
+
+			session.Form.LoginManager.OnChangeSettings("rita", Password("rita"), false, false);
+			LogOut();
+			LeafRegistryHelper.AutoLogin = false;
+			LeafRegistryHelper.LastUser = string.Empty;
+		}
+
+		[Fact]
+		public void AnEngineThatRefusesToInitializeIsReportedWithItsCode()
+		{
+			// The engine is already initialized by Main, so a second Init returns its error code.
+			IAsyncResult pending = session.Form.BeginInvoke((Func<bool>)(() => new P2PManager().Initialize(session.Form)));
+			Form dialog = session.Dialog<ConnectionErrorForm>();
+			string code = session.OnUI(() => ((Control)typeof(ConnectionErrorForm).GetField("lblErrorCode", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).Text);
+			session.OnUI(() => { dialog.Close(); return 0; });
+
+			Assert.False((bool)session.Form.EndInvoke(pending));
+			Assert.Equal("Error code: -2", code);
 		}
 
 		[Fact]
