@@ -28,11 +28,6 @@ namespace Leaf.Tests
 			this.session = session;
 		}
 
-		private static string Password(string userId)
-		{
-			return ConfigurationManager.Constraint.GetRemotePassword(userId);
-		}
-
 		/// <summary>
 		/// Logs the program in as a new user, and makes a second user who is online.
 		/// </summary>
@@ -40,17 +35,11 @@ namespace Leaf.Tests
 		{
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, me, me + ";Me", me + "@example.com"));
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, other, other + ";Other", other + "@example.com"));
-			session.Post(Messages.Loggin, "userid", me, "password", Password(me));
+			session.LogIn(me, Session.Password(me));
 			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);
-			CalmeTroervice service = CalmeTroervice.InitializeService(other, Password(other));
+			CalmeTroervice service = CalmeTroervice.InitializeService(other, Session.Password(other));
 			service.vrfyLogin();
 			return service;
-		}
-
-		private void LogOut()
-		{
-			session.Post(Messages.ChangeAccount);
-			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Login && !session.Form.MsgMap.IsAlive);
 		}
 
 		/// <summary>
@@ -110,7 +99,7 @@ namespace Leaf.Tests
 			Session.Until(() => Member(netId, "ida") == null);
 			Assert.Equal("ida", ((DeleteNetworkMemberNotification)Notifications(ida, "ida").Single()).member);
 			Assert.Empty(ida.getNetworks("ida"));
-			LogOut();
+			session.LogOut();
 		}
 
 		[Fact]
@@ -124,7 +113,7 @@ namespace Leaf.Tests
 			Notifications(jon, "jon");
 			jon.declineNetworkInvite(Convert.ToInt64(netId), "jon");
 			Session.Until(() => Member(netId, "jon") == null);
-			LogOut();
+			session.LogOut();
 		}
 
 		[Fact]
@@ -143,7 +132,7 @@ namespace Leaf.Tests
 			session.Form.MsgMap.AddMessage(new LocalDeleteMemberNotification { network = Convert.ToInt32(netId), username = "max" });
 			Session.Until(() => Network(netId) == null);
 			Assert.Equal("max", ((DeleteNetworkMemberNotification)Notifications(lea, "lea").Single()).member);
-			LogOut();
+			session.LogOut();
 		}
 
 		[Fact]
@@ -168,7 +157,7 @@ namespace Leaf.Tests
 			session.Form.MsgMap.AddMessage(new LocalDeleteNetworkNotification { network = Convert.ToInt32(mine) });
 			Session.Until(() => Network(mine) == null);
 			Assert.IsType<DeleteNetworkNotification>(Notifications(ned, "ned").Single());
-			LogOut();
+			session.LogOut();
 		}
 
 		[Fact]
@@ -182,7 +171,7 @@ namespace Leaf.Tests
 			Assert.Equal(new[] { "quin" }, lookup(new Contact { fname = "quin", lname = "Other" }));
 			Assert.Equal(new[] { "quin" }, lookup(new Contact { email = "QUIN@example.com" }));
 			Assert.Empty(lookup(new Contact { username = "nobody" }));
-			LogOut();
+			session.LogOut();
 		}
 	}
 }

@@ -87,6 +87,25 @@ namespace Leaf.Tests
 			Form.UpdateBInvoke(args);
 		}
 
+		/// <summary>
+		/// The password RegistrationForm.Run gives an account.
+		/// </summary>
+		public static string Password(string userId)
+		{
+			return utils.helpers.ConfigurationManager.Constraint.GetRemotePassword(userId);
+		}
+
+		public void LogIn(string userId, string password)
+		{
+			Post(Messages.Loggin, "userid", userId, "password", password);
+		}
+
+		public void LogOut()
+		{
+			Post(Messages.ChangeAccount);
+			Until(() => Form.DISPLAY_MODE == DISPLAY_MODE.Login && !Form.MsgMap.IsAlive);
+		}
+
 		public void Dispose()
 		{
 			server.Kill();

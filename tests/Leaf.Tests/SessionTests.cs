@@ -23,22 +23,6 @@ namespace Leaf.Tests
 			this.session = session;
 		}
 
-		private static string Password(string userId)
-		{
-			return ConfigurationManager.Constraint.GetRemotePassword(userId);
-		}
-
-		private void LogIn(string userId, string password)
-		{
-			session.Post(Messages.Loggin, "userid", userId, "password", password);
-		}
-
-		private void LogOut()
-		{
-			session.Post(Messages.ChangeAccount);
-			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Login && !session.Form.MsgMap.IsAlive);
-		}
-
 		[Fact]
 		public void StartsToTheLoginPanelWithItsMenus()
 		{
@@ -51,18 +35,18 @@ namespace Leaf.Tests
 		public void ARememberedIdAndPasswordComeBackAtTheNextStartForTheAutomaticLogIn()
 		{
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "rita", "Rita;R", "rita@example.com"));
-			session.Form.LoginManager.OnChangeSettings("rita", Password("rita"), true, true);
-			LogIn("rita", Password("rita"));
+			session.Form.LoginManager.OnChangeSettings("rita", Session.Password("rita"), true, true);
+			session.LogIn("rita", Session.Password("rita"));
 			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);
 
 			LoginManager next = new LoginManager();
 			next.LoadRegistrySettings();
 			Assert.Equal("rita", next.UserId);
-			Assert.Equal(Password("rita"), next.Password);
+			Assert.Equal(Session.Password("rita"), next.Password);
 			Assert.True(next.AutoLogin);
 
-			session.Form.LoginManager.OnChangeSettings("rita", Password("rita"), false, false);
-			LogOut();
+			session.Form.LoginManager.OnChangeSettings("rita", Session.Password("rita"), false, false);
+			session.LogOut();
 			LeafRegistryHelper.AutoLogin = false;
 			LeafRegistryHelper.LastUser = string.Empty;
 		}
@@ -91,7 +75,7 @@ namespace Leaf.Tests
 		public void AWrongPasswordShowsTheLoginErrorAndStaysLoggedOut()
 		{
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "eve", "Eve;E", "eve@example.com"));
-			LogIn("eve", "not-her-password");
+			session.LogIn("eve", "not-her-password");
 
 			Form error = session.Dialog<LoginErrorForm>();
 			session.OnUI(() => error.DialogResult = DialogResult.Cancel);
@@ -102,21 +86,21 @@ namespace Leaf.Tests
 		public void LogInShowsTheUsersNetworksFromTheServerAndLogOutReturnsToTheLoginPanel()
 		{
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "carol", "Carol;Cat", "carol@example.com"));
-			LogIn("carol", Password("carol"));
+			session.LogIn("carol", Session.Password("carol"));
 			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);
 			Assert.Equal("Carol", ConfigurationManager.UserSettings.FirstName);
 
 			string netId = (string)new UserManager().CreateNetwork("garage");
 			Session.Until(() => session.OnUI(() => session.Form.Data.Networks.GetObjectById(netId)) != null);
-			LogOut();
+			session.LogOut();
 			Assert.Equal(0, session.OnUI(() => session.Form.Data.Networks.Count));
 
-			LogIn("carol", Password("carol"));
+			session.LogIn("carol", Session.Password("carol"));
 			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);
 			Session.Until(() => session.OnUI(() => session.Form.Data.Networks.GetObjectById(netId)) != null);
 			INetwork network = session.OnUI(() => session.Form.Data.Networks.GetObjectById(netId));
 			Assert.Equal("My garage", network.FullNetworkName);
-			LogOut();
+			session.LogOut();
 		}
 	}
 }
