@@ -35,6 +35,49 @@ namespace LeafShareContainer
 			set { shareManager = value; }
 		}
 
+		/// <summary>
+		/// Creates the share manager of the logged-in user (data: LocalSettings, ApplicationData,
+		/// Username), serves the networks already listed and starts its server for the peers.
+		/// </summary>
+		public static void StartShareManager(Hashtable data, Delegate callback)
+		{
+			shareManager = new global::ShareManager.p2p.Share.ShareManager(data, callback);
+			foreach (INetwork network in networks)
+				shareManager.AddNetwork(network);
+			shareManager.StartServer(null);
+		}
+
+		/// <summary>
+		/// At log-out: the server and every peer link close, the network list is emptied.
+		/// </summary>
+		public static void StopShareManager()
+		{
+			if (shareManager != null)
+				shareManager.StopServer();
+			shareManager = null;
+			networks.Clear();
+		}
+
+		public static void InitilizeConnection(string hostName)
+		{
+			shareManager.InitilizeConnection(hostName);
+		}
+
+		public static void CloseConnection(string hostName)
+		{
+			shareManager.CloseConnection(hostName);
+		}
+
+		public static void ConnectToNetwork(string hostName, string netId)
+		{
+			shareManager.ConnectToNetwork(hostName, netId);
+		}
+
+		public static void DisconnectFromNetwork(string hostName, string netId)
+		{
+			shareManager.DisconnectFromNetwork(hostName, netId);
+		}
+
 		public static void InitializePluginManager(p2p.Plugin.PluginManager manager)
 		{
 			pluginManager = manager;

@@ -175,17 +175,47 @@ namespace utils.helpers
 
         public static bool FlashWindowHelper( IntPtr hwnd, bool bInvert)
         {
-            return FlashWindow( hwnd, bInvert);
+            try
+            {
+                return FlashWindow( hwnd, bInvert);
+            }
+            // Mono's user32 has no FlashWindow, and there is no taskbar button to flash.
+            catch (EntryPointNotFoundException)
+            {
+                return false;
+            }
         }
 
         public static bool ShowWindowHelper( IntPtr hwnd, int nCmdShow)
         {
-            return ShowWindow( hwnd, nCmdShow);
+            try
+            {
+                return ShowWindow( hwnd, nCmdShow);
+            }
+            // Mono's user32 has no ShowWindow: the form is shown, or hidden for SW_HIDE (0).
+            catch (EntryPointNotFoundException)
+            {
+                Control.FromHandle(hwnd).Visible = nCmdShow != 0;
+                return true;
+            }
         }
 
         public static bool SetWindowPosHelper( IntPtr hwnd,IntPtr hWndInsertAfter,int X, int Y,int cx, int cy,uint uFlags)
         {
-            return SetWindowPos( hwnd, hWndInsertAfter,X,Y,cx,cy,uFlags);
+            try
+            {
+                return SetWindowPos( hwnd, hWndInsertAfter,X,Y,cx,cy,uFlags);
+            }
+            // Mono's user32 has no SetWindowPos: the form is placed, and topmost (-1) or sent to
+            // the bottom (1).
+            catch (EntryPointNotFoundException)
+            {
+                Form form = (Form)Control.FromHandle(hwnd);
+                form.SetBounds(X, Y, cx, cy);
+                if (hWndInsertAfter == (IntPtr)SWP_HWND_TOPMOST) form.TopMost = true;
+                else if (hWndInsertAfter == (IntPtr)1) form.SendToBack();
+                return true;
+            }
         }
         #endregion
 

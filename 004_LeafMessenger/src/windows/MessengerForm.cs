@@ -1161,7 +1161,7 @@ namespace LeafMessenger.windows
 				{
 					// Each message is written as a bold header line, "id : ", followed by the text
 					// on a new line.
-					this.txtRead.SelectedText = string.Format("\r{0} : ", cont.UserID);
+					this.txtRead.SelectedText = string.Format("\n{0} : ", cont.UserID);
 				}
 				else
 				{
@@ -1170,7 +1170,7 @@ namespace LeafMessenger.windows
 				//...second
 				this.txtRead.SelectionFont = new Font(fnt, fnt.Style);
 				this.txtRead.SelectionColor = fntClrRD;
-				this.txtRead.SelectedText = string.Format("\r{0}", text);
+				this.txtRead.SelectedText = string.Format("\n{0}", text);
 
 				//History
 				this.historyDlg.AddToHistory(DateTime.Now, cont.UserID, text);

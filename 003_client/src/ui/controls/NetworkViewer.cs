@@ -153,6 +153,9 @@ namespace client.ui.controls
 			{
 				if (member.Nodes.Count == 0 && member.InviteStatus == Convert.ToInt32(CONTSTATUS.ACCEPT))
 					member.Nodes.AddRange(nodes);
+				// In a connected network he is connected to as soon as he is online.
+				if (p2pConnected && member.InviteStatus == Convert.ToInt32(CONTSTATUS.ACCEPT))
+					member.VirtualConn.ConnTask = P2PCONN_TASK.More;
 			}
 			else
 			{

@@ -5,11 +5,13 @@ namespace client.ui.helpers
 	using System.Net;
 	using System.Threading;
 	using System.Web.Services.Protocols;
+	using System.Windows.Forms;
 	using client.CalmeTrovc;
 	using client.services;
 	using client.ui.controls;
 	using DataModelBase.Beans;
 	using DataModelBase.Beans.Colections;
+	using LeafShareContainer;
 	using utils.helpers;
 
 	/// <summary>
@@ -23,6 +25,10 @@ namespace client.ui.helpers
 
 		private Thread worker = null;
 		private Queue localMessages = Queue.Synchronized(new Queue());
+		/// <summary>
+		/// "netId|userId" of the connections asked for and not yet answered.
+		/// </summary>
+		private Hashtable attempts = Hashtable.Synchronized(new Hashtable());
 		private bool enableError = false;
 		private bool isLoggedIn = false;
 
@@ -121,6 +127,200 @@ namespace client.ui.helpers
 			Post(args);
 		}
 
+		/// <summary>
+		/// On the UI thread each round: members the panel marked More get a connection in that
+		/// network, members marked Less leave it.
+		/// </summary>
+		private void ProcessConnections()
+		{
+			if (SCManager.ShareManager == null || !LeafClientApp.P2PManager.IsP2PConnect) return;
+			foreach (INetwork net in ((MainForm)LeafClientApp.MainWindow).Data.Networks)
+			{
+				foreach (IContact member in net.SyncContacts)
+				{
+					string key = net.NetID + "|" + member.UserID;
+					if (member.VirtualConn.ConnTask == P2PCONN_TASK.More && member.VirtualConn.ConnState != P2PCONN_STATE.Established
+					    && !attempts.ContainsKey(key))
+					{
+						attempts[key] = true;
+						ChangeConnectionEventArgs progress = new ChangeConnectionEventArgs((int)MP_MESSAGE_ID.ENABLE_PROGRESS);
+						progress.hash["UserID"] = member.UserID;
+						progress.hash["NetID"] = net.NetID;
+						Post(progress);
+
+						Hashtable param = new Hashtable();
+						param["UserID"] = member.UserID;
+						param["NetID"] = net.NetID;
+						P2PConnection.Start(param, new P2PConnectDelegate(this.ConnectMember));
+					}
+					else if (member.VirtualConn.ConnTask == P2PCONN_TASK.Less && member.VirtualConn.IsVirtualConn)
+					{
+						SCManager.DisconnectFromNetwork(ReallyP2PConnMap.GetIpByUserId(member.UserID), net.NetID);
+						SetVirtualConn(member.UserID, net.NetID, P2PCONN_STATE.NONE);
+						PostConnection(MP_MESSAGE_ID.CONN_CLOSE, member.UserID, net.NetID);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Opens the link to the member's virtual address, if there is none yet, and asks him to
+		/// join the network; his answer comes back through the share manager.
+		/// </summary>
+		private void ConnectMember(Hashtable parametrs, p2pclient.P2PConnPgrsHandler antFunction, ref ChangeConnectionEventArgs error)
+		{
+			string userId = (string)parametrs["UserID"];
+			string netId = (string)parametrs["NetID"];
+			try
+			{
+				string ip = ReallyP2PConnMap.GetIpByUserId(userId);
+				if (StringUtils.IsEmpty(ip))
+				{
+					ip = LeafClientApp.P2PManager.P2PClient.GetIp(userId);
+					if (StringUtils.IsEmpty(ip))
+					{
+						attempts.Remove(netId + "|" + userId);
+						PostConnection(MP_MESSAGE_ID.CONN_OFFLINE_REALLY, userId, netId);
+						return;
+					}
+					PostOpenReally(userId, netId, ip);
+				}
+				try
+				{
+					SCManager.ConnectToNetwork(ip, netId);
+				}
+				// No link with him yet, from either side (one address, one link): open it.
+				catch (Exception)
+				{
+					SCManager.InitilizeConnection(ip);
+					SCManager.ConnectToNetwork(ip, netId);
+				}
+			}
+			catch (Exception e)
+			{
+				attempts.Remove(netId + "|" + userId);
+				PostConnectionError(userId, netId, e.Message);
+			}
+		}
+
+		/// <summary>
+		/// The share manager's notices (its key names) as the panel's messages (the panel's).
+		/// </summary>
+		private void OnShareManager(object state)
+		{
+			Hashtable hash = (Hashtable)state;
+			string userId = (string)hash["userId"];
+			string netId = (string)hash["netId"];
+			UIEventArgs args = null;
+			switch ((string)hash["typeCallback"])
+			{
+				case "ConnectDisconnect":
+					bool isIncoming = (bool)hash["IsIncomConn"];
+					bool isAsked = attempts.ContainsKey(netId + "|" + userId);
+					attempts.Remove(netId + "|" + userId);
+					if ((bool)hash["IsOpen"])
+					{
+						string ip = ReallyP2PConnMap.GetIpByUserId(userId);
+						if (StringUtils.IsEmpty(ip))
+							PostOpenReally(userId, netId, LeafClientApp.P2PManager.P2PClient.GetIp(userId));
+						SetVirtualConn(userId, netId, P2PCONN_STATE.P2P);
+						args = new ChangeConnectionEventArgs((int)MP_MESSAGE_ID.CONN_OPEN);
+						args.hash["IncomConn"] = isIncoming;
+					}
+					else if (isIncoming)
+					{
+						SetVirtualConn(userId, netId, P2PCONN_STATE.NONE);
+						args = new ChangeConnectionEventArgs((int)MP_MESSAGE_ID.CONN_CLOSE);
+					}
+					else if (isAsked)
+						PostConnectionError(userId, netId, ConfigurationManager.GetString("P2PCONNECTION_ERROR", userId));
+					break;
+				case "ConnectionError":
+					string hostName = (string)hash["hostName"];
+					userId = ReallyP2PConnMap.GetUserIdByIp(hostName);
+					if ((int)hash["errortype"] != 1 || StringUtils.IsEmpty(hostName) || StringUtils.IsEmpty(userId)) return;
+					SCManager.CloseConnection(hostName);
+					SetVirtualConn(userId, null, P2PCONN_STATE.NONE);
+					args = new ChangeConnectionEventArgs((int)MP_MESSAGE_ID.CONN_CLOSE_REALLY);
+					break;
+				case "ChatMessage":
+					args = new UIEventArgs((int)MP_MESSAGE_ID.USR_MSG);
+					args.hash["userId"] = userId;
+					args.hash["Message"] = hash["message"];
+					Post(args);
+					return;
+				case "ChangeOfShares":
+					args = new UIEventArgs((int)MP_MESSAGE_ID.CHANGESHARE);
+					args.hash["IP"] = userId;
+					break;
+				case "XboxConnectedForMe":
+					args = new UIEventArgs((int)MP_MESSAGE_ID.XBOX_CONNECT);
+					break;
+				case "ConnectedXboxClient":
+					args = new UIEventArgs((int)MP_MESSAGE_ID.XBOX_REMOTE_CLIENT_CONNECT);
+					break;
+				case "DisconnectedXboxClient":
+					args = new UIEventArgs((int)MP_MESSAGE_ID.XBOX_REMOTE_CLIENT_DISCONNECT);
+					break;
+				case "XboxConectedForOther":
+					args = new UIEventArgs((int)MP_MESSAGE_ID.XBOX_REMOTE_CLIENT_WAS_CONNECTED);
+					break;
+				case "XboxDiconectedForOther":
+					args = new UIEventArgs((int)MP_MESSAGE_ID.XBOX_REMOTE_CLIENT_WAS_DISCONNECTED);
+					break;
+			}
+			if (args == null) return;
+			args.hash["UserID"] = args.hash["userId"] = userId;
+			args.hash["NetID"] = args.hash["netId"] = netId;
+			Post(args);
+		}
+
+		/// <summary>
+		/// The member's virtual connection in a network (every network for null) opens (P2P) or
+		/// closes (NONE); with the last one closed the real link is gone too.
+		/// </summary>
+		private static void SetVirtualConn(string userId, string netId, P2PCONN_STATE state)
+		{
+			LeafClientApp.MainWindow.BeginInvoke(new MethodInvoker(delegate
+			{
+				foreach (INetwork net in ((MainForm)LeafClientApp.MainWindow).Data.Networks)
+				{
+					IContact member = net.SyncContacts.GetObjectById(userId);
+					if (member != null && (netId == null || net.NetID == netId))
+						member.VirtualConn.SetConnState(state);
+				}
+				if (state == P2PCONN_STATE.P2P || netId == null)
+					ReallyP2PConnMap.SetNewP2PConnState(userId, state);
+			}));
+		}
+
+		private static void PostOpenReally(string userId, string netId, string ip)
+		{
+			ChangeConnectionEventArgs args = new ChangeConnectionEventArgs((int)MP_MESSAGE_ID.CONN_OPEN_REALLY);
+			args.hash["UserID"] = userId;
+			args.hash["NetID"] = netId;
+			args.hash["IP"] = ip;
+			args.hash["RESULT"] = (int)NAT_TRAVERSAL_TYPE.RouteConnection;
+			Post(args);
+		}
+
+		private static void PostConnectionError(string userId, string netId, string error)
+		{
+			ChangeConnectionEventArgs args = new ChangeConnectionEventArgs((int)MP_MESSAGE_ID.CONN_ERROR);
+			args.hash["UserID"] = userId;
+			args.hash["NetID"] = netId;
+			args.hash["Conn_Error"] = error;
+			Post(args);
+		}
+
+		private static void PostConnection(MP_MESSAGE_ID id, string userId, string netId)
+		{
+			ChangeConnectionEventArgs args = new ChangeConnectionEventArgs((int)id);
+			args.hash["UserID"] = userId;
+			args.hash["NetID"] = netId;
+			Post(args);
+		}
+
 		#endregion
 
 		#region State machine
@@ -179,6 +379,14 @@ namespace client.ui.helpers
 				case CURRENT_TASK.INIT_P2P:
 					SetProgress("Starting the network engine...");
 					P2PStarter.Start(this);
+					if (SCManager.ShareManager == null)
+					{
+						Hashtable data = new Hashtable();
+						data["LocalSettings"] = ConfigurationManager.DefaultPath;
+						data["ApplicationData"] = ConfigurationManager.ApplicationData;
+						data["Username"] = ConfigurationManager.UserSettings.Name;
+						SCManager.StartShareManager(data, new WaitCallback(OnShareManager));
+					}
 					break;
 				case CURRENT_TASK.INIT_NET_LIST:
 					LoadNetworks(service);
@@ -199,6 +407,7 @@ namespace client.ui.helpers
 					break;
 				case CURRENT_TASK.MSG_RECEIVING:
 					SendLocalMessages(service);
+					LeafClientApp.MainWindow.BeginInvoke(new MethodInvoker(ProcessConnections));
 					foreach (object notification in service.getNotifications(ConfigurationManager.UserSettings.Name))
 						Receive(service, (Notification)notification);
 					break;
@@ -224,6 +433,8 @@ namespace client.ui.helpers
 					STM.SetState(TYPE_ERROR.NONE);
 					break;
 				case CURRENT_TASK.STOPING:
+					SCManager.StopShareManager();
+					attempts.Clear();
 					P2PStarter.Stop();
 					Post(new UIEventArgs((int)MP_MESSAGE_ID.CLEAR_ALL_NETWORKS));
 					break;
