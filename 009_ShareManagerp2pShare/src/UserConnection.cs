@@ -161,17 +161,19 @@ namespace ShareManager.p2p.Share
 						return;
 					
 					String request = String.Empty;
+					int readCount = 0;
 					do 
 					{
 						if(client == null || !client.IsConnected) 
 							return;
 						
 						// Reads at most 256 bytes at a time; a read of 0 bytes means the peer
-						// closed, which leaves the request empty.
-						int readCount = client.GetStream().Read(readBuffer, 0, readBuffer.Length);
+						// closed, which leaves the request empty. A request is read up to its
+						// closing CRLF, also when its rest arrives later.
+						readCount = client.GetStream().Read(readBuffer, 0, readBuffer.Length);
 						request += Encoding.ASCII.GetString(readBuffer, 0, readCount);
 					}
-					while(client.GetStream().DataAvailable);
+					while(readCount > 0 && (client.GetStream().DataAvailable || !request.EndsWith("\r\n")));
 					
 					if(!VerifyConnection(request)) 
 						return;

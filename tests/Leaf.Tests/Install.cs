@@ -36,7 +36,7 @@ namespace Leaf.Tests
 			}
 		}
 
-		private static void Copy(string from, string to)
+		public static void Copy(string from, string to)
 		{
 			Directory.CreateDirectory(to);
 			foreach (string f in Directory.GetFiles(from))

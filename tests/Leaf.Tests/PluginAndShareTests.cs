@@ -7,6 +7,11 @@ using Xunit;
 
 namespace Leaf.Tests
 {
+	/// <summary>
+	/// In the session's collection: a share manager made here takes over the peer links of the
+	/// process (UserConnection is static), so it must not run beside a logged-in session.
+	/// </summary>
+	[Collection("session")]
 	public class PluginAndShareTests
 	{
 		[Fact]

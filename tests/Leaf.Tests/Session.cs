@@ -31,12 +31,14 @@ namespace Leaf.Tests
 		{
 			string bin = Install.Bin;
 			string config = Path.Combine(bin, "UIConfig.xml");
-			File.WriteAllText(config, File.ReadAllText(config).Replace("http://127.0.0.1:8080/", SERVER));
+			// The engine's address is the one the second client (Peer) sees this machine at.
+			File.WriteAllText(config, File.ReadAllText(config).Replace("http://127.0.0.1:8080/", SERVER)
+				.Replace("<Name>VIRTUAL_IP</Name><Value></Value>", "<Name>VIRTUAL_IP</Name><Value>" + Peer.HOST_IP + "</Value>"));
 
 			string dir = Path.GetDirectoryName(typeof(Install).Assembly.Location);
 			while (!File.Exists(Path.Combine(dir, "Leaf.slnx")))
 				dir = Path.GetDirectoryName(dir);
-			server = Process.Start(new ProcessStartInfo("mono", "DirectoryServer.exe " + SERVER)
+			server = Process.Start(new ProcessStartInfo("mono", "DirectoryServer.exe " + SERVER.Replace("127.0.0.1", "+"))
 				{ WorkingDirectory = Path.Combine(dir, "install", "DirectoryServer", "bin"), UseShellExecute = false, RedirectStandardOutput = true });
 			Until(() => { try { new WebClient().DownloadString(SERVER + "version.xml"); return true; } catch { return false; } });
 
@@ -52,12 +54,12 @@ namespace Leaf.Tests
 			Until(() => (Form = LeafClientApp.MainWindow as MainForm) != null && Form.IsHandleCreated && Form.Visible);
 		}
 
-		public static void Until(Func<bool> condition)
+		public static void Until(Func<bool> condition, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
 		{
 			DateTime end = DateTime.Now.AddSeconds(60);
 			while (!condition())
 			{
-				if (DateTime.Now > end) throw new TimeoutException();
+				if (DateTime.Now > end) throw new TimeoutException("Still false after 60 s: " + Path.GetFileName(file) + ":" + line);
 				Thread.Sleep(100);
 			}
 		}

@@ -165,7 +165,7 @@ namespace client.ui.helpers
 
 		/// <summary>
 		/// Opens the link to the member's virtual address, if there is none yet, and asks him to
-		/// join the network; his answer comes back through the share manager.
+		/// join the network; his answer comes back through the share manager and ends the attempt.
 		/// </summary>
 		private void ConnectMember(Hashtable parametrs, p2pclient.P2PConnPgrsHandler antFunction, ref ChangeConnectionEventArgs error)
 		{
@@ -183,7 +183,6 @@ namespace client.ui.helpers
 						PostConnection(MP_MESSAGE_ID.CONN_OFFLINE_REALLY, userId, netId);
 						return;
 					}
-					PostOpenReally(userId, netId, ip);
 				}
 				try
 				{

@@ -1,0 +1,172 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using client.services;
+using client.ui;
+using client.ui.controls;
+using DataModelBase.Beans;
+using utils.helpers;
+using Xunit;
+
+namespace Leaf.Tests
+{
+	/// <summary>
+	/// Connecting a network and chatting between the logged-in program and a second client (Peer)
+	/// in a network namespace of its own, and the peer protocol's reading of requests.
+	/// </summary>
+	[Collection("session")]
+	public class ConnectionTests : IClassFixture<Peer>
+	{
+		private Session session;
+		private Peer peer;
+
+		public ConnectionTests(Session session, Peer peer)
+		{
+			this.session = session;
+			this.peer = peer;
+		}
+
+		/// <summary>
+		/// Two new accounts (me logged in here, other at the peer) in a network that other owns and
+		/// me has joined, connected here. Returns the network id.
+		/// </summary>
+		private string Start(string me, string other)
+		{
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, other, other + ";Peer", other + "@example.com"));
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, me, me + ";Me", me + "@example.com"));
+			CalmeTroervice owner = CalmeTroervice.InitializeService(other, Session.Password(other));
+			long netId = owner.addNetwork("lab", other, new object[] { other }).id;
+			owner.inviteNetworkMember(netId, me);
+			CalmeTroervice.InitializeService(me, Session.Password(me)).acceptNetworkInvite(netId, me);
+			Assert.Equal("ok", peer.Ask("login " + other + " " + Session.Password(other)));
+			session.LogIn(me, Session.Password(me));
+			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main && Member(netId.ToString(), other) != null);
+			Connect(netId.ToString(), true);
+			return netId.ToString();
+		}
+
+		private void End()
+		{
+			session.LogOut();
+			Assert.Equal("ok", peer.Ask("logout"));
+		}
+
+		private IContact Member(string netId, string userId)
+		{
+			return session.OnUI(() => { INetwork n = session.Form.Data.Networks.GetObjectById(netId); return n == null ? null : n.SyncContacts.GetObjectById(userId); });
+		}
+
+		private string MemberText(string netId, string userId)
+		{
+			return session.OnUI(() => { IContact member = Member(netId, userId); return member == null ? string.Empty : ((TreeNode)member).Text; });
+		}
+
+		private void Connect(string netId, bool connect)
+		{
+			session.OnUI(() => { ((MainPanel)session.Form.Data).p2pConnect(session.Form.Data.Networks.GetObjectById(netId), connect, false); return 0; });
+		}
+
+		[Fact]
+		public void BothSidesShowEachOthersAddressWhileTheNetworkIsConnected()
+		{
+			string netId = Start("gwen", "hugo");
+			Session.Until(() => MemberText(netId, "hugo") == "hugo Peer [" + Peer.IP + "]");
+			Session.Until(() => peer.Ask("member " + netId + " gwen") == "gwen Me [" + Peer.HOST_IP + "]");
+
+			Connect(netId, false);
+			Session.Until(() => MemberText(netId, "hugo") == "hugo Peer");
+			Session.Until(() => peer.Ask("member " + netId + " gwen") == "gwen Me");
+
+			Connect(netId, true);
+			Session.Until(() => MemberText(netId, "hugo") == "hugo Peer [" + Peer.IP + "]");
+			End();
+		}
+
+		[Fact]
+		public void ChatMessagesReachTheOtherChatWindowAndTheHistory()
+		{
+			string netId = Start("ines", "jack");
+			Session.Until(() => Member(netId, "jack") != null && Member(netId, "jack").VirtualConn.IsVirtualConn);
+			DBConnection.Instance.SetHistoryFlag("jack", true);
+
+			// Double click on the member, as the tree opens the chat.
+			session.OnUI(() =>
+			{
+				NetworkViewer viewer = (NetworkViewer)session.Form.Data.Networks.GetObjectById(netId);
+				TreeView tree = viewer.Controls.OfType<TreeView>().Single();
+				tree.SelectedNode = (TreeNode)Member(netId, "jack");
+				typeof(NetworkViewer).GetMethod("treeView_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(viewer, new object[] { tree, EventArgs.Empty });
+				Chat.Send("jack", "hello jack");
+				return 0;
+			});
+			Session.Until(() => peer.Ask("chat ines").Contains("hello jack"));
+			Assert.Equal("ok", peer.Ask("send ines hi ines"));
+			Session.Until(() => session.OnUI(() => Chat.Read("jack")).Contains("hi ines"));
+
+			Assert.Equal("hello jack", DBConnection.Instance.GetOutMessages("ines", "jack").Rows[0]["Messages"]);
+			Assert.Equal("hi ines", DBConnection.Instance.GetInMessages("ines", "jack").Rows[0]["Messages"]);
+			End();
+		}
+
+		/// <summary>
+		/// A member without a running engine shows offline; one whose client does not know the
+		/// network refuses, which shows as an error and the status-bar warning.
+		/// </summary>
+		[Fact]
+		public void AMemberWhoIsNotStartedShowsOfflineAndOneWhoRefusesShowsAnError()
+		{
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "lars", "lars;Peer", "lars@example.com"));
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "mona", "mona;Off", "mona@example.com"));
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "kate", "kate;Me", "kate@example.com"));
+			Assert.Equal("ok", peer.Ask("login lars " + Session.Password("lars")));
+			CalmeTroervice kate = CalmeTroervice.InitializeService("kate", Session.Password("kate"));
+			long netId = kate.addNetwork("attic", "kate", new object[] { "kate" }).id;
+			foreach (string other in new string[] { "lars", "mona" })
+			{
+				kate.inviteNetworkMember(netId, other);
+				CalmeTroervice service = CalmeTroervice.InitializeService(other, Session.Password(other));
+				service.acceptNetworkInvite(netId, other);
+				service.vrfyLogin();
+			}
+			session.LogIn("kate", Session.Password("kate"));
+			string id = netId.ToString();
+			Session.Until(() => Member(id, "lars") != null && Member(id, "mona") != null);
+			Connect(id, true);
+			Session.Until(() => MemberText(id, "mona") == "mona Off [offline]");
+			Session.Until(() => Member(id, "lars") != null && Member(id, "lars").VirtualConn.ConnStatus == P2PCONN_STATUS.Error);
+			StatusBarPanel warning = (StatusBarPanel)typeof(MainPanel).GetField("stbPnlPicture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session.Form.Data);
+			Session.Until(() => session.OnUI(() => warning.Icon != null));
+			End();
+		}
+
+		/// <summary>
+		/// A request that reaches the share manager in two parts is read whole: CONNECT for a
+		/// network this client does not have is answered with its refusal.
+		/// </summary>
+		[Fact]
+		public void ARequestSplitAcrossReadsIsAnsweredWhole()
+		{
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "nell", "nell;Me", "nell@example.com"));
+			session.LogIn("nell", Session.Password("nell"));
+			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);
+
+			using (TcpClient client = new TcpClient("127.0.0.1", 6887))
+			{
+				NetworkStream stream = client.GetStream();
+				stream.ReadTimeout = 10000;
+				byte[] first = Encoding.ASCII.GetBytes("CONNECT|network=4040|us");
+				stream.Write(first, 0, first.Length);
+				Thread.Sleep(500);
+				byte[] rest = Encoding.ASCII.GetBytes("erId=nobody\r\n");
+				stream.Write(rest, 0, rest.Length);
+				Assert.Equal("DISCONNECTEDONCONNECT|userId=nell|network=4040", new StreamReader(stream).ReadLine());
+			}
+			session.LogOut();
+		}
+	}
+}
