@@ -496,11 +496,12 @@ namespace client.ui.controls
 
 			if (net.Count > 0)
 			{
-				// DataSource is set before DisplayMember and ValueMember, as the form is laid out
-				// here; ComboBoxMember exposes Name and Value.
-				this.cmbNetwork.DataSource = (ArrayList)net;
+				// DisplayMember and ValueMember are set before DataSource, so the selection that
+				// binding makes already carries the string id (Mono raises no second change when
+				// ValueMember follows); ComboBoxMember exposes Name and Value.
 				this.cmbNetwork.DisplayMember = "Name";
 				this.cmbNetwork.ValueMember = "Value";
+				this.cmbNetwork.DataSource = (ArrayList)net;
 			}
 
 			if (net.Count == 0)
