@@ -37,6 +37,7 @@ namespace Leaf.Tests
 		/// </summary>
 		private string Start(string me, string other)
 		{
+			Reset();
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, other, other + ";Peer", other + "@example.com"));
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, me, me + ";Me", me + "@example.com"));
 			CalmeTroervice owner = CalmeTroervice.InitializeService(other, Session.Password(other));
@@ -48,6 +49,15 @@ namespace Leaf.Tests
 			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main && Member(netId.ToString(), other) != null);
 			Connect(netId.ToString(), true);
 			return netId.ToString();
+		}
+
+		/// <summary>
+		/// Both clients at their login panels, also after a test that failed half way.
+		/// </summary>
+		private void Reset()
+		{
+			if (session.Form.DISPLAY_MODE != DISPLAY_MODE.Login) session.LogOut();
+			Assert.Equal("ok", peer.Ask("logout"));
 		}
 
 		private void End()
@@ -120,6 +130,7 @@ namespace Leaf.Tests
 		[Fact]
 		public void AMemberWhoIsNotStartedShowsOfflineAndOneWhoRefusesShowsAnError()
 		{
+			Reset();
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "lars", "lars;Peer", "lars@example.com"));
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "mona", "mona;Off", "mona@example.com"));
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "kate", "kate;Me", "kate@example.com"));
@@ -151,6 +162,7 @@ namespace Leaf.Tests
 		[Fact]
 		public void ARequestSplitAcrossReadsIsAnsweredWhole()
 		{
+			Reset();
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "nell", "nell;Me", "nell@example.com"));
 			session.LogIn("nell", Session.Password("nell"));
 			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);

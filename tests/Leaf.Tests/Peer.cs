@@ -51,10 +51,13 @@ namespace Leaf.Tests
 
 		private string Answer()
 		{
-			string line;
-			while ((line = host.StandardOutput.ReadLine()) != null)
-				if (line.StartsWith("> ")) return line.Substring(2);
-			throw new InvalidOperationException("the second client ended");
+			while (true)
+			{
+				System.Threading.Tasks.Task<string> line = host.StandardOutput.ReadLineAsync();
+				if (!line.Wait(90000)) throw new TimeoutException("the second client does not answer");
+				if (line.Result == null) throw new InvalidOperationException("the second client ended");
+				if (line.Result.StartsWith("> ")) return line.Result.Substring(2);
+			}
 		}
 
 		private static void Shell(string command)

@@ -40,6 +40,8 @@ namespace Leaf.Tests
 				dir = Path.GetDirectoryName(dir);
 			server = Process.Start(new ProcessStartInfo("mono", "DirectoryServer.exe " + SERVER.Replace("127.0.0.1", "+"))
 				{ WorkingDirectory = Path.Combine(dir, "install", "DirectoryServer", "bin"), UseShellExecute = false, RedirectStandardOutput = true });
+			// Its line per request is read away, or the full pipe would stop it.
+			server.BeginOutputReadLine();
 			Until(() => { try { new WebClient().DownloadString(SERVER + "version.xml"); return true; } catch { return false; } });
 
 			// No automatic log-in left from an earlier run.
