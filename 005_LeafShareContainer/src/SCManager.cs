@@ -73,6 +73,14 @@ namespace LeafShareContainer
 			shareManager.ConnectToNetwork(hostName, netId);
 		}
 
+		/// <summary>
+		/// Asks the peer for the shares he allows this user in the network (GET).
+		/// </summary>
+		public static void BeginInitilizeData(string hostName, string netId)
+		{
+			shareManager.BeginInitilizeData(hostName, netId);
+		}
+
 		public static void DisconnectFromNetwork(string hostName, string netId)
 		{
 			shareManager.DisconnectFromNetwork(hostName, netId);

@@ -29,6 +29,9 @@ namespace DirectoryServer
 			while (true)
 			{
 				HttpListenerContext context = listener.GetContext();
+				// One request a connection: a kept-alive connection that the listener drops later
+				// reached the clients as a lost network.
+				context.Response.KeepAlive = false;
 				try
 				{
 					Serve(context, host, site);

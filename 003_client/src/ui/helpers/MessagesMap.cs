@@ -221,8 +221,10 @@ namespace client.ui.helpers
 					{
 						string ip = ReallyP2PConnMap.GetIpByUserId(userId);
 						if (StringUtils.IsEmpty(ip))
-							PostOpenReally(userId, netId, LeafClientApp.P2PManager.P2PClient.GetIp(userId));
+							PostOpenReally(userId, netId, ip = LeafClientApp.P2PManager.P2PClient.GetIp(userId));
 						SetVirtualConn(userId, netId, P2PCONN_STATE.P2P);
+						// The shares he allows this user, as they stand now.
+						SCManager.BeginInitilizeData(ip, netId);
 						args = new ChangeConnectionEventArgs((int)MP_MESSAGE_ID.CONN_OPEN);
 						args.hash["IncomConn"] = isIncoming;
 					}
