@@ -121,7 +121,12 @@ namespace vbAccelerator.Components.Controls
 				if (item.Control != null)
 					canvas.Controls.Remove(item.Control);
 			bar.Canvas = null;
-			canvas.PerformLayout();
+			// Callers remove bars inside SuspendLayout/ResumeLayout(false), which drops the layout
+			// asked for here, so it is asked for again once they are done.
+			if (canvas.IsHandleCreated)
+				canvas.BeginInvoke(new MethodInvoker(canvas.PerformLayout));
+			else
+				canvas.PerformLayout();
 		}
 
 		protected override void OnClearComplete()
@@ -204,6 +209,8 @@ namespace vbAccelerator.Components.Controls
 		protected override void OnLayout(LayoutEventArgs e)
 		{
 			base.OnLayout(e);
+			// With no bars left, the last one's title is still painted until the canvas is redrawn.
+			Invalidate();
 			if (bars == null || bars.Count == 0)
 				return;
 			int y = MARGIN + AutoScrollPosition.Y;

@@ -129,7 +129,8 @@ namespace client.ui.helpers
 
 		/// <summary>
 		/// On the UI thread each round: members the panel marked More get a connection in that
-		/// network, members marked Less leave it.
+		/// network, members marked Less leave it. The work and its messages go to pool threads:
+		/// posting from here could wait on a worker that holds the main window for UpdateInvoke.
 		/// </summary>
 		private void ProcessConnections()
 		{
@@ -143,11 +144,6 @@ namespace client.ui.helpers
 					    && !attempts.ContainsKey(key))
 					{
 						attempts[key] = true;
-						ChangeConnectionEventArgs progress = new ChangeConnectionEventArgs((int)MP_MESSAGE_ID.ENABLE_PROGRESS);
-						progress.hash["UserID"] = member.UserID;
-						progress.hash["NetID"] = net.NetID;
-						Post(progress);
-
 						Hashtable param = new Hashtable();
 						param["UserID"] = member.UserID;
 						param["NetID"] = net.NetID;
@@ -155,9 +151,12 @@ namespace client.ui.helpers
 					}
 					else if (member.VirtualConn.ConnTask == P2PCONN_TASK.Less && member.VirtualConn.IsVirtualConn)
 					{
-						SCManager.DisconnectFromNetwork(ReallyP2PConnMap.GetIpByUserId(member.UserID), net.NetID);
-						SetVirtualConn(member.UserID, net.NetID, P2PCONN_STATE.NONE);
-						PostConnection(MP_MESSAGE_ID.CONN_CLOSE, member.UserID, net.NetID);
+						member.VirtualConn.SetConnState(P2PCONN_STATE.NONE);
+						Hashtable param = new Hashtable();
+						param["UserID"] = member.UserID;
+						param["NetID"] = net.NetID;
+						param["IP"] = ReallyP2PConnMap.GetIpByUserId(member.UserID);
+						P2PConnection.Start(param, new P2PConnectDelegate(this.DisconnectMember));
 					}
 				}
 			}
@@ -171,6 +170,7 @@ namespace client.ui.helpers
 		{
 			string userId = (string)parametrs["UserID"];
 			string netId = (string)parametrs["NetID"];
+			PostConnection(MP_MESSAGE_ID.ENABLE_PROGRESS, userId, netId);
 			try
 			{
 				string ip = ReallyP2PConnMap.GetIpByUserId(userId);
@@ -200,6 +200,15 @@ namespace client.ui.helpers
 				attempts.Remove(netId + "|" + userId);
 				PostConnectionError(userId, netId, e.Message);
 			}
+		}
+
+		/// <summary>
+		/// Leaves the network at the member (DISCONNECT); he answers nothing, so it closes here.
+		/// </summary>
+		private void DisconnectMember(Hashtable parametrs, p2pclient.P2PConnPgrsHandler antFunction, ref ChangeConnectionEventArgs error)
+		{
+			SCManager.DisconnectFromNetwork((string)parametrs["IP"], (string)parametrs["NetID"]);
+			PostConnection(MP_MESSAGE_ID.CONN_CLOSE, (string)parametrs["UserID"], (string)parametrs["NetID"]);
 		}
 
 		/// <summary>
