@@ -1718,19 +1718,10 @@ namespace client.ui.controls
                         {
                             ConfigurationManager.ToConsole("Received chat-message from {0}.", userId);
 
-                            IIMManager IM = (IIMManager)PluginManager.Instance.GetPlugin(PLUGINID.IM);
+                            IIMManager IM = ShowChat(member, false);
 
                             if (IM != null)
                             {
-                                IM.Chat.Sender = Sender.GetInstance();
-                                IM.Owner = new MemberNode(ConfigurationManager.UserSettings.Name,
-                                                          ConfigurationManager.UserSettings.FirstName,
-                                                          ConfigurationManager.UserSettings.LastName,
-                                                          ConfigurationManager.UserSettings.Email,
-                                                          Convert.ToInt32(NETSTATUS.ONLINE));
-
-                                IM.IMWindow.Show(member, false);
-                                    
                                 IM.Chat.Receiver.Receive(new MsgContent(member, message));
                             }
 
@@ -1739,6 +1730,28 @@ namespace client.ui.controls
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Opens the chat window with a member, or flashes it, with this user as its owner and
+        /// the program's Sender. Null when no IM plug-in is loaded.
+        /// </summary>
+        internal static IIMManager ShowChat(IContact member, bool isBottom)
+        {
+            IIMManager IM = (IIMManager)PluginManager.Instance.GetPlugin(PLUGINID.IM);
+
+            if (IM != null)
+            {
+                IM.Chat.Sender = Sender.GetInstance();
+                IM.Owner = new MemberNode(ConfigurationManager.UserSettings.Name,
+                                          ConfigurationManager.UserSettings.FirstName,
+                                          ConfigurationManager.UserSettings.LastName,
+                                          ConfigurationManager.UserSettings.Email,
+                                          Convert.ToInt32(NETSTATUS.ONLINE));
+
+                IM.IMWindow.Show(member, isBottom);
+            }
+            return IM;
         }
 
         /// <summary>

@@ -7,10 +7,8 @@ namespace client.ui.controls
 	using System.Xml;
 	using DataModelBase.Beans;
 	using DataModelBase.Beans.Colections;
-	using DataModelBase.plugin.IM;
 	using client.ui.helpers;
 	using utils.helpers;
-	using utils.plugins;
 
 	/// <summary>
 	/// The member tree of one network, held by its bar in the MainPanel: MemberNode per member with
@@ -314,16 +312,7 @@ namespace client.ui.controls
 			MemberNode member = treeView.SelectedNode as MemberNode;
 			if (member == null || !member.VirtualConn.IsVirtualConn) return;
 
-			IIMManager IM = (IIMManager)PluginManager.Instance.GetPlugin(PLUGINID.IM);
-			if (IM == null) return;
-
-			IM.Chat.Sender = Sender.GetInstance();
-			IM.Owner = new MemberNode(ConfigurationManager.UserSettings.Name,
-			                          ConfigurationManager.UserSettings.FirstName,
-			                          ConfigurationManager.UserSettings.LastName,
-			                          ConfigurationManager.UserSettings.Email,
-			                          Convert.ToInt32(NETSTATUS.ONLINE));
-			IM.IMWindow.Show(member, true);
+			MainPanel.ShowChat(member, true);
 		}
 	}
 }
