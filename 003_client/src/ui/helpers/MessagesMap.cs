@@ -94,16 +94,12 @@ namespace client.ui.helpers
 
 		public void RejectNamedConn(string userId, string netId, string nconn, string name)
 		{
-			ChangeConnectionEventArgs args = new ChangeConnectionEventArgs((int)MP_MESSAGE_ID.CONN_REJECT);
-			args.hash["UserID"] = userId;
-			Post(args);
+			PostConnection(MP_MESSAGE_ID.CONN_REJECT, userId, netId);
 		}
 
 		public void CloseNamedConn(string userId, string netId, string nconn, string name)
 		{
-			ChangeConnectionEventArgs args = new ChangeConnectionEventArgs((int)MP_MESSAGE_ID.CONN_CLOSE_REALLY);
-			args.hash["UserID"] = userId;
-			Post(args);
+			PostConnection(MP_MESSAGE_ID.CONN_CLOSE_REALLY, userId, netId);
 		}
 
 		private void OpenConnection(Hashtable parametrs, p2pclient.P2PConnPgrsHandler antFunction, ref ChangeConnectionEventArgs error)
@@ -111,20 +107,9 @@ namespace client.ui.helpers
 			string userId = (string)parametrs["UserID"];
 			string ip = LeafClientApp.P2PManager.P2PClient.GetIp(userId);
 			if (StringUtils.IsEmpty(ip))
-			{
-				error = new ChangeConnectionEventArgs((int)MP_MESSAGE_ID.CONN_OFFLINE_REALLY);
-				error.hash["UserID"] = userId;
-				error.hash["NetID"] = (string)parametrs["NetID"];
-				Post(error);
-				return;
-			}
-
-			ChangeConnectionEventArgs args = new ChangeConnectionEventArgs((int)MP_MESSAGE_ID.CONN_OPEN_REALLY);
-			args.hash["UserID"] = userId;
-			args.hash["NetID"] = (string)parametrs["NetID"];
-			args.hash["IP"] = ip;
-			args.hash["RESULT"] = (int)NAT_TRAVERSAL_TYPE.RouteConnection;
-			Post(args);
+				PostConnection(MP_MESSAGE_ID.CONN_OFFLINE_REALLY, userId, (string)parametrs["NetID"]);
+			else
+				PostOpenReally(userId, (string)parametrs["NetID"], ip);
 		}
 
 		/// <summary>
@@ -255,10 +240,8 @@ namespace client.ui.helpers
 					break;
 				case "ChatMessage":
 					args = new UIEventArgs((int)MP_MESSAGE_ID.USR_MSG);
-					args.hash["userId"] = userId;
 					args.hash["Message"] = hash["message"];
-					Post(args);
-					return;
+					break;
 				case "ChangeOfShares":
 					args = new UIEventArgs((int)MP_MESSAGE_ID.CHANGESHARE);
 					args.hash["IP"] = userId;
