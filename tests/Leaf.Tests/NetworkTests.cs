@@ -93,7 +93,9 @@ namespace Leaf.Tests
 			Assert.IsType<InviteNetworkNotification>(Notifications(ida, "ida").Single());
 			ida.acceptNetworkInvite(Convert.ToInt64(netId), "ida");
 			Session.Until(() => Member(netId, "ida") != null && Member(netId, "ida").InviteStatus == 0);
-			Assert.Equal(1, Member(netId, "ida").Status);
+			// She polls as her client would: a round slower than the server's online time shows her offline meanwhile.
+			ida.vrfyLogin();
+			Session.Until(() => Member(netId, "ida").Status == 1);
 
 			session.Form.MsgMap.AddMessage(new LocalDeleteMemberNotification { network = Convert.ToInt32(netId), username = "ida" });
 			Session.Until(() => Member(netId, "ida") == null);
