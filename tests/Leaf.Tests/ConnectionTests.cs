@@ -16,11 +16,12 @@ using Xunit;
 namespace Leaf.Tests
 {
 	/// <summary>
-	/// Connecting a network and chatting between the logged-in program and a second client (Peer)
-	/// in a network namespace of its own, and the peer protocol's reading of requests.
+	/// Connecting a network, chatting and sharing (ShareTests.cs) between the logged-in program and
+	/// a second client (Peer) in a network namespace of its own, and the peer protocol's reading of
+	/// requests.
 	/// </summary>
 	[Collection("session")]
-	public class ConnectionTests : IClassFixture<Peer>
+	public partial class ConnectionTests : IClassFixture<Peer>
 	{
 		private Session session;
 		private Peer peer;
@@ -33,17 +34,21 @@ namespace Leaf.Tests
 
 		/// <summary>
 		/// Two new accounts (me logged in here, other at the peer) in a network that other owns and
-		/// me has joined, connected here. Returns the network id.
+		/// me has joined (or the other way round), connected here. Returns the network id.
 		/// </summary>
-		private string Start(string me, string other)
+		private string Start(string me, string other, bool meOwns = false)
 		{
 			Reset();
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, other, other + ";Peer", other + "@example.com"));
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, me, me + ";Me", me + "@example.com"));
-			CalmeTroervice owner = CalmeTroervice.InitializeService(other, Session.Password(other));
-			long netId = owner.addNetwork("lab", other, new object[] { other }).id;
-			owner.inviteNetworkMember(netId, me);
-			CalmeTroervice.InitializeService(me, Session.Password(me)).acceptNetworkInvite(netId, me);
+			string ownerId = meOwns ? me : other, memberId = meOwns ? other : me;
+			CalmeTroervice owner = CalmeTroervice.InitializeService(ownerId, Session.Password(ownerId));
+			long netId = owner.addNetwork("lab", ownerId, new object[] { ownerId }).id;
+			owner.inviteNetworkMember(netId, memberId);
+			CalmeTroervice member = CalmeTroervice.InitializeService(memberId, Session.Password(memberId));
+			member.acceptNetworkInvite(netId, memberId);
+			// Accepted here: the invitation does not wait for his client.
+			member.getNotifications(memberId);
 			Assert.Equal("ok", peer.Ask("login " + other + " " + Session.Password(other)));
 			session.LogIn(me, Session.Password(me));
 			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main && Member(netId.ToString(), other) != null);

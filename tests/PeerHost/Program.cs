@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using client;
 using client.ui;
+using client.ui.controls;
 using client.ui.helpers;
 using DataModelBase.Beans;
 
@@ -17,6 +18,8 @@ namespace Leaf.Tests
 	///   login user password    log in, answered once the main panel shows
 	///   logout                 log out, answered once the login panel shows
 	///   member netId user      the member's node text in that network
+	///   shares netId user      the member's share nodes that are on, ";" between, each with
+	///                          the shares under it in brackets ("View shared files(Docs)")
 	///   send user text         send text in the open chat window with user
 	///   chat user              the text of the chat window with user
 	/// </summary>
@@ -70,6 +73,22 @@ namespace Leaf.Tests
 						INetwork network = form.Data.Networks.GetObjectById(words[1]);
 						IContact member = network == null ? null : network.SyncContacts.GetObjectById(words[2]);
 						return member == null ? string.Empty : ((TreeNode)member).Text;
+					}));
+				case "shares":
+					return (string)form.Invoke(new Func<string>(() =>
+					{
+						INetwork network = form.Data.Networks.GetObjectById(words[1]);
+						IContact member = network == null ? null : network.SyncContacts.GetObjectById(words[2]);
+						if (member == null) return string.Empty;
+						string shares = string.Empty;
+						foreach (TreeNode node in ((TreeNode)member).Nodes)
+						{
+							if (!((ShareNode)node).EnabledNode) continue;
+							string names = string.Empty;
+							foreach (TreeNode share in node.Nodes) names += (names.Length > 0 ? "," : string.Empty) + share.Text;
+							shares += (shares.Length > 0 ? ";" : string.Empty) + node.Text + (names.Length > 0 ? "(" + names + ")" : string.Empty);
+						}
+						return shares;
 					}));
 				case "send":
 					form.Invoke(new Action(() => Chat.Send(words[1], words[2])));

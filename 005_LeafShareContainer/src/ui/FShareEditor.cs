@@ -693,7 +693,7 @@ namespace LeafShareContainer.ui
 		/// <summary>
 		/// Returns the last path segment to use as the share name. For example, "C:\Docs\Work"
 		/// gives "Work", and a drive root such as "D:\" is cut to "D". The loop stops before index
-		/// 0, so with no backslash past the first character, position stays -1 and the whole string
+		/// 0, so with no separator past the first character, position stays -1 and the whole string
 		/// is returned.
 		/// </summary>
 		private string GetNameFolder(string path)
@@ -703,7 +703,7 @@ namespace LeafShareContainer.ui
 				path = path.Replace(@":\", "");
 			for(int i = path.Length - 1; i > 0; i--)
 			{
-				position = path.IndexOf(@"\", i, 1);
+				position = path.IndexOf(System.IO.Path.DirectorySeparatorChar.ToString(), i, 1);
 				if(position != -1)
 					break;
 			}

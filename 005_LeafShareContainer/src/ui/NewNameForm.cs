@@ -150,6 +150,9 @@ namespace LeafShareContainer.ui
 
 		private void NewNameForm_Closed(object sender, EventArgs e)
 		{
+			// Under Mono a dialog closed by its DialogResult gets no WM_CLOSE, and the main
+			// window's CloseChildeForms would wait for it forever.
+			PreCloseForm();
 			this.Dispose(true);
 		}
 		private void btnYes_Click(object sender, EventArgs e)

@@ -13,7 +13,7 @@ namespace client.services.LeafService
             {
                 ILeafService leaf =
                     (ILeafService) Activator.GetObject(typeof (ILeafService),
-                                                       "http://localhost:6888/client.services.LeafService");
+                                                       "http://127.0.0.1:6888/client.services.LeafService");
 
                 leaf.SetFocusWindow();
             }

@@ -1,0 +1,217 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Http;
+using System.Windows.Forms;
+using client.ui.controls;
+using DataModelBase.Beans;
+using LeafShareContainer;
+using LeafShareContainer.ui;
+using utils.controls;
+using utils.helpers;
+using Xunit;
+using Share = ShareManager.p2p.Share.Share;
+
+namespace Leaf.Tests
+{
+	/// <summary>
+	/// Shares between the logged-in program and the peer: the Share tab's dialogs and the local
+	/// control service's share-from-Explorer call here, the shares the peer is allowed on his tree.
+	/// </summary>
+	public partial class ConnectionTests
+	{
+		private static readonly string UNIQUE = DateTime.Now.Ticks.ToString().Substring(10);
+
+		/// <summary>
+		/// A new folder named name + UNIQUE (a share takes the folder's name, and the share
+		/// table of this machine outlives a run).
+		/// </summary>
+		private static string Folder(string name)
+		{
+			return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "leaf-" + Guid.NewGuid().ToString("N"), name + UNIQUE)).FullName;
+		}
+
+		/// <summary>
+		/// Once the peer's tree shows me connected, the Share tab with the network chosen, one of
+		/// its Permissions buttons clicked; returns the dialog it opens.
+		/// </summary>
+		private Form OpenShareDialog<T>(string netId, string me, string button)
+		{
+			Session.Until(() => peer.Ask("member " + netId + " " + me) == me + " Me [" + Peer.HOST_IP + "]");
+			Control panel = (Control)typeof(MainPanel).GetField("pnlShare", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session.Form.Data);
+			session.OnUI(() =>
+			{
+				// From the Networks tab, so that the tab fills its list now.
+				TabPage page = (TabPage)panel.Parent;
+				((TabControl)page.Parent).SelectedIndex = 0;
+				((TabControl)page.Parent).SelectedTab = page;
+				((ComboBox)panel.Controls.Find("cmbNetwork", true)[0]).SelectedValue = netId;
+				return 0;
+			});
+			Click(session.Form, button);
+			return session.Dialog<T>();
+		}
+
+		/// <summary>
+		/// Clicks a button of a form on the form's own thread once it can be clicked, without
+		/// waiting for the dialog it may open.
+		/// </summary>
+		private static void Click(Form form, string button)
+		{
+			Button found = (Button)form.Controls.Find(button, true)[0];
+			Session.Until(() => (bool)form.Invoke(new Func<bool>(() => found.CanSelect)));
+			form.BeginInvoke(new MethodInvoker(found.PerformClick));
+		}
+
+		private static void Set(Form form, Action<Form> set)
+		{
+			form.Invoke(new MethodInvoker(() => set(form)));
+		}
+
+		/// <summary>
+		/// An editor: the folder typed in (null leaves it), every member in the list allowed, then
+		/// Done.
+		/// </summary>
+		private static void Edit(Form editor, string folder, string list)
+		{
+			Set(editor, f =>
+			{
+				if (folder != null) f.Controls.Find("tbShared", true)[0].Text = folder;
+				foreach (ListViewItem item in ((ListView)f.Controls.Find(list, true)[0]).Items) item.Checked = true;
+			});
+			Click(editor, "btnDone");
+		}
+
+		private static void Gone(Form form)
+		{
+			Session.Until(() => !form.Visible);
+		}
+
+		private static Share[] Shares(string netId, string folder)
+		{
+			return SCManager.ShareManager.GetShares(netId, 1).Cast<Share>().Where(s => s.Path == folder).ToArray();
+		}
+
+		[Fact]
+		public void AFolderSharedWithTheMemberShowsUnderMeOnHisTreeUntilItIsRemoved()
+		{
+			string netId = Start("nina", "otto");
+			string docs = Folder("docs");
+			Form list = OpenShareDialog<FShareList>(netId, "nina", "btnFiles");
+			Click(list, "btnAdd");
+			Form adding = session.Dialog<FShareEditor>();
+			Edit(adding, docs, "chlbHost");
+			Gone(adding);
+			Session.Until(() => peer.Ask("shares " + netId + " nina") == "View shared files(docs" + UNIQUE + ")");
+
+			// Edit: write access.
+			Set(list, f => ((ListView)f.Controls.Find("lvShare", true)[0]).Items.Cast<ListViewItem>().Single(i => i.Text == docs).Selected = true);
+			Click(list, "btnEdit");
+			Form editor = session.Dialog<FShareEditor>();
+			Set(editor, f => ((CheckBox)f.Controls.Find("chbReadWrite", true)[0]).Checked = true);
+			Edit(editor, null, "chlbHost");
+			Gone(editor);
+			Assert.True(Shares(netId, docs).Single().Access);
+
+			Set(list, f => ((ListView)f.Controls.Find("lvShare", true)[0]).Items.Cast<ListViewItem>().Single(i => i.Text == docs).Selected = true);
+			Click(list, "btnRemove");
+			Session.Until(() => Shares(netId, docs).Length == 0);
+			Session.Until(() => peer.Ask("shares " + netId + " nina") == string.Empty);
+			Click(list, "btnClose");
+			End();
+		}
+
+		/// <summary>
+		/// A path shared in the network already is refused with a message; a name the machine
+		/// shares already for another folder asks for a new one.
+		/// </summary>
+		[Fact]
+		public void TheShareEditorRefusesAPathSharedAlreadyAndRenamesATakenName()
+		{
+			string netId = Start("vera", "walt");
+			string docs = Folder("twice"), taken = Folder("taken"), other = Folder("taken");
+			Assert.Equal(NetError.NERR_Success, NetApi32Helper.AddShareFolder(null, taken, "taken" + UNIQUE, string.Empty, false, netId));
+			Form list = OpenShareDialog<FShareList>(netId, "vera", "btnFiles");
+			Form editor = null;
+			for (int i = 0; i < 2; i++)
+			{
+				Click(list, "btnAdd");
+				Edit(editor = session.Dialog<FShareEditor>(), docs, "chlbHost");
+				if (i == 0) Gone(editor);
+			}
+			Click(session.Dialog<MessageForm>(), "btnCancel");
+			Gone(editor);
+			Assert.Single(Shares(netId, docs));
+
+			Click(list, "btnAdd");
+			Edit(editor = session.Dialog<FShareEditor>(), other, "chlbHost");
+			Click(session.Dialog<QuestionForm>(), "btnYes");
+			Form name = null;
+			Session.Until(() => (name = session.OnUI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "NewNameForm" && f.Visible))) != null);
+			Set(name, f => f.Controls.Find("txbName", true)[0].Text = "renamed" + UNIQUE);
+			Click(name, "btnYes");
+			Gone(editor);
+			Assert.Single(Shares(netId, other));
+			Assert.Equal("renamed" + UNIQUE, Shares(netId, other)[0].Name);
+			Click(list, "btnClose");
+			End();
+		}
+
+		[Fact]
+		public void TheXboxAndVpnPermissionsShowOnTheMembersTree()
+		{
+			string netId = Start("rosa", "sven", true);
+			// A member's panel lists the members who are online when he logs in.
+			Assert.Equal("ok", peer.Ask("logout"));
+			Assert.Equal("ok", peer.Ask("login sven " + Session.Password("sven")));
+			Edit(OpenShareDialog<XBoxWMediaEditor>(netId, "rosa", "btnGame"), null, "lvUsers");
+			Session.Until(() => peer.Ask("shares " + netId + " rosa") == GAMETEXTSTATE.X_on);
+			Edit(OpenShareDialog<VPNEditor>(netId, "rosa", "btnWMedia"), null, "chlbHost");
+			Session.Until(() => peer.Ask("shares " + netId + " rosa") == GAMETEXTSTATE.X_on + ";" + VPNTEXTSTATE.X_on);
+			End();
+		}
+
+		/// <summary>
+		/// What Explorer's share command does: a call to the local control service from another
+		/// program (here an application domain of its own, with the binary formatter).
+		/// </summary>
+		public class Explorer : MarshalByRefObject
+		{
+			public void ShareFolder(string folder)
+			{
+				ChannelServices.RegisterChannel(new HttpClientChannel(new Hashtable(), new BinaryClientFormatterSinkProvider()), false);
+				((ILeafService)Activator.GetObject(typeof(ILeafService), "http://127.0.0.1:6888/client.services.LeafService")).ShowShareFolderDlg(IntPtr.Zero, folder);
+			}
+		}
+
+		[Fact]
+		public void ShareFromExplorerOpensTheShareDialogForTheFolder()
+		{
+			string netId = Start("tina", "umar");
+			Session.Until(() => peer.Ask("member " + netId + " tina") == "tina Me [" + Peer.HOST_IP + "]");
+			string folder = Folder("fromexplorer");
+			AppDomain domain = AppDomain.CreateDomain("explorer", null, AppDomain.CurrentDomain.SetupInformation);
+			try
+			{
+				((Explorer)domain.CreateInstanceAndUnwrap(typeof(Explorer).Assembly.FullName, typeof(Explorer).FullName)).ShareFolder(folder);
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+
+			Form sharing = session.Dialog<RemoteSharing>();
+			Set(sharing, f => ((ListView)f.Controls.Find("lvUsers", true)[0]).Items[0].Selected = true);
+			Click(sharing, "btnDone");
+			Form editor = session.Dialog<FShareEditor>();
+			Assert.Equal(folder, editor.Controls.Find("tbShared", true)[0].Text);
+			Edit(editor, null, "chlbHost");
+			Session.Until(() => peer.Ask("shares " + netId + " tina") == "View shared files(fromexplorer" + UNIQUE + ")");
+			Click(sharing, "btnClose");
+			End();
+		}
+	}
+}
