@@ -102,5 +102,18 @@ namespace Leaf.Tests
 			Assert.Equal("My garage", network.FullNetworkName);
 			session.LogOut();
 		}
+
+		/// <summary>
+		/// A second start hands over to the running instance through the local control service
+		/// (LeafService.Client.Run; Mono's mutex is per process, so Main never takes that branch
+		/// here): the running instance's window comes up.
+		/// </summary>
+		[Fact]
+		public void ASecondStartBringsUpTheRunningInstancesWindow()
+		{
+			session.OnUI(() => { session.Form.Visible = false; return 0; });
+			client.services.LeafService.Client.Run();
+			Session.Until(() => session.OnUI(() => session.Form.Visible));
+		}
 	}
 }
