@@ -86,12 +86,20 @@ namespace Leaf.Tests
 			session.OnUI(() => { ((MainPanel)session.Form.Data).p2pConnect(session.Form.Data.Networks.GetObjectById(netId), connect, false); return 0; });
 		}
 
+		/// <summary>
+		/// The peer's tree shows me (first name me, last name Me) with this machine's address.
+		/// </summary>
+		private void UntilPeerSeesMeConnected(string netId, string me)
+		{
+			Session.Until(() => peer.Ask("member " + netId + " " + me) == me + " Me [" + Peer.HOST_IP + "]");
+		}
+
 		[Fact]
 		public void BothSidesShowEachOthersAddressWhileTheNetworkIsConnected()
 		{
 			string netId = Start("gwen", "hugo");
 			Session.Until(() => MemberText(netId, "hugo") == "hugo Peer [" + Peer.IP + "]");
-			Session.Until(() => peer.Ask("member " + netId + " gwen") == "gwen Me [" + Peer.HOST_IP + "]");
+			UntilPeerSeesMeConnected(netId, "gwen");
 
 			Connect(netId, false);
 			Session.Until(() => MemberText(netId, "hugo") == "hugo Peer");

@@ -40,7 +40,7 @@ namespace Leaf.Tests
 		/// </summary>
 		private Form OpenShareDialog<T>(string netId, string me, string button)
 		{
-			Session.Until(() => peer.Ask("member " + netId + " " + me) == me + " Me [" + Peer.HOST_IP + "]");
+			UntilPeerSeesMeConnected(netId, me);
 			Control panel = (Control)typeof(MainPanel).GetField("pnlShare", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session.Form.Data);
 			session.OnUI(() =>
 			{
@@ -85,6 +85,14 @@ namespace Leaf.Tests
 			Click(editor, "btnDone");
 		}
 
+		/// <summary>
+		/// Selects the folder's row in the folder share list.
+		/// </summary>
+		private static void SelectShare(Form list, string folder)
+		{
+			Set(list, f => ((ListView)f.Controls.Find("lvShare", true)[0]).Items.Cast<ListViewItem>().Single(i => i.Text == folder).Selected = true);
+		}
+
 		private static void Gone(Form form)
 		{
 			Session.Until(() => !form.Visible);
@@ -108,7 +116,7 @@ namespace Leaf.Tests
 			Session.Until(() => peer.Ask("shares " + netId + " nina") == "View shared files(docs" + UNIQUE + ")");
 
 			// Edit: write access.
-			Set(list, f => ((ListView)f.Controls.Find("lvShare", true)[0]).Items.Cast<ListViewItem>().Single(i => i.Text == docs).Selected = true);
+			SelectShare(list, docs);
 			Click(list, "btnEdit");
 			Form editor = session.Dialog<FShareEditor>();
 			Set(editor, f => ((CheckBox)f.Controls.Find("chbReadWrite", true)[0]).Checked = true);
@@ -116,7 +124,7 @@ namespace Leaf.Tests
 			Gone(editor);
 			Assert.True(Shares(netId, docs).Single().Access);
 
-			Set(list, f => ((ListView)f.Controls.Find("lvShare", true)[0]).Items.Cast<ListViewItem>().Single(i => i.Text == docs).Selected = true);
+			SelectShare(list, docs);
 			Click(list, "btnRemove");
 			Session.Until(() => Shares(netId, docs).Length == 0);
 			Session.Until(() => peer.Ask("shares " + netId + " nina") == string.Empty);
@@ -191,7 +199,7 @@ namespace Leaf.Tests
 		public void ShareFromExplorerOpensTheShareDialogForTheFolder()
 		{
 			string netId = Start("tina", "umar");
-			Session.Until(() => peer.Ask("member " + netId + " tina") == "tina Me [" + Peer.HOST_IP + "]");
+			UntilPeerSeesMeConnected(netId, "tina");
 			string folder = Folder("fromexplorer");
 			AppDomain domain = AppDomain.CreateDomain("explorer", null, AppDomain.CurrentDomain.SetupInformation);
 			try
