@@ -52,9 +52,9 @@ namespace Leaf.Tests
 			Assert.Equal("ok", peer.Ask("login " + other + " " + Session.Password(other)));
 			session.LogIn(me, Session.Password(me));
 			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main && Member(netId.ToString(), other) != null);
-			// The owner's client refuses a member it still shows offline ("not joined"), so connect
-			// once it has seen me log in.
-			if (!meOwns) Session.Until(() => !peer.Ask("member " + netId + " " + me).Contains("not joined"));
+			// The owner's client refuses a member it still shows offline ("not joined") or not at all,
+			// so connect once it shows me online.
+			if (!meOwns) Session.Until(() => { string text = peer.Ask("member " + netId + " " + me); return text == me + " Me" || text == me + " Me [" + Peer.HOST_IP + "]"; });
 			Connect(netId.ToString(), true);
 			return netId.ToString();
 		}
