@@ -20,9 +20,7 @@ namespace Leaf.Tests
 				{
 					if (bin == null)
 					{
-						string dir = Path.GetDirectoryName(typeof(Install).Assembly.Location);
-						while (!File.Exists(Path.Combine(dir, "Leaf.slnx")))
-							dir = Path.GetDirectoryName(dir);
+						string dir = Repository;
 						string root = Path.Combine(Path.GetTempPath(), "leaf-tests-" + Guid.NewGuid().ToString("N"));
 						bin = Path.Combine(root, "Leaf", "bin");
 						Copy(Path.Combine(dir, "install", "Leaf", "bin"), bin);
@@ -33,6 +31,20 @@ namespace Leaf.Tests
 					}
 					return bin;
 				}
+			}
+		}
+
+		/// <summary>
+		/// The checkout the tests were built in.
+		/// </summary>
+		public static string Repository
+		{
+			get
+			{
+				string dir = Path.GetDirectoryName(typeof(Install).Assembly.Location);
+				while (!File.Exists(Path.Combine(dir, "Leaf.slnx")))
+					dir = Path.GetDirectoryName(dir);
+				return dir;
 			}
 		}
 

@@ -35,9 +35,7 @@ namespace Leaf.Tests
 			File.WriteAllText(config, File.ReadAllText(config).Replace("http://127.0.0.1:8080/", SERVER)
 				.Replace("<Name>VIRTUAL_IP</Name><Value></Value>", "<Name>VIRTUAL_IP</Name><Value>" + Peer.HOST_IP + "</Value>"));
 
-			string dir = Path.GetDirectoryName(typeof(Install).Assembly.Location);
-			while (!File.Exists(Path.Combine(dir, "Leaf.slnx")))
-				dir = Path.GetDirectoryName(dir);
+			string dir = Install.Repository;
 			server = Process.Start(new ProcessStartInfo("mono", "DirectoryServer.exe " + SERVER.Replace("127.0.0.1", "+"))
 				{ WorkingDirectory = Path.Combine(dir, "install", "DirectoryServer", "bin"), UseShellExecute = false, RedirectStandardOutput = true });
 			// Its line per request is read away, or the full pipe would stop it.
@@ -79,6 +77,21 @@ namespace Leaf.Tests
 			Form found = null;
 			Until(() => (found = OnUI(() => { foreach (Form f in Application.OpenForms) if (f is T && f.Visible) return f; return null; })) != null);
 			return found;
+		}
+
+		/// <summary>
+		/// Clicks the form's button once it can take the click.
+		/// </summary>
+		public static void Click(Form form, string button)
+		{
+			Button found = (Button)form.Controls.Find(button, true)[0];
+			Until(() => (bool)form.Invoke(new Func<bool>(() => found.CanSelect)));
+			form.BeginInvoke(new MethodInvoker(found.PerformClick));
+		}
+
+		public static void Set(Form form, Action<Form> set)
+		{
+			form.Invoke(new MethodInvoker(() => set(form)));
 		}
 
 		/// <summary>

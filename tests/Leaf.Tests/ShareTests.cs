@@ -51,7 +51,7 @@ namespace Leaf.Tests
 				((ComboBox)panel.Controls.Find("cmbNetwork", true)[0]).SelectedValue = netId;
 				return 0;
 			});
-			Click(session.Form, button);
+			Session.Click(session.Form, button);
 			return session.Dialog<T>();
 		}
 
@@ -59,30 +59,18 @@ namespace Leaf.Tests
 		/// Clicks a button of a form on the form's own thread once it can be clicked, without
 		/// waiting for the dialog it may open.
 		/// </summary>
-		private static void Click(Form form, string button)
-		{
-			Button found = (Button)form.Controls.Find(button, true)[0];
-			Session.Until(() => (bool)form.Invoke(new Func<bool>(() => found.CanSelect)));
-			form.BeginInvoke(new MethodInvoker(found.PerformClick));
-		}
-
-		private static void Set(Form form, Action<Form> set)
-		{
-			form.Invoke(new MethodInvoker(() => set(form)));
-		}
-
 		/// <summary>
 		/// An editor: the folder typed in (null leaves it), every member in the list allowed, then
 		/// Done.
 		/// </summary>
 		private static void Edit(Form editor, string folder, string list)
 		{
-			Set(editor, f =>
+			Session.Set(editor, f =>
 			{
 				if (folder != null) f.Controls.Find("tbShared", true)[0].Text = folder;
 				foreach (ListViewItem item in ((ListView)f.Controls.Find(list, true)[0]).Items) item.Checked = true;
 			});
-			Click(editor, "btnDone");
+			Session.Click(editor, "btnDone");
 		}
 
 		/// <summary>
@@ -90,7 +78,7 @@ namespace Leaf.Tests
 		/// </summary>
 		private static void SelectShare(Form list, string folder)
 		{
-			Set(list, f => ((ListView)f.Controls.Find("lvShare", true)[0]).Items.Cast<ListViewItem>().Single(i => i.Text == folder).Selected = true);
+			Session.Set(list, f => ((ListView)f.Controls.Find("lvShare", true)[0]).Items.Cast<ListViewItem>().Single(i => i.Text == folder).Selected = true);
 		}
 
 		private static void Gone(Form form)
@@ -109,7 +97,7 @@ namespace Leaf.Tests
 			string netId = Start("nina", "otto");
 			string docs = Folder("docs");
 			Form list = OpenShareDialog<FShareList>(netId, "nina", "btnFiles");
-			Click(list, "btnAdd");
+			Session.Click(list, "btnAdd");
 			Form adding = session.Dialog<FShareEditor>();
 			Edit(adding, docs, "chlbHost");
 			Gone(adding);
@@ -117,18 +105,18 @@ namespace Leaf.Tests
 
 			// Edit: write access.
 			SelectShare(list, docs);
-			Click(list, "btnEdit");
+			Session.Click(list, "btnEdit");
 			Form editor = session.Dialog<FShareEditor>();
-			Set(editor, f => ((CheckBox)f.Controls.Find("chbReadWrite", true)[0]).Checked = true);
+			Session.Set(editor, f => ((CheckBox)f.Controls.Find("chbReadWrite", true)[0]).Checked = true);
 			Edit(editor, null, "chlbHost");
 			Gone(editor);
 			Assert.True(Shares(netId, docs).Single().Access);
 
 			SelectShare(list, docs);
-			Click(list, "btnRemove");
+			Session.Click(list, "btnRemove");
 			Session.Until(() => Shares(netId, docs).Length == 0);
 			Session.Until(() => peer.Ask("shares " + netId + " nina") == string.Empty);
-			Click(list, "btnClose");
+			Session.Click(list, "btnClose");
 			End();
 		}
 
@@ -146,25 +134,25 @@ namespace Leaf.Tests
 			Form editor = null;
 			for (int i = 0; i < 2; i++)
 			{
-				Click(list, "btnAdd");
+				Session.Click(list, "btnAdd");
 				Edit(editor = session.Dialog<FShareEditor>(), docs, "chlbHost");
 				if (i == 0) Gone(editor);
 			}
-			Click(session.Dialog<MessageForm>(), "btnCancel");
+			Session.Click(session.Dialog<MessageForm>(), "btnCancel");
 			Gone(editor);
 			Assert.Single(Shares(netId, docs));
 
-			Click(list, "btnAdd");
+			Session.Click(list, "btnAdd");
 			Edit(editor = session.Dialog<FShareEditor>(), other, "chlbHost");
-			Click(session.Dialog<QuestionForm>(), "btnYes");
+			Session.Click(session.Dialog<QuestionForm>(), "btnYes");
 			Form name = null;
 			Session.Until(() => (name = session.OnUI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "NewNameForm" && f.Visible))) != null);
-			Set(name, f => f.Controls.Find("txbName", true)[0].Text = "renamed" + UNIQUE);
-			Click(name, "btnYes");
+			Session.Set(name, f => f.Controls.Find("txbName", true)[0].Text = "renamed" + UNIQUE);
+			Session.Click(name, "btnYes");
 			Gone(editor);
 			Assert.Single(Shares(netId, other));
 			Assert.Equal("renamed" + UNIQUE, Shares(netId, other)[0].Name);
-			Click(list, "btnClose");
+			Session.Click(list, "btnClose");
 			End();
 		}
 
@@ -212,13 +200,13 @@ namespace Leaf.Tests
 			}
 
 			Form sharing = session.Dialog<RemoteSharing>();
-			Set(sharing, f => ((ListView)f.Controls.Find("lvUsers", true)[0]).Items[0].Selected = true);
-			Click(sharing, "btnDone");
+			Session.Set(sharing, f => ((ListView)f.Controls.Find("lvUsers", true)[0]).Items[0].Selected = true);
+			Session.Click(sharing, "btnDone");
 			Form editor = session.Dialog<FShareEditor>();
 			Assert.Equal(folder, editor.Controls.Find("tbShared", true)[0].Text);
 			Edit(editor, null, "chlbHost");
 			Session.Until(() => peer.Ask("shares " + netId + " tina") == "View shared files(fromexplorer" + UNIQUE + ")");
-			Click(sharing, "btnClose");
+			Session.Click(sharing, "btnClose");
 			End();
 		}
 	}

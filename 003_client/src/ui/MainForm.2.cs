@@ -15,7 +15,7 @@ namespace client.ui
         Main,
         None,
         LogIn = Login,
-        NORMAL = Main
+        NORMAL = Login
     }
 
     /// <summary>

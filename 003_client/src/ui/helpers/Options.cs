@@ -21,14 +21,16 @@ namespace client.ui.helpers
 		private static string proxyPassword = string.Empty;
 		private static IWebProxy webProxy = new WebProxy();
 
-		private static string make = string.Empty;
+		// The defaults OptionsForm selects: its combo boxes select nothing for a value they do not
+		// list, and its save stops at the first of them.
+		private static string make = "Netgear";
 		private static string model = string.Empty;
-		private static string fireWall_Num = string.Empty;
-		private static string retries_Num = string.Empty;
+		private static string fireWall_Num = "1";
+		private static string retries_Num = "4";
 		private static bool port_frwrd = false;
-		private static string protocol = string.Empty;
+		private static string protocol = "TCP";
 		private static string port = string.Empty;
-		private static string priority = string.Empty;
+		private static string priority = "High";
 
 		/// <summary>
 		/// Reads the proxy settings from the registry and builds WebProxy from them.
