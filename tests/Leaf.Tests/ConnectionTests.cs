@@ -51,12 +51,21 @@ namespace Leaf.Tests
 			member.getNotifications(memberId);
 			Assert.Equal("ok", peer.Ask("login " + other + " " + Session.Password(other)));
 			session.LogIn(me, Session.Password(me));
-			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main && Member(netId.ToString(), other) != null);
-			// The owner's client refuses a member it still shows offline ("not joined") or not at all,
-			// so connect once it shows me online.
-			if (!meOwns) Session.Until(() => { string text = peer.Ask("member " + netId + " " + me); return text == me + " Me" || text == me + " Me [" + Peer.HOST_IP + "]"; });
+			// Connecting reaches only the members shown online, and the owner's client refuses a
+			// member it still shows offline ("not joined") or not at all: connect once both sides
+			// show each other online (a member lists only those online when he logged in).
+			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main && Online(MemberText(netId.ToString(), other), other + " Peer", Peer.IP));
+			if (!meOwns) Session.Until(() => Online(peer.Ask("member " + netId + " " + me), me + " Me", Peer.HOST_IP));
 			Connect(netId.ToString(), true);
 			return netId.ToString();
+		}
+
+		/// <summary>
+		/// A member's text while he is online, connected (with his address) or not.
+		/// </summary>
+		private static bool Online(string text, string name, string address)
+		{
+			return text == name || text == name + " [" + address + "]";
 		}
 
 		/// <summary>
