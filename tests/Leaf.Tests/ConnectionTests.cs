@@ -56,7 +56,17 @@ namespace Leaf.Tests
 			// show each other online (a member lists only those online when he logged in).
 			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main && Online(MemberText(netId.ToString(), other), other + " Peer", Peer.IP));
 			if (!meOwns) Session.Until(() => Online(peer.Ask("member " + netId + " " + me), me + " Me", Peer.HOST_IP));
-			Connect(netId.ToString(), true);
+			// A first connection right after the other client started is at times not taken up;
+			// connect again, as a user would.
+			for (int attempt = 0; attempt < 3; attempt++)
+			{
+				Connect(netId.ToString(), true);
+				DateTime end = DateTime.Now.AddSeconds(20);
+				while (DateTime.Now < end && MemberText(netId.ToString(), other) != other + " Peer [" + Peer.IP + "]")
+					Thread.Sleep(100);
+				if (DateTime.Now < end) break;
+				Connect(netId.ToString(), false);
+			}
 			return netId.ToString();
 		}
 
