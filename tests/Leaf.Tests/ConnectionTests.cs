@@ -61,10 +61,7 @@ namespace Leaf.Tests
 			for (int attempt = 0; attempt < 3; attempt++)
 			{
 				Connect(netId.ToString(), true);
-				DateTime end = DateTime.Now.AddSeconds(20);
-				while (DateTime.Now < end && MemberText(netId.ToString(), other) != other + " Peer [" + Peer.IP + "]")
-					Thread.Sleep(100);
-				if (DateTime.Now < end) break;
+				if (Session.Within(20, () => MemberText(netId.ToString(), other) == other + " Peer [" + Peer.IP + "]")) break;
 				Connect(netId.ToString(), false);
 			}
 			return netId.ToString();

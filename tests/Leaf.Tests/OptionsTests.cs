@@ -70,9 +70,9 @@ namespace Leaf.Tests
 				Session.Click(error, "btnCancel");
 				Session.Set(proxy, f => f.Controls.Find("txtHttpPort", true)[0].Text = "3128");
 				Session.Click(proxy, "btnNext");
-				Session.Until(() => !session.OnUI(() => proxy.Visible));
+				session.Gone(proxy);
 				Session.Click(options, "btnNext");
-				Session.Until(() => !session.OnUI(() => options.Visible));
+				session.Gone(options);
 
 				// What the next start reads.
 				Options.Initialize();
@@ -104,14 +104,14 @@ namespace Leaf.Tests
 				Form message = session.Dialog<MessageForm>();
 				Assert.Equal(ConfigurationManager.GetString("MESSAGE_NO_UPDATE"), Text(message, "lblMessage"));
 				Session.Click(message, "btnCancel");
-				Session.Until(() => !session.OnUI(() => message.Visible));
+				session.Gone(message);
 
 				File.WriteAllText(version, served.Replace("<Available>1.0.0<", "<Available>1.1.0<"));
 				Menu("miHelp_CheckUpdates");
 				Form question = session.Dialog<QuestionForm>();
 				Assert.Equal(ConfigurationManager.GetString("WARNING_CHECK_VERSION1"), Text(question, "lblMessage"));
 				Session.Click(question, "btnNo");
-				Session.Until(() => !session.OnUI(() => question.Visible));
+				session.Gone(question);
 
 				File.WriteAllText(version, served.Replace("1.0.0", "1.1.0"));
 				Menu("miHelp_CheckUpdates");
@@ -121,7 +121,7 @@ namespace Leaf.Tests
 				// No browser starts here, so the check ends as if nothing were found.
 				message = session.Dialog<MessageForm>();
 				Session.Click(message, "btnCancel");
-				Session.Until(() => !session.OnUI(() => message.Visible));
+				session.Gone(message);
 			}
 			finally
 			{

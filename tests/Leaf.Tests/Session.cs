@@ -56,12 +56,21 @@ namespace Leaf.Tests
 
 		public static void Until(Func<bool> condition, [System.Runtime.CompilerServices.CallerFilePath] string file = "", [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
 		{
-			DateTime end = DateTime.Now.AddSeconds(60);
+			if (!Within(60, condition)) throw new TimeoutException("Still false after 60 s: " + Path.GetFileName(file) + ":" + line);
+		}
+
+		/// <summary>
+		/// Whether the condition holds within that many seconds.
+		/// </summary>
+		public static bool Within(int seconds, Func<bool> condition)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
 			while (!condition())
 			{
-				if (DateTime.Now > end) throw new TimeoutException("Still false after 60 s: " + Path.GetFileName(file) + ":" + line);
+				if (DateTime.Now > end) return false;
 				Thread.Sleep(100);
 			}
+			return true;
 		}
 
 		public T OnUI<T>(Func<T> call)
@@ -77,6 +86,14 @@ namespace Leaf.Tests
 			Form found = null;
 			Until(() => (found = OnUI(() => { foreach (Form f in Application.OpenForms) if (f is T && f.Visible) return f; return null; })) != null);
 			return found;
+		}
+
+		/// <summary>
+		/// Waits until the form is closed or hidden.
+		/// </summary>
+		public void Gone(Form form)
+		{
+			Until(() => !OnUI(() => form.Visible));
 		}
 
 		/// <summary>

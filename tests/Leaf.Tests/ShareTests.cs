@@ -81,11 +81,6 @@ namespace Leaf.Tests
 			Session.Set(list, f => ((ListView)f.Controls.Find("lvShare", true)[0]).Items.Cast<ListViewItem>().Single(i => i.Text == folder).Selected = true);
 		}
 
-		private static void Gone(Form form)
-		{
-			Session.Until(() => !form.Visible);
-		}
-
 		private static Share[] Shares(string netId, string folder)
 		{
 			return SCManager.ShareManager.GetShares(netId, 1).Cast<Share>().Where(s => s.Path == folder).ToArray();
@@ -100,7 +95,7 @@ namespace Leaf.Tests
 			Session.Click(list, "btnAdd");
 			Form adding = session.Dialog<FShareEditor>();
 			Edit(adding, docs, "chlbHost");
-			Gone(adding);
+			session.Gone(adding);
 			Session.Until(() => peer.Ask("shares " + netId + " nina") == "View shared files(docs" + UNIQUE + ")");
 
 			// Edit: write access.
@@ -109,7 +104,7 @@ namespace Leaf.Tests
 			Form editor = session.Dialog<FShareEditor>();
 			Session.Set(editor, f => ((CheckBox)f.Controls.Find("chbReadWrite", true)[0]).Checked = true);
 			Edit(editor, null, "chlbHost");
-			Gone(editor);
+			session.Gone(editor);
 			Assert.True(Shares(netId, docs).Single().Access);
 
 			SelectShare(list, docs);
@@ -136,10 +131,10 @@ namespace Leaf.Tests
 			{
 				Session.Click(list, "btnAdd");
 				Edit(editor = session.Dialog<FShareEditor>(), docs, "chlbHost");
-				if (i == 0) Gone(editor);
+				if (i == 0) session.Gone(editor);
 			}
 			Session.Click(session.Dialog<MessageForm>(), "btnCancel");
-			Gone(editor);
+			session.Gone(editor);
 			Assert.Single(Shares(netId, docs));
 
 			Session.Click(list, "btnAdd");
@@ -149,7 +144,7 @@ namespace Leaf.Tests
 			Session.Until(() => (name = session.OnUI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "NewNameForm" && f.Visible))) != null);
 			Session.Set(name, f => f.Controls.Find("txbName", true)[0].Text = "renamed" + UNIQUE);
 			Session.Click(name, "btnYes");
-			Gone(editor);
+			session.Gone(editor);
 			Assert.Single(Shares(netId, other));
 			Assert.Equal("renamed" + UNIQUE, Shares(netId, other)[0].Name);
 			Session.Click(list, "btnClose");
