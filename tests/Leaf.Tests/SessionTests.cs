@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using client;
 using client.ui;
+using client.ui.controls;
 using client.ui.msgwindow;
 using DataModelBase.Beans;
 using utils.controls;
@@ -100,6 +101,40 @@ namespace Leaf.Tests
 			Session.Until(() => session.OnUI(() => session.Form.Data.Networks.GetObjectById(netId)) != null);
 			INetwork network = session.OnUI(() => session.Form.Data.Networks.GetObjectById(netId));
 			Assert.Equal("My garage", network.FullNetworkName);
+			session.LogOut();
+		}
+
+		/// <summary>
+		/// The connectivity monitor (ConnManager as MainForm creates it): a log-in that cannot reach
+		/// the server waits for the network, and connection-made logs in again; a connection lost in
+		/// a session disables the network buttons until the server answers again.
+		/// </summary>
+		[Fact]
+		public void ALogInWithoutTheNetworkWaitsAndTheMonitorLogsInWhenItComesBack()
+		{
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "zoe", "Zoe;Z", "zoe@example.com"));
+			SensEvents.ISensNetwork monitor = (SensEvents.ISensNetwork)typeof(MainForm).GetField("connManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session.Form);
+			Control login = (Control)typeof(MainForm).GetField("btnLogin", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session.Form);
+			ToolBarButton network = (ToolBarButton)typeof(MainPanel).GetField("tlbBtnNetwork", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session.Form.Data);
+			session.Pause(true);
+			try
+			{
+				session.LogIn("zoe", Session.Password("zoe"));
+				Form error = session.Dialog<ConnectionErrorForm>();
+				session.OnUI(() => { error.Close(); return 0; });
+				Session.Until(() => session.OnUI(() => login.Text) == "Stop");
+			}
+			finally
+			{
+				session.Pause(false);
+			}
+			SensEvents.SENS_QOCINFO info = new SensEvents.SENS_QOCINFO();
+			monitor.ConnectionMade("LAN", 1, ref info);
+			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main && session.OnUI(() => network.Enabled));
+
+			monitor.ConnectionLost("LAN", 1);
+			Session.Until(() => !session.OnUI(() => network.Enabled));
+			Session.Until(() => session.OnUI(() => network.Enabled));
 			session.LogOut();
 		}
 

@@ -394,6 +394,7 @@ namespace client.ui.helpers
 					if (!isLoggedIn)
 					{
 						isLoggedIn = true;
+						Post(new UIEventArgs((int)client.ui.Messages.ThrowWaitingConnectionState));
 						Post(new UIEventArgs((int)client.ui.Messages.LoginSucceeded));
 						Post(new UIEventArgs((int)MP_MESSAGE_ID.RETRY_CONN));
 					}
@@ -455,6 +456,9 @@ namespace client.ui.helpers
 			{
 				if (!enableError) Post(new UIEventArgs((int)client.ui.Messages.ConnErrorWindow));
 				Post(new UIEventArgs((int)client.ui.Messages.LogoutSucceeded));
+				// Without the network, the connectivity monitor logs in again once it is back.
+				if ((error & TYPE_ERROR.NET_CONN) != 0)
+					Post(new UIEventArgs((int)client.ui.Messages.SetWaitingConnectionState));
 			}
 		}
 
