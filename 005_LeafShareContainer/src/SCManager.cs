@@ -193,6 +193,20 @@ namespace LeafShareContainer
 			shareManager.SetFBnetwork(netId);
 		}
 
+		/// <summary>
+		/// Asks the owner to let this user into his game server (XBOXCONNECT); his answer comes
+		/// back as XboxConnectedForMe.
+		/// </summary>
+		public static void ConnectToXbox(string hostName, string netId)
+		{
+			shareManager.ConnectToXbox(hostName, netId);
+		}
+
+		public static void DisconnectFromXbox(string hostName, string netId)
+		{
+			shareManager.DisconnectFromXbox(hostName, netId);
+		}
+
 		public static void NotifyFromXbox(string hostName, string netId, string userId, bool isConnect)
 		{
 			shareManager.NotifyFromXbox(hostName, netId, userId, isConnect);

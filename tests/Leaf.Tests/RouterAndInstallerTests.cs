@@ -15,7 +15,7 @@ namespace Leaf.Tests
 		/// An Ethernet frame with an IPv4 header from source, of the protocol given, and an 8-byte
 		/// UDP or 20-byte TCP header.
 		/// </summary>
-		private static byte[] Frame(byte protocol, byte[] source)
+		internal static byte[] Frame(byte protocol, byte[] source)
 		{
 			int transport = protocol == 17 ? 8 : 20;
 			byte[] frame = new byte[14 + 20 + transport];

@@ -10,6 +10,7 @@ using client.ui.controls;
 using DataModelBase.Beans;
 using LeafShareContainer;
 using LeafShareContainer.ui;
+using p2p.Utilities;
 using utils.controls;
 using utils.helpers;
 using Xunit;
@@ -162,6 +163,34 @@ namespace Leaf.Tests
 			Session.Until(() => peer.Ask("shares " + netId + " rosa") == GAMETEXTSTATE.X_on);
 			Edit(OpenShareDialog<VPNEditor>(netId, "rosa", "btnWMedia"), null, "chlbHost");
 			Session.Until(() => peer.Ask("shares " + netId + " rosa") == GAMETEXTSTATE.X_on + ";" + VPNTEXTSTATE.X_on);
+			End();
+		}
+
+		/// <summary>
+		/// The game link: the member joins my game server from his tree, and a System Link frame
+		/// written on my LAN side (lo, which my packet router captures) is written by his router on
+		/// his LAN side, seen here at his link's end (leafpeer0).
+		/// </summary>
+		[Fact]
+		public void ASystemLinkFrameOnMyLanReachesTheMembersLanOnceHeJoinsMyGameServer()
+		{
+			string netId = Start("tess", "ugo", true);
+			Assert.Equal("ok", peer.Ask("logout"));
+			Assert.Equal("ok", peer.Ask("login ugo " + Session.Password("ugo")));
+			Edit(OpenShareDialog<XBoxWMediaEditor>(netId, "tess", "btnGame"), null, "lvUsers");
+			Session.Until(() => peer.Ask("shares " + netId + " tess") == GAMETEXTSTATE.X_on);
+			Assert.Equal("ok", peer.Ask("game " + netId + " tess"));
+			Session.Until(() => peer.Ask("shares " + netId + " tess") == GAMETEXTSTATE.X_off);
+
+			byte[] frame = RouterAndInstallerTests.Frame(17, new byte[] { 0, 0, 0, 1 });
+			bool seen = false;
+			dotnetWinpCap lan = new dotnetWinpCap(), member = new dotnetWinpCap();
+			Assert.True(member.Open("leafpeer0", 65536, 0, 250));
+			member.OnReceivePacket += (sender, header, data) => seen |= data.SequenceEqual(frame);
+			member.StartListen();
+			Assert.True(lan.Open("lo", 65536, 0, 250));
+			Session.Until(() => lan.SendPacket(frame) && Session.Within(2, () => seen));
+			member.StopListen();
 			End();
 		}
 

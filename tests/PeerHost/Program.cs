@@ -20,6 +20,7 @@ namespace Leaf.Tests
 	///   member netId user      the member's node text in that network
 	///   shares netId user      the member's share nodes that are on, ";" between, each with
 	///                          the shares under it in brackets ("View shared files(Docs)")
+	///   game netId user        double-click the member's game-server node
 	///   send user text         send text in the open chat window with user
 	///   chat user              the text of the chat window with user
 	/// </summary>
@@ -90,6 +91,14 @@ namespace Leaf.Tests
 						}
 						return shares;
 					}));
+				case "game":
+					form.Invoke(new Action(() =>
+					{
+						TreeNode member = (TreeNode)form.Data.Networks.GetObjectById(words[1]).SyncContacts.GetObjectById(words[2]);
+						member.TreeView.SelectedNode = ((MemberNode)member).XBoxNode;
+						typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(member.TreeView, new object[] { EventArgs.Empty });
+					}));
+					return "ok";
 				case "send":
 					form.Invoke(new Action(() => Chat.Send(words[1], words[2])));
 					return "ok";

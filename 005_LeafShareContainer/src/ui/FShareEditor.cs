@@ -279,7 +279,7 @@ namespace LeafShareContainer.ui
 		{
 			// The form disposes itself as soon as it closes, so an instance cannot be shown a
 			// second time. Show always creates a new one.
-			this.Dispose( true );
+			this.Dispose();
 		}
 		
 		/// <summary>

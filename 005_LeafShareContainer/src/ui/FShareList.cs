@@ -266,7 +266,7 @@ namespace LeafShareContainer.ui
 		}
 		private void FShareList_Closed(object sender, EventArgs e)
 		{
-			this.Dispose(true);
+			this.Dispose();
 		}
 		private void PreCloseForm()
 		{

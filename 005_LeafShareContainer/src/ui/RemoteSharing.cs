@@ -271,7 +271,7 @@ namespace LeafShareContainer.ui
             EventArgs e)
         {
             // Disposing here means the instance cannot be shown again after it closes.
-            Dispose(true);
+            Dispose();
         }
 
         private void btnDone_Click(object sender,

@@ -186,7 +186,7 @@ namespace LeafShareContainer.ui
         private void VPNEditor_Closed(object sender,
                                       EventArgs e)
         {
-            Dispose(true);
+            Dispose();
         }
 
         private void chlbHost_ColumnClick(object sender,

@@ -310,7 +310,7 @@ namespace LeafShareContainer.ui
 		/// </summary>
 		private void XBoxWMediaEditor_Closed(object sender, System.EventArgs e)
 		{
-			Dispose(true);
+			Dispose();
 		}
  
 		/// <summary>

@@ -259,6 +259,7 @@ namespace client.ui.controls
 		public void ConnectedXbox(string userId)
 		{
 			SetXboxText(userId, GAMETEXTSTATE.X_off);
+			new XboxManager(this).EnableXboxShareForCreater(true);
 		}
 
 		/// <summary>
@@ -289,6 +290,22 @@ namespace client.ui.controls
 			SetXboxText(userId, GAMETEXTSTATE.X_on);
 		}
 
+		/// <summary>
+		/// The game-server node of the member who shares it: connect asks him (his answer routes
+		/// the game traffic, ConnectedXbox), disconnect tells him and stops routing it.
+		/// </summary>
+		private void ToggleGameServer(MemberNode owner)
+		{
+			if (!owner.IsCheckedXBOXNode())
+			{
+				LeafShareContainer.SCManager.ConnectToXbox(owner.IP, netId);
+				return;
+			}
+			LeafShareContainer.SCManager.DisconnectFromXbox(owner.IP, netId);
+			new XboxManager(this).EnableXboxShareForCreater(false);
+			SetXboxText(owner.UserID, GAMETEXTSTATE.X_on);
+		}
+
 		private void SetXboxText(string userId, string text)
 		{
 			MemberNode member = GetMember(userId);
@@ -309,6 +326,12 @@ namespace client.ui.controls
 		/// </summary>
 		private void treeView_DoubleClick(object sender, EventArgs e)
 		{
+			ShareNode game = treeView.SelectedNode as ShareNode;
+			if (game != null && game.Id == DEFAULTID.XBox && game.EnabledNode)
+			{
+				ToggleGameServer((MemberNode)game.Parent);
+				return;
+			}
 			MemberNode member = treeView.SelectedNode as MemberNode;
 			if (member == null || !member.VirtualConn.IsVirtualConn) return;
 
