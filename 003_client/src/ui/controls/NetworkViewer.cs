@@ -263,21 +263,19 @@ namespace client.ui.controls
 		}
 
 		/// <summary>
-		/// The member started his game server.
+		/// The member joined my game server: the other members in it are told.
 		/// </summary>
 		public void ClientConnectedXbox(string userId)
 		{
-			MemberNode member = GetMember(userId);
-			if (member != null) member.EnableXbox(true);
+			new XboxManager(this).OnNotifyAllXboxMembers(userId, true);
 		}
 
 		/// <summary>
-		/// The member closed his game server.
+		/// The member left my game server.
 		/// </summary>
 		public void ClientDisconnectedXbox(string userId)
 		{
-			MemberNode member = GetMember(userId);
-			if (member != null) member.EnableXbox(false);
+			new XboxManager(this).OnNotifyAllXboxMembers(userId, false);
 		}
 
 		public void ClientWasConnectedXbox(string userId)
