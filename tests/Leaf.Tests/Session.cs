@@ -140,14 +140,6 @@ namespace Leaf.Tests
 			Until(() => Form.DISPLAY_MODE == DISPLAY_MODE.Login && !Form.MsgMap.IsAlive);
 		}
 
-		/// <summary>
-		/// Stops or resumes the directory server's process; stopped, it is out of reach.
-		/// </summary>
-		public void Pause(bool pause)
-		{
-			Process.Start("kill", (pause ? "-STOP " : "-CONT ") + server.Id).WaitForExit();
-		}
-
 		public void Dispose()
 		{
 			server.Kill();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -116,7 +117,10 @@ namespace Leaf.Tests
 			SensEvents.ISensNetwork monitor = (SensEvents.ISensNetwork)typeof(MainForm).GetField("connManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session.Form);
 			Control login = (Control)typeof(MainForm).GetField("btnLogin", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session.Form);
 			ToolBarButton network = (ToolBarButton)typeof(MainPanel).GetField("tlbBtnNetwork", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session.Form.Data);
-			session.Pause(true);
+			// The server out of reach: its address on a port nobody listens on.
+			Hashtable settings = (Hashtable)typeof(ConfigurationManager).GetField("properties", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			object service = settings["LINK_WEB_SERVICE"];
+			settings["LINK_WEB_SERVICE"] = new ArrayList { "http://127.0.0.1:9/axis/services/NetsWebService" };
 			try
 			{
 				session.LogIn("zoe", Session.Password("zoe"));
@@ -126,7 +130,7 @@ namespace Leaf.Tests
 			}
 			finally
 			{
-				session.Pause(false);
+				settings["LINK_WEB_SERVICE"] = service;
 			}
 			SensEvents.SENS_QOCINFO info = new SensEvents.SENS_QOCINFO();
 			monitor.ConnectionMade("LAN", 1, ref info);
