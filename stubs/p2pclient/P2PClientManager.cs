@@ -3,8 +3,9 @@
 // (setting VIRTUAL_IP, else the first non-loopback IPv4 address); Start writes "user address" into
 // a peer table file shared by the clients on this machine (setting PEER_TABLE), GetIp(peer) reads
 // it. SendP2PPkt sends a frame as one UDP datagram (port PACKET_PORT) to a peer that has an OUT
-// rule; a received datagram goes to the IncomingPacketProc of each IN rule of its sender that
-// matches the frame.
+// rule, after a line with the sender's name (clients on one machine may share an address); a
+// received datagram from the address the table gives its sender goes to the IncomingPacketProc of
+// an IN rule of that sender that matches the frame.
 using System;
 using System.Collections;
 using System.IO;
@@ -252,8 +253,12 @@ namespace p2pclient
 			if (socket == null || !applyRules || FindRules(peer, ROUTER_OUTDIRECTION, data).Count == 0)
 				return;
 			string ip = GetIp(peer);
+			byte[] name = System.Text.Encoding.UTF8.GetBytes(user + "\n");
+			byte[] datagram = new byte[name.Length + len];
+			name.CopyTo(datagram, 0);
+			Array.Copy(data, 0, datagram, name.Length, len);
 			if (ip.Length > 0)
-				socket.Send(data, len, new IPEndPoint(IPAddress.Parse(ip), PacketPort));
+				socket.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Parse(ip), PacketPort));
 		}
 
 		public void SendP2PPkt(byte[] data, int len)
@@ -279,21 +284,23 @@ namespace p2pclient
 			while (sock != null && sock == socket)
 			{
 				IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
-				byte[] frame;
+				byte[] datagram;
 				try
 				{
-					frame = sock.Receive(ref from);
+					datagram = sock.Receive(ref from);
 				}
 				catch (Exception)
 				{
 					return;
 				}
-				string peer = null;
-				foreach (DictionaryEntry entry in ReadTable())
-					if ((string)entry.Value == from.Address.ToString() && (string)entry.Key != user)
-						peer = (string)entry.Key;
-				if (peer == null || !applyRules)
+				int end = Array.IndexOf(datagram, (byte)'\n');
+				if (end < 0 || !applyRules)
 					continue;
+				string peer = System.Text.Encoding.UTF8.GetString(datagram, 0, end);
+				if (peer == user || GetIp(peer) != from.Address.ToString())
+					continue;
+				byte[] frame = new byte[datagram.Length - end - 1];
+				Array.Copy(datagram, end + 1, frame, 0, frame.Length);
 				foreach (RouteRule rule in FindRules(peer, ROUTER_INDIRECTION, frame))
 				{
 					if (rule.Proc == null)
