@@ -73,9 +73,15 @@ namespace Leaf.Tests
 			return true;
 		}
 
+		/// <summary>
+		/// The call on the main window's thread; a thread that does not take it within 60 s fails
+		/// the test instead of holding up the run.
+		/// </summary>
 		public T OnUI<T>(Func<T> call)
 		{
-			return (T)Form.Invoke(call);
+			IAsyncResult pending = Form.BeginInvoke(call);
+			if (!pending.AsyncWaitHandle.WaitOne(60000)) throw new TimeoutException("The main window's thread does not answer.");
+			return (T)Form.EndInvoke(pending);
 		}
 
 		/// <summary>
