@@ -79,6 +79,7 @@ namespace Leaf.Tests
 		/// </summary>
 		public T OnUI<T>(Func<T> call)
 		{
+			if (!Form.InvokeRequired) return call();
 			IAsyncResult pending = Form.BeginInvoke(call);
 			if (!pending.AsyncWaitHandle.WaitOne(60000)) throw new TimeoutException("The main window's thread does not answer.");
 			return (T)Form.EndInvoke(pending);

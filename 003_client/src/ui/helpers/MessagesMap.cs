@@ -192,7 +192,16 @@ namespace client.ui.helpers
 		/// </summary>
 		private void DisconnectMember(Hashtable parametrs, p2pclient.P2PConnPgrsHandler antFunction, ref ChangeConnectionEventArgs error)
 		{
-			SCManager.DisconnectFromNetwork((string)parametrs["IP"], (string)parametrs["NetID"]);
+			// A delegate of P2PConnection must not throw, or its lock on the member calls stays on.
+			// Without his address (never linked) or the share manager (logged out) there is no
+			// link to leave.
+			try
+			{
+				SCManager.DisconnectFromNetwork((string)parametrs["IP"], (string)parametrs["NetID"]);
+			}
+			catch (Exception)
+			{
+			}
 			PostConnection(MP_MESSAGE_ID.CONN_CLOSE, (string)parametrs["UserID"], (string)parametrs["NetID"]);
 		}
 
