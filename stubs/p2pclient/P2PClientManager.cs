@@ -253,12 +253,13 @@ namespace p2pclient
 			if (socket == null || !applyRules || FindRules(peer, ROUTER_OUTDIRECTION, data).Count == 0)
 				return;
 			string ip = GetIp(peer);
+			if (ip.Length == 0)
+				return;
 			byte[] name = System.Text.Encoding.UTF8.GetBytes(user + "\n");
 			byte[] datagram = new byte[name.Length + len];
 			name.CopyTo(datagram, 0);
 			Array.Copy(data, 0, datagram, name.Length, len);
-			if (ip.Length > 0)
-				socket.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Parse(ip), PacketPort));
+			socket.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Parse(ip), PacketPort));
 		}
 
 		public void SendP2PPkt(byte[] data, int len)

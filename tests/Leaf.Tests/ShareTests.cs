@@ -152,15 +152,25 @@ namespace Leaf.Tests
 			End();
 		}
 
+		/// <summary>
+		/// A network of mine that other has joined, with my game server allowed to him in the Xbox
+		/// editor, once his tree shows it. Returns the network id.
+		/// </summary>
+		private string StartWithMyGameServerAllowed(string me, string other)
+		{
+			string netId = Start(me, other, true);
+			// A member's panel lists the members who are online when he logs in.
+			Assert.Equal("ok", peer.Ask("logout"));
+			Assert.Equal("ok", peer.Ask("login " + other + " " + Session.Password(other)));
+			Edit(OpenShareDialog<XBoxWMediaEditor>(netId, me, "btnGame"), null, "lvUsers");
+			Session.Until(() => peer.Ask("shares " + netId + " " + me) == GAMETEXTSTATE.X_on);
+			return netId;
+		}
+
 		[Fact]
 		public void TheXboxAndVpnPermissionsShowOnTheMembersTree()
 		{
-			string netId = Start("rosa", "sven", true);
-			// A member's panel lists the members who are online when he logs in.
-			Assert.Equal("ok", peer.Ask("logout"));
-			Assert.Equal("ok", peer.Ask("login sven " + Session.Password("sven")));
-			Edit(OpenShareDialog<XBoxWMediaEditor>(netId, "rosa", "btnGame"), null, "lvUsers");
-			Session.Until(() => peer.Ask("shares " + netId + " rosa") == GAMETEXTSTATE.X_on);
+			string netId = StartWithMyGameServerAllowed("rosa", "sven");
 			Edit(OpenShareDialog<VPNEditor>(netId, "rosa", "btnWMedia"), null, "chlbHost");
 			Session.Until(() => peer.Ask("shares " + netId + " rosa") == GAMETEXTSTATE.X_on + ";" + VPNTEXTSTATE.X_on);
 			End();
@@ -174,11 +184,7 @@ namespace Leaf.Tests
 		[Fact]
 		public void ASystemLinkFrameOnMyLanReachesTheMembersLanOnceHeJoinsMyGameServer()
 		{
-			string netId = Start("tess", "ugo", true);
-			Assert.Equal("ok", peer.Ask("logout"));
-			Assert.Equal("ok", peer.Ask("login ugo " + Session.Password("ugo")));
-			Edit(OpenShareDialog<XBoxWMediaEditor>(netId, "tess", "btnGame"), null, "lvUsers");
-			Session.Until(() => peer.Ask("shares " + netId + " tess") == GAMETEXTSTATE.X_on);
+			string netId = StartWithMyGameServerAllowed("tess", "ugo");
 			Assert.Equal("ok", peer.Ask("game " + netId + " tess"));
 			Session.Until(() => peer.Ask("shares " + netId + " tess") == GAMETEXTSTATE.X_off);
 
