@@ -74,14 +74,19 @@ namespace Leaf.Tests
 		}
 
 		[Fact]
-		public void AWrongPasswordShowsTheLoginErrorAndStaysLoggedOut()
+		public void AWrongPasswordShowsTheLoginErrorAndTryAgainLogsIn()
 		{
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "eve", "Eve;E", "eve@example.com"));
 			session.LogIn("eve", "not-her-password");
 
 			Form error = session.Dialog<LoginErrorForm>();
-			session.OnUI(() => error.DialogResult = DialogResult.Cancel);
 			Assert.Equal(DISPLAY_MODE.Login, session.Form.DISPLAY_MODE);
+			Session.Click(error, "btnTryAgain");
+			Form login = session.Dialog<LoginForm>();
+			Session.Set(login, f => { f.Controls.Find("cbUserName", true)[0].Text = "eve"; f.Controls.Find("tbPassword", true)[0].Text = Session.Password("eve"); });
+			Session.Click(login, "btnConnect");
+			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);
+			session.LogOut();
 		}
 
 		[Fact]

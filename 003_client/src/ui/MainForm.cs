@@ -1055,8 +1055,9 @@ namespace client.ui
       this.EnablePrgBar(false);
       this.EnableMenu(true, false, true);
       
-      // The error dialog is skipped while the service is busy. The locks below are released either
-      // way.
+      // The error dialog is skipped while the service is busy. The failed attempt's login lock is
+      // released first, so that Try Again and New User can log in again from the dialog.
+      LeafClientApp.Locker.LoginLocker.Notify();
       if (!client.services.LeafService.LeafService.IsBusy)
       {
         DialogResult drRes = client.ui.msgwindow.LoginErrorForm.Show(this, ConfigurationManager.GetString("LOGIN_ERROR_PANEL_MESSAGE"), "Incorrect ID or Password");
@@ -1088,7 +1089,6 @@ namespace client.ui
       // On a login error the service locker is notified with false. Success and logout notify with
       // true.
       client.services.LeafService.LeafService.NotifyLocker(false);
-      LeafClientApp.Locker.LoginLocker.Notify();
     }
 
     /// <summary>
