@@ -121,12 +121,7 @@ namespace vbAccelerator.Components.Controls
 				if (item.Control != null)
 					canvas.Controls.Remove(item.Control);
 			bar.Canvas = null;
-			// Callers remove bars inside SuspendLayout/ResumeLayout(false), which drops the layout
-			// asked for here, so it is asked for again once they are done.
-			if (canvas.IsHandleCreated)
-				canvas.BeginInvoke(new MethodInvoker(canvas.PerformLayout));
-			else
-				canvas.PerformLayout();
+			canvas.LayOutAfterCallers();
 		}
 
 		protected override void OnClearComplete()
@@ -203,7 +198,19 @@ namespace vbAccelerator.Components.Controls
 			foreach (ExplorerBarControlHolderItem item in bar.Items)
 				if (item.Control != null && !Controls.Contains(item.Control))
 					Controls.Add(item.Control);
-			PerformLayout();
+			LayOutAfterCallers();
+		}
+
+		/// <summary>
+		/// Callers add and remove bars inside SuspendLayout/ResumeLayout(false), which drops the
+		/// layout asked for then, so it is asked for again once they are done.
+		/// </summary>
+		internal void LayOutAfterCallers()
+		{
+			if (IsHandleCreated)
+				BeginInvoke(new MethodInvoker(PerformLayout));
+			else
+				PerformLayout();
 		}
 
 		protected override void OnLayout(LayoutEventArgs e)

@@ -141,7 +141,7 @@ namespace client.ui
 			{
 				if (StringUtils.IsEmpty(tbFirst.Text.Trim()))
 				{
-					MessageForm.Show(this, ConfigurationManager.GetString("ERROR_VALUE"), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.Error);
+					MessageForm.Show(this, ConfigurationManager.GetString("ERROR_VALUE", "Network name"), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.Error);
 					return;
 				}
 				new UserManager().CreateNetworkThread(tbFirst.Text.Trim());
