@@ -70,7 +70,7 @@ namespace client
 		/// </summary>
 		public static Form MainWindow
 		{
-			// Holds the splash form once the splash worker has created it, or whatever
+			// Holds the splash form once StartSplash has created it, or whatever
 			// SetMainWindow stored. It is null before either happens.
 			get { return splashmgr.MainWindow; }
 		}
@@ -361,15 +361,16 @@ namespace client
 		
 		public void StartSplash()
 		{
-			// The splash runs ShowDialog on a pool thread with its own message loop. This method
-			// returns before the form exists.
-			LeafThreadPool.QueueUserWorkItem(new WorkItemCallback(this.InnerStartSplash), null);			
+			// The splash is shown on the starting thread, which goes on to load the settings and
+			// build the main form: Mono's System.Drawing does not stand fonts used on two threads
+			// at once.
+			this.InnerStartSplash(null);
 		}
 
 		public void StopSplash()
 		{
-			// Does nothing if the worker has not created the form yet. Otherwise the Close call is
-			// marshalled to the splash thread through Invoke.
+			// Does nothing if no splash was shown. Otherwise the Close call runs on the splash's
+			// thread through Invoke.
 			if (splash != null)
 				splash.Invoke( new SplashDelegate(this.InnerStopSplash));
 		}
@@ -392,8 +393,9 @@ namespace client
 		{
 			// MainWindow points at the splash until SetMainWindow replaces it.
 			mainWindow = splash = new SplashForm();
-			// Blocks this pool thread until the splash is closed.
-			splash.ShowDialog();
+			// Drawn now; it stays up until the main form's load closes it.
+			splash.Show();
+			Application.DoEvents();
 			return null;
 		}
 

@@ -33,6 +33,25 @@ namespace Leaf.Tests
 				session.OnUI(() => session.Form.Menu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray()));
 		}
 
+		/// <summary>
+		/// The splash as Main shows it without /nosplash: up, on the thread that goes on to build the
+		/// main form (Mono's fonts do not stand two threads), once StartSplash returns; StopSplash,
+		/// as the main form's load calls it, closes it.
+		/// </summary>
+		[Fact]
+		public void TheSplashIsUpOnTheStartingThreadUntilItIsStopped()
+		{
+			Assert.True(session.OnUI(() =>
+			{
+				SplashManager splash = new SplashManager();
+				splash.StartSplash();
+				Form shown = splash.MainWindow;
+				bool up = shown is SplashForm && shown.Visible && !shown.InvokeRequired;
+				splash.StopSplash();
+				return up && shown.IsDisposed;
+			}));
+		}
+
 		[Fact]
 		public void ARememberedIdAndPasswordComeBackAtTheNextStartForTheAutomaticLogIn()
 		{
