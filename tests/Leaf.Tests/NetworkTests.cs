@@ -8,6 +8,7 @@ using client.ui;
 using client.ui.helpers;
 using client.ui.msgwindow;
 using DataModelBase.Beans;
+using utils.controls;
 using utils.helpers;
 using Xunit;
 using Messages = client.ui.Messages;
@@ -93,9 +94,15 @@ namespace Leaf.Tests
 			Assert.IsType<InviteNetworkNotification>(Notifications(ida, "ida").Single());
 			ida.acceptNetworkInvite(Convert.ToInt64(netId), "ida");
 			Session.Until(() => Member(netId, "ida") != null && Member(netId, "ida").InviteStatus == 0);
-			// She polls as her client would: a round slower than the server's online time shows her offline meanwhile.
-			ida.vrfyLogin();
-			Session.Until(() => Member(netId, "ida").Status == 1);
+			// She polls as her client would (every 2 s) until the owner's client shows her online: the
+			// server counts her online for 10 s after a call only, and the owner's client reads her
+			// state on its own next round, which can come later than that.
+			DateTime polled = DateTime.MinValue;
+			Session.Until(() =>
+			{
+				if (DateTime.Now > polled.AddSeconds(2)) { ida.vrfyLogin(); polled = DateTime.Now; }
+				return Member(netId, "ida").Status == 1;
+			});
 
 			session.Form.MsgMap.AddMessage(new LocalDeleteMemberNotification { network = Convert.ToInt32(netId), username = "ida" });
 			Session.Until(() => Member(netId, "ida") == null);
@@ -160,6 +167,25 @@ namespace Leaf.Tests
 			Session.Until(() => Network(mine) == null);
 			Assert.IsType<DeleteNetworkNotification>(Notifications(ned, "ned").Single());
 			session.LogOut();
+		}
+
+		/// <summary>
+		/// Create network refuses an empty name with the message that names the field.
+		/// </summary>
+		[Fact]
+		public void AnEmptyNetworkNameIsRefusedNamingTheField()
+		{
+			UserForm create = session.OnUI(() => new UserForm(TypeWindow.CreateNet, string.Empty, session.Form.Data.Networks));
+			session.Form.BeginInvoke(new MethodInvoker(() => create.ShowDialog(session.Form)));
+			session.Dialog<UserForm>();
+			Button ok = (Button)typeof(UserForm).GetField("btnOK", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(create);
+			create.BeginInvoke(new MethodInvoker(ok.PerformClick));
+			Form error = session.Dialog<MessageForm>();
+			Assert.Equal("Wrong value: Network name.", session.OnUI(() => error.Controls.Find("lblMessage", true)[0].Text));
+			Session.Click(error, "btnCancel");
+			session.Gone(error);
+			Assert.True(session.OnUI(() => create.Visible));
+			session.OnUI(() => { create.Close(); return 0; });
 		}
 
 		[Fact]
