@@ -29,19 +29,37 @@ namespace DirectoryServer
 			while (true)
 			{
 				HttpListenerContext context = listener.GetContext();
-				// One request a connection: a kept-alive connection that the listener drops later
-				// reached the clients as a lost network.
-				context.Response.KeepAlive = false;
+				// Each request is answered on a thread of its own. Answered one at a time, a request
+				// whose body was slow to come held every other client's calls up past their
+				// time-outs, and Mono's web client keeps a timed-out call's connection taken: after
+				// two, each of that client's calls waited out its own time-out.
+				new System.Threading.Thread(() => Answer(context, host, site)) { IsBackground = true }.Start();
+			}
+		}
+
+		private static void Answer(HttpListenerContext context, Host host, string site)
+		{
+			// One request a connection: a kept-alive connection that the listener drops later
+			// reached the clients as a lost network.
+			context.Response.KeepAlive = false;
+			try
+			{
+				Serve(context, host, site);
+				context.Response.Close();
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("{0} {1}: {2}", context.Request.HttpMethod, context.Request.Url, e);
+				// Once the answer has begun, or its client is gone, no error status can follow.
 				try
 				{
-					Serve(context, host, site);
-				}
-				catch (Exception e)
-				{
-					Console.WriteLine("{0} {1}: {2}", context.Request.HttpMethod, context.Request.Url, e);
 					context.Response.StatusCode = 500;
+					context.Response.Close();
 				}
-				context.Response.Close();
+				catch (Exception)
+				{
+					context.Response.Abort();
+				}
 			}
 		}
 
