@@ -101,7 +101,8 @@ namespace Leaf.Tests
 			Session.Until(() =>
 			{
 				if (DateTime.Now > polled.AddSeconds(2)) { ida.vrfyLogin(); polled = DateTime.Now; }
-				return Member(netId, "ida").Status == 1;
+				IContact member = Member(netId, "ida");
+				return member != null && member.Status == 1;
 			});
 
 			session.Form.MsgMap.AddMessage(new LocalDeleteMemberNotification { network = Convert.ToInt32(netId), username = "ida" });
