@@ -103,6 +103,8 @@ namespace DirectoryServer
 				body = File.ReadAllBytes(file);
 				response.ContentType = "text/xml";
 			}
+			// The whole answer in one piece: its length, not chunks, ends it.
+			response.ContentLength64 = body.Length;
 			response.OutputStream.Write(body, 0, body.Length);
 		}
 	}

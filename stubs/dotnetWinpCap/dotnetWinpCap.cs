@@ -2,6 +2,7 @@
 // handed on to SharpPcap over libpcap.
 using System;
 using System.Collections;
+using System.Threading;
 using SharpPcap;
 using SharpPcap.LibPcap;
 
@@ -55,7 +56,10 @@ namespace p2p.Utilities
 
 		public event ReceivePacket OnReceivePacket;
 
-		private ILiveDevice device;
+		private LibPcapLiveDevice device;
+		// The thread reading the adapter while it listens; StopListen clears it and that thread ends
+		// after its current read (at most half a second).
+		private volatile Thread listener;
 
 		/// <summary>
 		/// Every adapter libpcap can open, or null when libpcap is missing.
@@ -94,11 +98,12 @@ namespace p2p.Utilities
 		{
 			try
 			{
-				device = CaptureDeviceList.New()[source];
+				device = CaptureDeviceList.New()[source] as LibPcapLiveDevice;
 				if (device == null)
 					return false;
 				device.Open(flags == 1 ? DeviceModes.Promiscuous : DeviceModes.None, read_timeout);
-				device.OnPacketArrival += new PacketArrivalEventHandler(Arrived);
+				// A blocking read waits for a full buffer on an idle adapter, past StopListen.
+				device.NonBlockingMode = true;
 				return true;
 			}
 			catch (Exception ex)
@@ -117,16 +122,38 @@ namespace p2p.Utilities
 			return false;
 		}
 
+		/// <summary>
+		/// Reads the adapter on a thread of its own, as WinPcap's listening does. SharpPcap's
+		/// StartCapture reads on a thread-pool thread for as long as it listens: with every adapter
+		/// listening, the pool that Mono completes the web-service calls on ran short, and a call
+		/// whose answer had come waited out its time-out.
+		/// </summary>
 		public void StartListen()
 		{
-			if (device != null && !device.Started)
-				device.StartCapture();
+			if (device != null && listener == null)
+			{
+				listener = new Thread(Listen);
+				listener.IsBackground = true;
+				listener.Start();
+			}
 		}
 
 		public void StopListen()
 		{
-			if (device != null && device.Started)
-				device.StopCapture();
+			listener = null;
+		}
+
+		private void Listen()
+		{
+			PacketCapture capture;
+			while (listener == Thread.CurrentThread)
+			{
+				GetPacketStatus status = device.GetNextPacket(out capture);
+				if (status == GetPacketStatus.PacketRead)
+					Arrived(device, capture);
+				else if (status == GetPacketStatus.Error)
+					break;
+			}
 		}
 
 		public bool SendPacket(byte[] data)
