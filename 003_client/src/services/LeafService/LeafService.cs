@@ -65,6 +65,10 @@ namespace client.services.LeafService
 
         public void ShowShareFolderDlg(IntPtr hWnd, string selectShare)
         {
+            // The dialog is made on the remoting thread, a pool thread, which Mono then leaves with a
+            // Windows Forms synchronization context; the web-service calls that later completed on
+            // it waited on the main window while its own call waited on them.
+            SynchronizationContext context = SynchronizationContext.Current;
             isBusy = true;
             try
             {
@@ -75,6 +79,7 @@ namespace client.services.LeafService
             }
             finally
             {
+                SynchronizationContext.SetSynchronizationContext(context);
                 isBusy = false;
             }
         }
