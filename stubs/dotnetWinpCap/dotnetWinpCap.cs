@@ -124,9 +124,8 @@ namespace p2p.Utilities
 
 		/// <summary>
 		/// Reads the adapter on a thread of its own, as WinPcap's listening does. SharpPcap's
-		/// StartCapture reads on a thread-pool thread for as long as it listens: with every adapter
-		/// listening, the pool that Mono completes the web-service calls on ran short, and a call
-		/// whose answer had come waited out its time-out.
+		/// StartCapture reads on a thread-pool thread for as long as it listens, one per adapter,
+		/// taken from the pool that Mono completes the web-service calls on.
 		/// </summary>
 		public void StartListen()
 		{
