@@ -82,7 +82,6 @@ namespace ShareManager.p2p.Share
 						return;
 					}
 					Thread.Sleep(10);
-					Application.DoEvents(); 
 				}
 			}
 			catch (Exception exception)

@@ -146,6 +146,8 @@ namespace Leaf.Tests
 				Chat.Send("jack", "hello jack");
 				return 0;
 			});
+			// Enough lines that the shown conversation scrolls.
+			for (int i = 0; i < 12; i++) session.OnUI(() => { Chat.Send("jack", "hello jack"); return 0; });
 			Session.Until(() => peer.Ask("chat ines").Contains("hello jack"));
 			Assert.Equal("ok", peer.Ask("send ines hi ines"));
 			Session.Until(() => session.OnUI(() => Chat.Read("jack")).Contains("hi ines"));
