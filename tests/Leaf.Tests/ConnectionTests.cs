@@ -49,13 +49,15 @@ namespace Leaf.Tests
 			member.acceptNetworkInvite(netId, memberId);
 			// Accepted here: the invitation does not wait for his client.
 			member.getNotifications(memberId);
+			// The member logs in last: his panel lists only the members online when he logged in.
+			if (meOwns) LogIn(me);
 			Assert.Equal("ok", peer.Ask("login " + other + " " + Session.Password(other)));
-			session.LogIn(me, Session.Password(me));
+			if (!meOwns) LogIn(me);
 			// Connecting reaches only the members shown online, and the owner's client refuses a
 			// member it still shows offline ("not joined") or not at all: connect once both sides
-			// show each other online (a member lists only those online when he logged in).
-			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main && Online(MemberText(netId.ToString(), other), other + " Peer", Peer.IP));
-			if (!meOwns) Session.Until(() => Online(peer.Ask("member " + netId + " " + me), me + " Me", Peer.HOST_IP));
+			// show each other online.
+			Session.Until(() => Online(MemberText(netId.ToString(), other), other + " Peer", Peer.IP));
+			Session.Until(() => Online(peer.Ask("member " + netId + " " + me), me + " Me", Peer.HOST_IP));
 			// A first connection right after the other client started is at times not taken up;
 			// connect again, as a user would.
 			for (int attempt = 0; attempt < 3; attempt++)
@@ -65,6 +67,15 @@ namespace Leaf.Tests
 				Connect(netId.ToString(), false);
 			}
 			return netId.ToString();
+		}
+
+		/// <summary>
+		/// Logs me in here and waits for the main view.
+		/// </summary>
+		private void LogIn(string me)
+		{
+			session.LogIn(me, Session.Password(me));
+			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);
 		}
 
 		/// <summary>

@@ -159,9 +159,6 @@ namespace Leaf.Tests
 		private string StartWithMyGameServerAllowed(string me, string other)
 		{
 			string netId = Start(me, other, true);
-			// A member's panel lists the members who are online when he logs in.
-			Assert.Equal("ok", peer.Ask("logout"));
-			Assert.Equal("ok", peer.Ask("login " + other + " " + Session.Password(other)));
 			Edit(OpenShareDialog<XBoxWMediaEditor>(netId, me, "btnGame"), null, "lvUsers");
 			Session.Until(() => peer.Ask("shares " + netId + " " + me) == GAMETEXTSTATE.X_on);
 			return netId;
