@@ -165,8 +165,8 @@ namespace p2pclient
 			{
 				return ERROR_NETWORK;
 			}
+			WriteTable(user, Address());
 			this.user = user;
-			WriteTable(user, GetIp());
 			receiver = new Thread(new ThreadStart(Receive));
 			receiver.IsBackground = true;
 			receiver.Start();
@@ -198,7 +198,16 @@ namespace p2pclient
 			applyRules = apply;
 		}
 
+		/// <summary>
+		/// This client's address once Start has put it in the peer table, before that an empty
+		/// string (the client waits for it before it connects anybody).
+		/// </summary>
 		public string GetIp()
+		{
+			return user == null ? string.Empty : Address();
+		}
+
+		private string Address()
 		{
 			string ip = settings["VIRTUAL_IP"] as string;
 			if (ip != null && ip.Length > 0)
@@ -336,11 +345,31 @@ namespace p2pclient
 		}
 
 		/// <summary>
-		/// Sets the user's address in the peer table, or removes the user when ip is null.
+		/// Sets the user's address in the peer table, or removes the user when ip is null. The
+		/// clients on this machine take turns through a lock file that only one of them can create
+		/// (Mono's named mutex is not shared between processes), and the new table is renamed into
+		/// place, so that nobody reads it half written.
 		/// </summary>
 		private void WriteTable(string name, string ip)
 		{
-			using (Mutex mtx = new Mutex(false, "leaf-p2p-peer-table"))
+			string lockPath = PeerTable + ".lock";
+			FileStream held = null;
+			DateTime end = DateTime.Now.AddSeconds(5);
+			while (held == null)
+			{
+				try
+				{
+					held = new FileStream(lockPath, FileMode.CreateNew);
+				}
+				catch (IOException)
+				{
+					// One left by a client that ended while writing is taken over.
+					if (DateTime.Now > end)
+						File.Delete(lockPath);
+					Thread.Sleep(10);
+				}
+			}
+			try
 			{
 				Hashtable table = ReadTable();
 				table.Remove(name);
@@ -349,7 +378,17 @@ namespace p2pclient
 				ArrayList lines = new ArrayList();
 				foreach (DictionaryEntry entry in table)
 					lines.Add(entry.Key + " " + entry.Value);
-				File.WriteAllLines(PeerTable, (string[])lines.ToArray(typeof(string)));
+				string written = lockPath + ".new";
+				File.WriteAllLines(written, (string[])lines.ToArray(typeof(string)));
+				if (File.Exists(PeerTable))
+					File.Replace(written, PeerTable, null);
+				else
+					File.Move(written, PeerTable);
+			}
+			finally
+			{
+				held.Close();
+				File.Delete(lockPath);
 			}
 		}
 	}

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using client.services;
 using client.ui;
 using client.ui.controls;
+using client.ui.helpers;
 using DataModelBase.Beans;
 using utils.helpers;
 using Xunit;
@@ -58,14 +59,8 @@ namespace Leaf.Tests
 			// show each other online.
 			Session.Until(() => Online(MemberText(netId.ToString(), other), other + " Peer", Peer.IP));
 			Session.Until(() => Online(peer.Ask("member " + netId + " " + me), me + " Me", Peer.HOST_IP));
-			// A first connection right after the other client started is at times not taken up;
-			// connect again, as a user would.
-			for (int attempt = 0; attempt < 3; attempt++)
-			{
-				Connect(netId.ToString(), true);
-				if (Session.Within(20, () => MemberText(netId.ToString(), other) == other + " Peer [" + Peer.IP + "]")) break;
-				Connect(netId.ToString(), false);
-			}
+			Connect(netId.ToString(), true);
+			Session.Until(() => MemberText(netId.ToString(), other) == other + " Peer [" + Peer.IP + "]");
 			return netId.ToString();
 		}
 
@@ -130,6 +125,13 @@ namespace Leaf.Tests
 			string netId = Start("gwen", "hugo");
 			Session.Until(() => MemberText(netId, "hugo") == "hugo Peer [" + Peer.IP + "]");
 			UntilPeerSeesMeConnected(netId, "gwen");
+			// His address stays through a notice of his status, as the server sends when he logs in.
+			UIEventArgs status = new UIEventArgs((int)MP_MESSAGE_ID.MEMBER_STATUS);
+			status.hash["NetID"] = netId;
+			status.hash["UserID"] = "hugo";
+			status.hash["Status"] = (int)NETSTATUS.ONLINE;
+			session.OnUI(() => { ((MainPanel)session.Form.Data).MPUpdate(status); return 0; });
+			Assert.Equal("hugo Peer [" + Peer.IP + "]", MemberText(netId, "hugo"));
 
 			Connect(netId, false);
 			Session.Until(() => MemberText(netId, "hugo") == "hugo Peer");

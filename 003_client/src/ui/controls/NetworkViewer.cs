@@ -154,6 +154,9 @@ namespace client.ui.controls
 				// In a connected network he is connected to as soon as he is online.
 				if (p2pConnected && member.InviteStatus == Convert.ToInt32(CONTSTATUS.ACCEPT))
 					member.VirtualConn.ConnTask = P2PCONN_TASK.More;
+				// One shown connected keeps his address, which the status redrew without.
+				if (member.VirtualConn.ConnStatus == P2PCONN_STATUS.Online)
+					member.EnableNode();
 			}
 			else
 			{
