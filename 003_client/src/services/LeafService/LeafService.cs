@@ -66,8 +66,8 @@ namespace client.services.LeafService
         public void ShowShareFolderDlg(IntPtr hWnd, string selectShare)
         {
             // The dialog is made on the remoting thread, a pool thread, which Mono then leaves with a
-            // Windows Forms synchronization context; the web-service calls that later completed on
-            // it waited on the main window while its own call waited on them.
+            // Windows Forms synchronization context; with that context left in place, a web-service
+            // call of the main window now and then did not complete until its time-out.
             SynchronizationContext context = SynchronizationContext.Current;
             isBusy = true;
             try
