@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using client;
 using client.CalmeTrovc;
@@ -142,6 +143,42 @@ namespace Leaf.Tests
 			session.Form.MsgMap.AddMessage(new LocalDeleteMemberNotification { network = Convert.ToInt32(netId), username = "max" });
 			Session.Until(() => Network(netId) == null);
 			Assert.Equal("max", ((DeleteNetworkMemberNotification)Notifications(lea, "lea").Single()).member);
+			session.LogOut();
+		}
+
+		/// <summary>
+		/// Fellow members show in my panel as they are when I accept, not as the invitation listed
+		/// them (mia, invited then), and one who comes online after that (luke) is added, drawn
+		/// online and, as the network is not connected, with his name alone.
+		/// </summary>
+		[Fact]
+		public void FellowMembersShowAsTheyAreWhenIAcceptAndWhenTheyComeOnlineLater()
+		{
+			CalmeTroervice owner = Start("fay", "gus");
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "luke", "luke;Other", "luke@example.com"));
+			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "mia", "mia;Other", "mia@example.com"));
+			CalmeTroervice luke = CalmeTroervice.InitializeService("luke", Session.Password("luke"));
+			CalmeTroervice mia = CalmeTroervice.InitializeService("mia", Session.Password("mia"));
+			Network network = owner.addNetwork("barn", "gus", new object[] { "gus" });
+			string netId = network.id.ToString();
+			owner.inviteNetworkMember(network.id, "luke");
+			owner.inviteNetworkMember(network.id, "mia");
+			luke.acceptNetworkInvite(network.id, "luke");
+			mia.vrfyLogin();
+			owner.inviteNetworkMember(network.id, "fay");
+			session.Dialog<InviteForm>();
+			mia.acceptNetworkInvite(network.id, "mia");
+			mia.vrfyLogin();
+			Accept();
+			Session.Until(() => Member(netId, "mia") != null && Member(netId, "mia").InviteStatus == 0);
+			// Luke, accepted and offline, is not listed in a member's panel until he comes online.
+			Assert.Null(Member(netId, "luke"));
+
+			luke.vrfyLogin();
+			Session.Until(() => Member(netId, "luke") != null && Member(netId, "luke").Status == 1);
+			// The notice of his status comes right after his addition.
+			Thread.Sleep(1000);
+			Assert.Equal("luke Other", session.OnUI(() => ((TreeNode)Member(netId, "luke")).Text));
 			session.LogOut();
 		}
 

@@ -155,7 +155,7 @@ namespace client.ui.controls
 				if (p2pConnected && member.InviteStatus == Convert.ToInt32(CONTSTATUS.ACCEPT))
 					member.VirtualConn.ConnTask = P2PCONN_TASK.More;
 				// One shown connected keeps his address, which the status redrew without.
-				if (member.VirtualConn.ConnStatus == P2PCONN_STATUS.Online)
+				if (member.VirtualConn.ConnStatus == P2PCONN_STATUS.Online && !StringUtils.IsEmpty(member.IP))
 					member.EnableNode();
 			}
 			else

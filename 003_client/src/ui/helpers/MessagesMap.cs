@@ -502,12 +502,7 @@ namespace client.ui.helpers
 				Post(networkEvent);
 
 				foreach (IContact member in GetMembers(service, network))
-				{
-					ContactEventArgs contactEvent = new ContactEventArgs((int)MP_MESSAGE_ID.ADD_NEW_NETWORK);
-					contactEvent.hash["NetID"] = network.id.ToString();
-					contactEvent.hash["User"] = member;
-					Post(contactEvent);
-				}
+					PostAddMember(network.id.ToString(), member, null);
 			}
 			LeafClientApp.IsInitNetList = true;
 		}
@@ -555,11 +550,7 @@ namespace client.ui.helpers
 			else if (notification is AddNetworkMemberNotification)
 			{
 				PostRemoveMember(netId, member, null);
-				ContactEventArgs args = new ContactEventArgs((int)MP_MESSAGE_ID.ADD_NEW_NETWORK);
-				args.hash["NetID"] = netId;
-				args.hash["User"] = GetMemberNode(service, member, Convert.ToInt32(CONTSTATUS.ACCEPT));
-				args.hash["MESSAGE_TYPE"] = (int)CONTACT_MESSAGE_TYPE.ADD_MEMBER_MESSAGE_FOR_BROADCAST;
-				Post(args);
+				PostAddMember(netId, GetMemberNode(service, member, Convert.ToInt32(CONTSTATUS.ACCEPT)), CONTACT_MESSAGE_TYPE.ADD_MEMBER_MESSAGE_FOR_BROADCAST);
 			}
 			else if (notification is SignupNetworkMemberNotification)
 			{
@@ -572,6 +563,10 @@ namespace client.ui.helpers
 			else if (notification is UpdateMemberContactNotification)
 			{
 				Contact contact = service.getContact(member);
+				// A member's panel lists the members online when he logged in: one who comes
+				// online later is added, unless the panel shows him already.
+				if (contact.userStatus == Convert.ToInt32(NETSTATUS.ONLINE))
+					PostAddMember(netId, new MemberNode(member, contact.fname, contact.lname, contact.email, contact.userStatus, Convert.ToInt32(CONTSTATUS.ACCEPT)), null);
 				UIEventArgs args = new UIEventArgs((int)MP_MESSAGE_ID.MEMBER_STATUS);
 				args.hash["NetID"] = netId;
 				args.hash["UserID"] = member;
@@ -607,7 +602,15 @@ namespace client.ui.helpers
 
 				LeafClientApp.Locker.P2PLocker.Check();
 				if (msg is LocalAcceptNetworkNotification)
+				{
 					service.acceptNetworkInvite(msg.network, msg.username);
+					// The members as they are now, not as the invitation listed them when it came.
+					foreach (IContact member in GetMembers(service, service.getNetwork(msg.network)))
+					{
+						PostRemoveMember(netId, member.UserID, null);
+						PostAddMember(netId, member, null);
+					}
+				}
 				else if (msg is LocalDeclineNetworkNotification)
 					service.declineNetworkInvite(msg.network, msg.username);
 				else if (msg is LocalDeleteNetworkNotification)
@@ -632,6 +635,15 @@ namespace client.ui.helpers
 		{
 			NetworkEventArgs args = new NetworkEventArgs((int)MP_MESSAGE_ID.DELETE_NETWORK);
 			args.hash["NetID"] = netId;
+			if (messageType != null) args.hash["MESSAGE_TYPE"] = (int)messageType;
+			Post(args);
+		}
+
+		private void PostAddMember(string netId, IContact member, object messageType)
+		{
+			ContactEventArgs args = new ContactEventArgs((int)MP_MESSAGE_ID.ADD_NEW_NETWORK);
+			args.hash["NetID"] = netId;
+			args.hash["User"] = member;
 			if (messageType != null) args.hash["MESSAGE_TYPE"] = (int)messageType;
 			Post(args);
 		}
