@@ -562,15 +562,15 @@ namespace client.ui.helpers
 			}
 			else if (notification is UpdateMemberContactNotification)
 			{
-				Contact contact = service.getContact(member);
+				MemberNode node = GetMemberNode(service, member, Convert.ToInt32(CONTSTATUS.ACCEPT));
 				// A member's panel lists the members online when he logged in: one who comes
 				// online later is added, unless the panel shows him already.
-				if (contact.userStatus == Convert.ToInt32(NETSTATUS.ONLINE))
-					PostAddMember(netId, new MemberNode(member, contact.fname, contact.lname, contact.email, contact.userStatus, Convert.ToInt32(CONTSTATUS.ACCEPT)), null);
+				if (node.Status == Convert.ToInt32(NETSTATUS.ONLINE))
+					PostAddMember(netId, node, null);
 				UIEventArgs args = new UIEventArgs((int)MP_MESSAGE_ID.MEMBER_STATUS);
 				args.hash["NetID"] = netId;
 				args.hash["UserID"] = member;
-				args.hash["Status"] = contact.userStatus;
+				args.hash["Status"] = node.Status;
 				Post(args);
 			}
 			else if (notification is DeclineNetworkInviteNotification)
