@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using client.CalmeTrovc;
 using client.services;
 using client.ui;
 using client.ui.controls;
@@ -139,6 +140,23 @@ namespace Leaf.Tests
 
 			Connect(netId, true);
 			Session.Until(() => MemberText(netId, "hugo") == "hugo Peer [" + Peer.IP + "]");
+			End();
+		}
+
+		/// <summary>
+		/// Having left and been invited again, I accept while the owner's network is connected: his
+		/// client connects to me with no Connect.
+		/// </summary>
+		[Fact]
+		public void AMemberWhoAcceptsIntoAConnectedNetworkIsConnectedAtOnce()
+		{
+			string netId = Start("olaf", "pete");
+			UntilPeerSeesMeConnected(netId, "olaf");
+			session.Form.MsgMap.AddMessage(new LocalDeleteMemberNotification { network = Convert.ToInt32(netId), username = "olaf" });
+			Session.Until(() => peer.Ask("member " + netId + " olaf") == string.Empty);
+			CalmeTroervice.InitializeService("pete", Session.Password("pete")).inviteNetworkMember(Convert.ToInt64(netId), "olaf");
+			NetworkTests.Accept(session);
+			UntilPeerSeesMeConnected(netId, "olaf");
 			End();
 		}
 

@@ -47,11 +47,19 @@ namespace Leaf.Tests
 		/// <summary>
 		/// Answers the invitation window with its Accept button.
 		/// </summary>
-		private void Accept()
+		internal static void Accept(Session session)
 		{
 			Form invite = session.Dialog<InviteForm>();
 			Button accept = (Button)typeof(InviteForm).GetField("btnAccept", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(invite);
 			session.OnUI(() => { accept.PerformClick(); return 0; });
+		}
+
+		/// <summary>
+		/// The texts of the pop-ups shown now.
+		/// </summary>
+		private string[] PopUps()
+		{
+			return session.OnUI(() => Application.OpenForms.OfType<PopUpForm>().Where(f => f.Visible).Select(f => f.Controls.Find("lblMessage", true)[0].Text).ToArray());
 		}
 
 		private INetwork Network(string netId)
@@ -95,6 +103,9 @@ namespace Leaf.Tests
 			Assert.IsType<InviteNetworkNotification>(Notifications(ida, "ida").Single());
 			ida.acceptNetworkInvite(Convert.ToInt64(netId), "ida");
 			Session.Until(() => Member(netId, "ida") != null && Member(netId, "ida").InviteStatus == 0);
+			// The owner's pop-up alone, not the other members'.
+			Session.Until(() => PopUps().Contains("ida Other [ida] accepted your invitation to the network My den."));
+			Assert.DoesNotContain(PopUps(), text => text.Contains("joined"));
 			// She polls as her client would (every 2 s) until the owner's client shows her online: the
 			// server counts her online for 10 s after a call only, and the owner's client reads her
 			// state on its own next round, which can come later than that.
@@ -134,7 +145,7 @@ namespace Leaf.Tests
 			Network network = lea.addNetwork("yard", "lea", new object[] { "lea" });
 			lea.inviteNetworkMember(network.id, "max");
 
-			Accept();
+			Accept(session);
 			string netId = network.id.ToString();
 			Session.Until(() => Network(netId) != null);
 			Assert.Equal("max", ((AddNetworkMemberNotification)Notifications(lea, "lea").Single()).member);
@@ -169,7 +180,7 @@ namespace Leaf.Tests
 			session.Dialog<InviteForm>();
 			mia.acceptNetworkInvite(network.id, "mia");
 			mia.vrfyLogin();
-			Accept();
+			Accept(session);
 			Session.Until(() => Member(netId, "mia") != null && Member(netId, "mia").InviteStatus == 0);
 			// Luke, accepted and offline, is not listed in a member's panel until he comes online.
 			Assert.Null(Member(netId, "luke"));
@@ -188,7 +199,7 @@ namespace Leaf.Tests
 			CalmeTroervice ned = Start("olga", "ned");
 			Network theirs = ned.addNetwork("shed", "ned", new object[] { "ned" });
 			ned.inviteNetworkMember(theirs.id, "olga");
-			Accept();
+			Accept(session);
 			Session.Until(() => Network(theirs.id.ToString()) != null);
 			Notifications(ned, "ned");
 

@@ -549,8 +549,12 @@ namespace client.ui.helpers
 			}
 			else if (notification is AddNetworkMemberNotification)
 			{
+				MemberNode node = GetMemberNode(service, member, Convert.ToInt32(CONTSTATUS.ACCEPT));
+				// The owner's pop-up comes with the member's status, which also connects him in a connected network.
+				bool owner = service.getNetwork(networkNotification.network).owner == ConfigurationManager.UserSettings.Name;
 				PostRemoveMember(netId, member, null);
-				PostAddMember(netId, GetMemberNode(service, member, Convert.ToInt32(CONTSTATUS.ACCEPT)), CONTACT_MESSAGE_TYPE.ADD_MEMBER_MESSAGE_FOR_BROADCAST);
+				PostAddMember(netId, node, owner ? null : (object)CONTACT_MESSAGE_TYPE.ADD_MEMBER_MESSAGE_FOR_BROADCAST);
+				PostMemberStatus(netId, member, node.Status, owner ? (object)CONTACT_MESSAGE_TYPE.ADD_MEMBER_MESSAGE : null);
 			}
 			else if (notification is SignupNetworkMemberNotification)
 			{
@@ -567,11 +571,7 @@ namespace client.ui.helpers
 				// online later is added, unless the panel shows him already.
 				if (node.Status == Convert.ToInt32(NETSTATUS.ONLINE))
 					PostAddMember(netId, node, null);
-				UIEventArgs args = new UIEventArgs((int)MP_MESSAGE_ID.MEMBER_STATUS);
-				args.hash["NetID"] = netId;
-				args.hash["UserID"] = member;
-				args.hash["Status"] = node.Status;
-				Post(args);
+				PostMemberStatus(netId, member, node.Status, null);
 			}
 			else if (notification is DeclineNetworkInviteNotification)
 			{
@@ -644,6 +644,16 @@ namespace client.ui.helpers
 			ContactEventArgs args = new ContactEventArgs((int)MP_MESSAGE_ID.ADD_NEW_NETWORK);
 			args.hash["NetID"] = netId;
 			args.hash["User"] = member;
+			if (messageType != null) args.hash["MESSAGE_TYPE"] = (int)messageType;
+			Post(args);
+		}
+
+		private void PostMemberStatus(string netId, string userId, int status, object messageType)
+		{
+			UIEventArgs args = new UIEventArgs((int)MP_MESSAGE_ID.MEMBER_STATUS);
+			args.hash["NetID"] = netId;
+			args.hash["UserID"] = userId;
+			args.hash["Status"] = status;
 			if (messageType != null) args.hash["MESSAGE_TYPE"] = (int)messageType;
 			Post(args);
 		}
