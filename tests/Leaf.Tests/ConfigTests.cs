@@ -29,7 +29,7 @@ namespace Leaf.Tests
 			string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			Directory.CreateDirectory(dir);
 			string file = Path.Combine(dir, "c.xml");
-			File.WriteAllText(file, "<C><Element><K type=\"key\">LIST</K><V type=\"array\"><I>a</I><I>b</I></V></Element>" +
+			File.WriteAllText(file, "<C><Element><!-- a list --><K type=\"key\">LIST</K><V type=\"array\"><I>a</I><I>b</I></V></Element>" +
 				"<P2P><S><Name>N</Name><Value>7</Value><Type>0</Type></S><S><Name>T</Name><Value>x</Value><Type>1</Type></S></P2P></C>");
 			Hashtable hash = ConfigFileReader.XMLDeserializeConfig(file);
 			Assert.Equal(new object[] { "a", "b" }, ((ArrayList)hash["LIST"]).ToArray());
@@ -41,6 +41,16 @@ namespace Leaf.Tests
 			Assert.Throws<IOException>(() => ConfigFileReader.XMLDeserializeConfig(file));
 			File.WriteAllText(file, "<C><Element><K type=\"key\">A</K></Element><Element><K type=\"key\">A</K></Element></C>");
 			Assert.Throws<IOException>(() => ConfigFileReader.XMLDeserializeConfig(file));
+		}
+
+		[Fact]
+		public void SymmetricEncryptionDiffersEachTimeAndDecryptsBothForms()
+		{
+			byte[] data = System.Text.Encoding.UTF8.GetBytes("secret");
+			byte[] one = Crypt.Encrypt_Symmetric(data, "pw"), two = Crypt.Encrypt_Symmetric(data, "pw");
+			Assert.NotEqual(one, two);
+			Assert.Equal(data, Crypt.Decrypt_Symmetric(two, "pw"));
+			Assert.Equal("secret", Crypt.Decrypt_Symmetric(Crypt.Encrypt_Symmetric("secret", "pw"), "pw"));
 		}
 	}
 }

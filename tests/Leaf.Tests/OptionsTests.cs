@@ -106,12 +106,15 @@ namespace Leaf.Tests
 				Session.Click(message, "btnCancel");
 				session.Gone(message);
 
-				File.WriteAllText(version, served.Replace("<Available>1.0.0<", "<Available>1.1.0<"));
+				// Versions compare part by part as numbers: 1.10.0 follows 1.9.0.
+				Installed("1.9.0");
+				File.WriteAllText(version, served.Replace("<Available>1.0.0<", "<Available>1.10.0<"));
 				Menu("miHelp_CheckUpdates");
 				Form question = session.Dialog<QuestionForm>();
 				Assert.Equal(ConfigurationManager.GetString("WARNING_CHECK_VERSION1"), Text(question, "lblMessage"));
 				Session.Click(question, "btnNo");
 				session.Gone(question);
+				Installed("1.0.0");
 
 				File.WriteAllText(version, served.Replace("1.0.0", "1.1.0"));
 				Menu("miHelp_CheckUpdates");
@@ -126,7 +129,14 @@ namespace Leaf.Tests
 			finally
 			{
 				File.WriteAllText(version, served);
+				Installed("1.0.0");
 			}
+		}
+
+		private static void Installed(string version)
+		{
+			using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(LeafRegistryManager.KEY_LEAFCLIENT, true))
+				key.SetValue(LeafRegistryHelper.VAL_CURRENT_VERSION, version);
 		}
 
 		[Fact]
@@ -146,6 +156,11 @@ namespace Leaf.Tests
 			Assert.Equal(Install.Bin + "\\Leaf.exe", Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run").GetValue("Leaf"));
 			Menu("miActions_AutoRunApp");
 			Session.Until(() => !LeafRegistryHelper.AutoRun);
+
+			// Off where the Run key was never made.
+			Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Microsoft\Windows\CurrentVersion\Run");
+			LeafRegistryHelper.AutoRun = false;
+			Assert.False(LeafRegistryHelper.AutoRun);
 		}
 
 		/// <summary>

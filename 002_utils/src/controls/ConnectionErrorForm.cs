@@ -302,6 +302,7 @@ namespace utils.controls
 				result=dlg.ShowDialog(owner);
 				owner.Activate();
 			}
+			dlg.Dispose();
 			return result;				
 		}
 		#endregion
@@ -341,6 +342,7 @@ namespace utils.controls
 				result=dlg.ShowDialog(owner);
 				owner.Activate();
 			}
+			dlg.Dispose();
 			return result;						
 		}
 		#endregion		

@@ -207,7 +207,7 @@ namespace utils.controls
 				{				
 					// Starts one form height below its final slot; MoveWindow raises it one pixel
 					// per tick until it has risen Height pixels.
-					Location = new Point(Screen.PrimaryScreen.WorkingArea.Width - Width, Screen.PrimaryScreen.WorkingArea.Height - Height * Number);
+					Location = new Point(Screen.PrimaryScreen.WorkingArea.Right - Width, Screen.PrimaryScreen.WorkingArea.Bottom - Height * Number);
 					Win32API.ShowWindowHelper(Handle,(int)SW.SW_SHOWNOACTIVATE);
 					Readiness=Task.MoveWindow;					
 				}
@@ -292,7 +292,7 @@ namespace utils.controls
 					if(msg!=this && Number<msg.Number) msg.Number = msg.Number - 1;				
 					// Recomputes each slot after removal; GetDelta keeps a notice that is still
 					// sliding at its partial offset instead of snapping it to the top.
-					msg.Location = new Point(msg.Location.X, Screen.PrimaryScreen.WorkingArea.Height - msg.Height - msg.Number * msg.Height + GetDelta(msg.Height,msg.increment));
+					msg.Location = new Point(msg.Location.X, Screen.PrimaryScreen.WorkingArea.Bottom - msg.Height - msg.Number * msg.Height + GetDelta(msg.Height,msg.increment));
 				}
 				popups.Remove(this);				
 			}

@@ -157,9 +157,11 @@ namespace utils.controls
 			Graphics g2 = btnNo.CreateGraphics();
 			SizeF yesstring = g1.MeasureString(yestxt,btnYes.Font);
 			SizeF nostring = g2.MeasureString(notxt,btnNo.Font);
-			// Extra width the Yes label needs, with 6 px padding, beyond the current button width;
+			g1.Dispose();
+			g2.Dispose();
+			// Extra width the longer label needs, with 6 px padding, beyond the current button width;
 			// no resize when it already fits.
-			int deltawdth = Convert.ToInt32(yesstring.Width) + 6 - btnYes.Width;
+			int deltawdth = Convert.ToInt32(Math.Max(yesstring.Width,nostring.Width)) + 6 - btnYes.Width;
 			btnYes.Text = yestxt;
 			btnNo.Text = notxt;
 

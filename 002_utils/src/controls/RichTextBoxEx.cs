@@ -28,6 +28,12 @@ namespace utils.controls
             toolTip.ReshowDelay = 0;
             toolTip.SetToolTip(this, "");			
 		}        
+        protected override void Dispose(bool disposing)
+        {
+            if(disposing)
+                components.Dispose();
+            base.Dispose(disposing);
+        }
         #region protected override void OnMouseMove(MouseEventArgs e)
         protected override void OnMouseMove(MouseEventArgs e)
         {

@@ -142,8 +142,7 @@ namespace utils.controls
 		} // EndPrivateFunc()
 
 		/// <summary>
-		/// The button is resized to the measured caption plus 6 px padding, then centred; the
-		/// Graphics from CreateGraphics is never disposed here.
+		/// The button is resized to the measured caption plus 6 px padding, then centred.
 		/// </summary>
 		private void CenterButton(string text)
 		{
@@ -151,6 +150,7 @@ namespace utils.controls
 			SizeF stringSize;
 			drawingObject	= this.btnCancel.CreateGraphics();
 			stringSize		= drawingObject.MeasureString(text, this.btnCancel.Font);
+			drawingObject.Dispose();
 			this.btnCancel.Width = Convert.ToInt32(stringSize.Width) + 6;
 			this.btnCancel.Text	= text;
 			this.btnCancel.Location = new Point(Convert.ToInt32(this.ClientSize.Width/2) -

@@ -42,8 +42,8 @@ namespace utils.helpers
                 // 15000 ms, so the request gives up after 15 seconds.
                 webRequest.Timeout = 15000;
 
-                // A null proxy throws here, and LoadVersion then returns false.
-                ConfigurationManager.ToConsole("WebProxy settings - {0}", proxy.ToString());
+                // A null proxy means no proxy.
+                ConfigurationManager.ToConsole("WebProxy settings - {0}", Convert.ToString(proxy));
 
                 webRequest.Proxy = proxy;
 
@@ -129,14 +129,14 @@ namespace utils.helpers
                     ConfigurationManager.LastCheckedVersion = AvailableVer;
 
                     // Совпадает версия пользовательской программы и веб ресурса
-                    if (string.Compare(current, AvailableVer) == 0) return UpdateState.NOTHING;
+                    if (CompareVersions(current, AvailableVer) == 0) return UpdateState.NOTHING;
 
                     // Критические обновления программы
-                    if (string.Compare(current, RequiredVer) < 0)
+                    if (CompareVersions(current, RequiredVer) < 0)
                     {
                         // Below the upgrade version the update link is opened; at or above it the
                         // upgrade link is opened. Both branches show the same mandatory warning.
-                        if (string.Compare(current, UpgradeVer) < 0)
+                        if (CompareVersions(current, UpgradeVer) < 0)
                         {
                             MessageForm.Show(owner, ConfigurationManager.GetString("WARNING_CHECK_VERSION3"),
                                 ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.WARNING);
@@ -147,7 +147,7 @@ namespace utils.helpers
                             return UpdateState.CRITICAL;
                         }
 
-                        if (string.Compare(current, UpgradeVer) >= 0)
+                        if (CompareVersions(current, UpgradeVer) >= 0)
                         {
                             MessageForm.Show(owner, ConfigurationManager.GetString("WARNING_CHECK_VERSION3"),
                                 ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.WARNING);
@@ -160,9 +160,9 @@ namespace utils.helpers
 
                     // Optional update window: required <= current < available. Returns CRITICAL
                     // when the user accepts and VALID when the user declines.
-                    if (string.Compare(RequiredVer, current) <= 0 && string.Compare(current, AvailableVer) < 0)
+                    if (CompareVersions(RequiredVer, current) <= 0 && CompareVersions(current, AvailableVer) < 0)
                     {
-                        if (string.Compare(current, UpgradeVer) < 0)
+                        if (CompareVersions(current, UpgradeVer) < 0)
                         {
                             if (QuestionForm.Show(owner, ConfigurationManager.GetString("WARNING_CHECK_VERSION2"),
                                 ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.QUESTION) == DialogResult.Yes)
@@ -174,7 +174,7 @@ namespace utils.helpers
                             return UpdateState.VALID;
                         }
 
-                        if (string.Compare(current, UpgradeVer) >= 0)
+                        if (CompareVersions(current, UpgradeVer) >= 0)
                         {
                             if (QuestionForm.Show(owner, ConfigurationManager.GetString("WARNING_CHECK_VERSION1"),
                                 ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.QUESTION) == DialogResult.Yes)
@@ -216,13 +216,29 @@ namespace utils.helpers
             get { return requiredVer; }
         }
 
+        /// <summary>
+        /// Compares two dotted versions part by part as numbers, so 1.10 follows 1.9; a missing or
+        /// unreadable part counts as 0.
+        /// </summary>
+        private static int CompareVersions(string a, string b)
+        {
+            string[] x = a.Split('.'), y = b.Split('.');
+            for (int i = 0; i < Math.Max(x.Length, y.Length); i++)
+            {
+                int p = 0, q = 0;
+                if (i < x.Length) int.TryParse(x[i], out p);
+                if (i < y.Length) int.TryParse(y[i], out q);
+                if (p != q) return p.CompareTo(q);
+            }
+            return 0;
+        }
+
         private static void StartProcess(string uri)
         {
             try
             {
                 // Always opens the page with Internet Explorer, whatever the default browser is.
                 ProcessStartInfo pri = new ProcessStartInfo("iexplore.exe", uri);
-                pri.WindowStyle = ProcessWindowStyle.Hidden;
                 Process.Start(pri);
             }
             finally { }

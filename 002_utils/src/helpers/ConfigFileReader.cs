@@ -20,7 +20,7 @@ namespace utils.helpers
 			
 			try
 			{
-				using (FileStream s = File.Open(path,FileMode.Open))
+				using (FileStream s = File.Open(path,FileMode.Open,FileAccess.Read))
 				{
 					// An empty file is rejected before XML parsing.
 					if (s.Length==0) throw new IOException(String.Format("Please verify the file size {0}.",path));
@@ -33,6 +33,8 @@ namespace utils.helpers
 						string key = String.Empty;
 						foreach (XmlNode attr in node.ChildNodes)
 						{							
+							// Comments and text between the children have no attributes.
+							if (attr.Attributes == null) continue;
 							foreach (XmlAttribute val in attr.Attributes)						
 							{
 								if (val.InnerText.Equals("key"))

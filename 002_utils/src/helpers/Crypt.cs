@@ -34,8 +34,12 @@ namespace utils.helpers
 		public static byte[] Encrypt_Symmetric(byte[] data, string password)
 		{
 			SymmetricAlgorithm algorithm = Rijndael.Create();
-			ICryptoTransform transform = algorithm.CreateEncryptor(new PasswordDeriveBytes(password,null).GetBytes(16),new byte[16]);			
+			// A random salt and IV lead the data, so equal plaintexts encrypt differently.
+			Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(password,16,10000);
+			ICryptoTransform transform = algorithm.CreateEncryptor(key.GetBytes(16),algorithm.IV);			
 			MemoryStream stream = new MemoryStream();
+			stream.Write(key.Salt,0,16);
+			stream.Write(algorithm.IV,0,16);
 			CryptoStream cs = new CryptoStream(stream,transform,CryptoStreamMode.Write);
 			cs.Write(data,0,data.Length);
 			cs.FlushFinalBlock();
@@ -61,7 +65,7 @@ namespace utils.helpers
 		public static byte[] Decrypt_Symmetric(byte[] data, string password)
 		{			
 			BinaryReader br = new BinaryReader(InternalDecrypt(data,password));
-			return br.ReadBytes((int)br.BaseStream.Length);
+			return br.ReadBytes(data.Length);
 		}
 		/// <summary>
 		/// Decrypts data with the specified password (string version).
@@ -79,8 +83,11 @@ namespace utils.helpers
 		private static CryptoStream InternalDecrypt(byte[] data, string password)
 		{			
 			SymmetricAlgorithm algorithm = Rijndael.Create();
-			ICryptoTransform transform = algorithm.CreateDecryptor(new PasswordDeriveBytes(password,null).GetBytes(16),new byte[16]);			
-			MemoryStream stream = new MemoryStream(data);
+			byte[] salt = new byte[16], iv = new byte[16];
+			Array.Copy(data,0,salt,0,16);
+			Array.Copy(data,16,iv,0,16);
+			ICryptoTransform transform = algorithm.CreateDecryptor(new Rfc2898DeriveBytes(password,salt,10000).GetBytes(16),iv);			
+			MemoryStream stream = new MemoryStream(data,32,data.Length-32);
 			return new CryptoStream(stream,transform,CryptoStreamMode.Read);
 		}
 

@@ -528,11 +528,11 @@ namespace utils.helpers
 
 				if(dt.Rows.Count == 0) return new string [0];
 
-				ConfigurationManager.ToConsole("*** GetGameInfo( {0} ) = '{1}, {2}' ****", userId, (string)dt.Rows[0]["Game_Name"], (string)dt.Rows[0]["Description"]);
+				ConfigurationManager.ToConsole("*** GetGameInfo( {0} ) = '{1}, {2}' ****", userId, Convert.ToString(dt.Rows[0]["Game_Name"]), Convert.ToString(dt.Rows[0]["Description"]));
 
 				string [] _ret = new string [2];
-				_ret[0] = dt.Rows[0]["Game_Name"] != null ? ((string)dt.Rows[0]["Game_Name"]).Trim() : string.Empty;
-				_ret[1] = dt.Rows[0]["Description"] != null ? ((string)dt.Rows[0]["Description"]).Trim() : string.Empty;
+				_ret[0] = dt.Rows[0]["Game_Name"] != DBNull.Value ? ((string)dt.Rows[0]["Game_Name"]).Trim() : string.Empty;
+				_ret[1] = dt.Rows[0]["Description"] != DBNull.Value ? ((string)dt.Rows[0]["Description"]).Trim() : string.Empty;
 				return _ret;
 			}
 			catch

@@ -16,7 +16,7 @@ namespace utils.helpers
 			{
 				HttpWebRequest wreq = (HttpWebRequest)WebRequest.Create(url);			
 				wreq.Timeout = timeout;
-				ConfigurationManager.ToConsole("WebProxy settings - {0}",proxy.ToString());
+				ConfigurationManager.ToConsole("WebProxy settings - {0}",Convert.ToString(proxy));
 				wreq.Proxy = proxy;
 				
 				wreq.MediaType = "text/html";

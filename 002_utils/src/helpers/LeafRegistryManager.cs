@@ -12,8 +12,8 @@ namespace utils.helpers
 			RegistryKey key2 = null;
 			try
 			{
-				key1 = LocationToKey(RegistryLocation.Machine);
-				key2 = LocationToKey(RegistryLocation.User);
+				key1 = LocationToKey(RegistryLocation.Machine, false);
+				key2 = LocationToKey(RegistryLocation.User, false);
 				return (key1!=null && key2!=null);
 			}
 			finally
@@ -28,7 +28,7 @@ namespace utils.helpers
 		{
 			try
 			{
-				key = LocationToKey(loc);				
+				key = LocationToKey(loc, false);				
 				return (string)(key == null ? null : key.GetValue(name));
 			}
 			finally
@@ -39,22 +39,26 @@ namespace utils.helpers
 		}
 		public static string GetValue(RegistryLocation loc, string subKey, string name)
 		{
+			RegistryKey parent = null;
 			try
 			{
-				key = GetSubKey(LocationToKey(loc),subKey,false);				
+				parent = LocationToKey(loc, false);
+				key = GetSubKey(parent,subKey,false);				
 				return (string)(key == null ? null : key.GetValue(name));
 			}
 			finally
 			{
 				if(key!=null)
 					key.Close();	
+				if(parent!=null)
+					parent.Close();
 			}
 		}
 		public static string GetValue(RegistryLocation loc,string name, object defaultValue)
 		{
 			try
 			{
-				key = LocationToKey(loc);				
+				key = LocationToKey(loc, false);				
 				return (string)(key == null ? null : key.GetValue(name, defaultValue));
 			}
 			finally
@@ -68,7 +72,7 @@ namespace utils.helpers
 		{
 			try
 			{
-				key = LocationToKey(loc);
+				key = LocationToKey(loc, true);
 				key.SetValue(name, value);
 			}
 			finally	
@@ -79,14 +83,18 @@ namespace utils.helpers
 
 		public static void SetValue(RegistryLocation loc, string subKey, string name, object value)
 		{
+			RegistryKey parent = null;
 			try
 			{
-				key = GetSubKey(LocationToKey(loc),subKey,true);
+				parent = LocationToKey(loc, true);
+				key = GetSubKey(parent,subKey,true);
 				key.SetValue(name, value);
 			}
 			finally
 			{
 				key.Close();	
+				if(parent!=null)
+					parent.Close();
 			}
 		}
 
@@ -95,7 +103,7 @@ namespace utils.helpers
 		{
 			try
 			{
-				key = LocationToKey(loc);				
+				key = LocationToKey(loc, true);				
 				key.DeleteValue(name, false);
 			}
 			finally
@@ -105,26 +113,36 @@ namespace utils.helpers
 		}	
 		public static void DeleteValue(RegistryLocation loc, string subKey,string name)
 		{
+			RegistryKey parent = null;
 			try
 			{
-				key = GetSubKey(LocationToKey(loc),subKey,false);				
-				key.DeleteValue(name, false);
+				parent = LocationToKey(loc, true);
+				key = GetSubKey(parent,subKey,false);				
+				// A sub-key that does not exist holds no value to delete.
+				if(key!=null)
+					key.DeleteValue(name, false);
 			}
 			finally
 			{
-				key.Close();	
+				if(key!=null)
+					key.Close();	
+				if(parent!=null)
+					parent.Close();
 			}
 		}
 
 
 
-		private static RegistryKey LocationToKey(RegistryLocation loc)
+		/// <summary>
+		/// The machine key is opened writable only to write, as only an administrator may.
+		/// </summary>
+		private static RegistryKey LocationToKey(RegistryLocation loc, bool writable)
 		{
 			RegistryKey key=null;
 			switch (loc)
 			{
 				case RegistryLocation.Machine:
-					key = GetSubKey(Registry.LocalMachine,KEY_LEAFCLIENT,true);									
+					key = writable ? GetSubKey(Registry.LocalMachine,KEY_LEAFCLIENT,true) : Registry.LocalMachine.OpenSubKey(KEY_LEAFCLIENT);
 					break;
 				case RegistryLocation.User:					
 					key = GetSubKey(Registry.CurrentUser,KEY_LEAFCLIENT,true);
@@ -144,9 +162,9 @@ namespace utils.helpers
 			if(reg_key==null)
 			{
 				if(create)
-					key.CreateSubKey(subkey);
+					reg_key = key.CreateSubKey(subkey);
 			}
-			return key.OpenSubKey(subkey,true);			
+			return reg_key;			
 
 		}
 

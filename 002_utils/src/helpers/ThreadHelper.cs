@@ -81,7 +81,7 @@ namespace utils.helpers
         #region timer__Tick
         /// <summary>
         /// When the lifetime check is on, each tick either aborts the thread or adds 100 to
-        /// lifeTime_.
+        /// durationLife_.
         /// </summary>
         private void timer__Tick(object sender, System.EventArgs e)
         {
@@ -90,7 +90,7 @@ namespace utils.helpers
                 if (durationLife_ > lifeTime_)
                     thread_.Abort();
                 else
-                    lifeTime_ += 100;	
+                    durationLife_ += 100;	
             }
         }
         #endregion // timer__Tick

@@ -112,10 +112,10 @@ namespace utils.helpers
         private static extern int GetAdaptersInfo( IntPtr pAdapterInfo, ref long pBufOutLen);
 
         /// <summary>
-        /// These two MPR imports are declared with CharSet.Ansi and take char arrays, while the
-        /// server name is marshalled as LPWStr.
+        /// These two MPR imports take wide strings: the char arrays as Unicode, the server name as
+        /// LPWStr.
         /// </summary>
-        [DllImport(MPRAPI32, CharSet = CharSet.Ansi)]
+        [DllImport(MPRAPI32, CharSet = CharSet.Unicode)]
         private static extern int MprConfigGetFriendlyName(IntPtr phMprConfig, char[] pszGuidName,
             char[] pszBuffer,  int dwBufferSize);
         [DllImport(MPRAPI32, CharSet = CharSet.Ansi)]

@@ -83,7 +83,7 @@ namespace utils.helpers
 
 		/// <summary>
 		/// Uses the first existing "&lt;assembly&gt;.&lt;ext&gt;" file; when none exists, falls
-		/// back to the CodeBase name with the "config" extension.
+		/// back to the assembly's path with the "config" extension.
 		/// </summary>
 		public static void Write(Assembly a, Hashtable config)
 		{
@@ -100,9 +100,8 @@ namespace utils.helpers
 			{
 				// FileMode.Create truncates an existing file, so a failure during writing leaves
 				// it partly written.
-				FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write);
-				Write(fs, config);
-				fs.Close();
+				using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write))
+					Write(fs, config);
 
 			}
 			catch(Exception ex)
@@ -173,7 +172,7 @@ namespace utils.helpers
 
 		public static string GetDefaultPathFromAssembly(Assembly a)
 		{
-			return string.Format( "{0}.{1}", a.GetName().CodeBase, kValidExtensions[0]);
+			return string.Format( "{0}.{1}", a.Location, kValidExtensions[0]);
 		}
 
 	}
