@@ -71,6 +71,7 @@ namespace ShareManager.p2p.Share
 		public void fromXml(string xmlstring) 
 		{					
 			XmlDocument xmlDoc = new XmlDocument();				
+			xmlDoc.XmlResolver = null;
 			xmlDoc.LoadXml(xmlstring);
 			XmlNodeList iList = xmlDoc.GetElementsByTagName("Allow");				
 			for(int i=0;i<iList.Count;i++) 
@@ -104,6 +105,7 @@ namespace ShareManager.p2p.Share
 		public void fromXmlExt(string xmlstring) 
 		{					
 			XmlDocument xmlDoc = new XmlDocument();				
+			xmlDoc.XmlResolver = null;
 			xmlDoc.LoadXml(xmlstring);
 			XmlNodeList iList = xmlDoc.GetElementsByTagName("Allow");				
 			foreach(XmlNode xNode in iList)

@@ -161,6 +161,7 @@ namespace ShareManager.p2p.Share
 		public override void fromShareXml(string xmlString)
 		{
 			XmlDocument xml = new XmlDocument();
+			xml.XmlResolver = null;
 			xml.LoadXml(xmlString);
 			XmlElement root = xml.DocumentElement;
 			XmlNodeList xmlNodeList;

@@ -932,7 +932,7 @@ namespace ShareManager.p2p.Share
 			string netId = this.GetNetworkId(curArray);
 			string member = this.GetMember(curArray);
 
-			this.SetNewStateForClient(member, netId, false);
+			this.SetNewStateForClient(userId, netId, member, false);
 
 			//Notify upper level.
 			Hashtable hash = new Hashtable();
@@ -955,7 +955,7 @@ namespace ShareManager.p2p.Share
 			string netId = this.GetNetworkId(curArray);
 			string member = this.GetMember(curArray);
 
-			this.SetNewStateForClient(member, netId, true);
+			this.SetNewStateForClient(userId, netId, member, true);
 
 			//Notify upper level.
 			Hashtable hash = new Hashtable();
@@ -989,7 +989,7 @@ namespace ShareManager.p2p.Share
 				}			
 		}
 
-		private void SetNewStateForClient(string userId, string netId, bool isConn)
+		private void SetNewStateForClient(string userId, string netId, string member, bool isConn)
 		{
 			if(remShares[userId] != null)
 				foreach(IShare share in (ShareCollection)remShares[userId])
@@ -997,9 +997,9 @@ namespace ShareManager.p2p.Share
 					if(share.NetId == netId && share.ShareType == (int)ShareTypes.XBOX)
 					{
 						if(isConn)
-							share.ExtContacts[userId] = 1;
+							share.ExtContacts[member] = 1;
 						else
-							share.ExtContacts[userId] = null;
+							share.ExtContacts[member] = null;
 					}
 				}							
 		}
@@ -1045,7 +1045,9 @@ namespace ShareManager.p2p.Share
 			string userId = this.GetUser(dataArray);
 			string netId = this.GetNetworkId(dataArray);
 
-			((Share)this.GetShares(netId, (int)ShareTypes.XBOX)[0]).Alist.SetValue(userId, null);
+			ShareCollection shs = this.GetShares(netId, (int)ShareTypes.XBOX);
+			if(shs.Count > 0)
+				((Share)shs[0]).Alist.SetValue(userId, null);
 
 			Hashtable hash = new Hashtable();
 			
@@ -1310,7 +1312,8 @@ namespace ShareManager.p2p.Share
 		{
 			for(int i = 0; i < dataArray.Length; i++)
 			{
-				string[] arrString = dataArray[i].Split('$');
+				// The body is the rest of the request, separators and all.
+				string[] arrString = string.Join("|", dataArray, i, dataArray.Length - i).Split(new char[] {'$'}, 2);
 				if(arrString[0] == "BODY")
 					return arrString[1];
 			}

@@ -162,6 +162,9 @@ namespace ShareManager.p2p.Share
 					
 					String request = String.Empty;
 					int readCount = 0;
+					// The peer writes UTF-8; a character split between two reads is kept whole.
+					Decoder utf8 = Encoding.UTF8.GetDecoder();
+					char[] chars = new char[readBuffer.Length];
 					do 
 					{
 						if(client == null || !client.IsConnected) 
@@ -171,7 +174,7 @@ namespace ShareManager.p2p.Share
 						// closed, which leaves the request empty. A request is read up to its
 						// closing CRLF, also when its rest arrives later.
 						readCount = client.GetStream().Read(readBuffer, 0, readBuffer.Length);
-						request += Encoding.ASCII.GetString(readBuffer, 0, readCount);
+						request += new String(chars, 0, utf8.GetChars(readBuffer, 0, readCount, chars, 0));
 					}
 					while(readCount > 0 && (client.GetStream().DataAvailable || !request.EndsWith("\r\n")));
 					
@@ -185,6 +188,8 @@ namespace ShareManager.p2p.Share
 			} 
 			catch 
 			{
+				// A failed read is reported as the peer closing the link.
+				VerifyConnection(String.Empty);
 			}
 		}
 

@@ -35,8 +35,8 @@ namespace Leaf.Tests
 
 			string env = "env HOME=" + Path.Combine(root, "home") + " MONO_REGISTRY_PATH=" + Path.Combine(root, "registry");
 			Shell("mkdir -p " + Path.Combine(root, "home") + "; " + env + " mono " + Path.Combine(bin, "LeafSetup.exe") + " " + root);
-			host = Process.Start(new ProcessStartInfo("ip", "netns exec leafpeer " + env + " mono PeerHost.exe")
-				{ WorkingDirectory = bin, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+			host = Process.Start(new ProcessStartInfo("ip", "netns exec leafpeer " + env + " LANG=C.UTF-8 mono PeerHost.exe")
+				{ WorkingDirectory = bin, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, StandardOutputEncoding = System.Text.Encoding.UTF8 });
 			Answer();
 		}
 

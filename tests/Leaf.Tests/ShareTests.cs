@@ -91,13 +91,14 @@ namespace Leaf.Tests
 		public void AFolderSharedWithTheMemberShowsUnderMeOnHisTreeUntilItIsRemoved()
 		{
 			string netId = Start("nina", "otto");
-			string docs = Folder("docs");
+			// A name beyond ASCII crosses the peer link whole.
+			string docs = Folder("döcs");
 			Form list = OpenShareDialog<FShareList>(netId, "nina", "btnFiles");
 			Session.Click(list, "btnAdd");
 			Form adding = session.Dialog<FShareEditor>();
 			Edit(adding, docs, "chlbHost");
 			session.Gone(adding);
-			Session.Until(() => peer.Ask("shares " + netId + " nina") == "View shared files(docs" + UNIQUE + ")");
+			Session.Until(() => peer.Ask("shares " + netId + " nina") == "View shared files(döcs" + UNIQUE + ")");
 
 			// Edit: write access.
 			SelectShare(list, docs);
@@ -148,6 +149,15 @@ namespace Leaf.Tests
 			session.Gone(editor);
 			Assert.Single(Shares(netId, other));
 			Assert.Equal("renamed" + UNIQUE, Shares(netId, other)[0].Name);
+
+			// Write access reaches the share under its new name.
+			SelectShare(list, other);
+			Session.Click(list, "btnEdit");
+			editor = session.Dialog<FShareEditor>();
+			Session.Set(editor, f => ((CheckBox)f.Controls.Find("chbReadWrite", true)[0]).Checked = true);
+			Edit(editor, null, "chlbHost");
+			session.Gone(editor);
+			Assert.True(((SHARE_INFO_2)NetApi32Helper.GetShareFolderList(null)["renamed" + UNIQUE]).shi2_readwrite);
 			Session.Click(list, "btnClose");
 			End();
 		}

@@ -348,8 +348,8 @@ namespace LeafShareContainer.ui
 		/// <param name="e">Event parameters.</param>
 		private void btnBrowse_Click(object sender, System.EventArgs e)
 		{
-			FolderBrowserDialog dlgBrowser = new FolderBrowserDialog();
-			
+			using (FolderBrowserDialog dlgBrowser = new FolderBrowserDialog())
+			{
 			dlgBrowser.Description = "Select the directory that you want to use as the share.";
 			dlgBrowser.ShowNewFolderButton = false;
 			dlgBrowser.RootFolder = System.Environment.SpecialFolder.Desktop;
@@ -357,6 +357,7 @@ namespace LeafShareContainer.ui
 
 			if(result == DialogResult.OK)
 				this.tbShared.Text = dlgBrowser.SelectedPath;
+			}
 		}
 		/// <summary>
 		/// Event of Done Button.
@@ -408,7 +409,8 @@ namespace LeafShareContainer.ui
 					// share's contacts.
 					SendNotify(this.selectNetwork.Contacts);
 					NetApi32Helper.SetSecurityAttr(tbShared.Text);
-					NetApi32Helper.SetPermissionsAttr(nameShare, chbReadWrite.Checked);
+					// The share's own name, which a taken name replaced when it was added.
+					NetApi32Helper.SetPermissionsAttr(each.Name, chbReadWrite.Checked);
 				}
 			}
 

@@ -337,6 +337,7 @@ namespace LeafShareContainer.ui
 			// caption.
 			frm.Text = string.Format("Folder share for {0} network", frm.selectNetwork.FullNetworkName);
 			frm.ShowDialog(parent);
+			SelectNetwork = frm.selectNetwork;
 		}
 	}
 }

@@ -193,13 +193,13 @@ namespace LeafShareContainer.ui
 			catch{}
 		}
 		/// <summary>
-		/// Rejects a name that contains any listed character: "a.b" fails and "docs" passes. An
-		/// empty name passes.
+		/// Rejects a blank name or one that contains any listed character: "a.b" fails and "docs"
+		/// passes.
 		/// </summary>
 		private bool ValidateName(string name)
 		{
 			char[] uic = ".\\/|,=*+[];:\"<>?".ToCharArray();
-			if(name.IndexOfAny(uic) != -1) return false;
+			if(name.Trim().Length == 0 || name.IndexOfAny(uic) != -1) return false;
 			else return true;
 		}
 	}
