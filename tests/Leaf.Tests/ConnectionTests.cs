@@ -188,6 +188,25 @@ namespace Leaf.Tests
 			End();
 		}
 
+		[Fact]
+		public void TheHistoryWindowListsOnlyWhatItsFilterAdmits()
+		{
+			DBConnection.Instance.SetHistoryFlag("kim", true);
+			session.OnUI(() =>
+			{
+				using (LeafMessenger.windows.HistoryForm history = new LeafMessenger.windows.HistoryForm(new MemberNode("kim", "kim", 0, 0), new MemberNode("lea", "lea", 0, 0)))
+				{
+					history.Show();
+					typeof(LeafMessenger.windows.HistoryForm).GetMethod("MessagesFilter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(history, new object[] { LeafMessenger.windows.FilterType.Incoming });
+					ListView list = history.Controls.Find("listView", true).OfType<ListView>().Single();
+					history.AddToHistory(DateTime.Now, "lea", "to kim");
+					history.AddToHistory(DateTime.Now, "kim", "to lea");
+					Assert.Equal(new[] { "to lea" }, list.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text));
+				}
+				return 0;
+			});
+		}
+
 		/// <summary>
 		/// A member without a running engine shows offline; one whose client does not know the
 		/// network refuses, which shows as an error and the status-bar warning.

@@ -77,6 +77,8 @@ namespace LeafMessenger.tools
 
 		public void Receive(IContact contact, string content)
 		{
+			// A message from a contact without an open window opens one.
+			if (openwins[contact.UserID] == null) Show(contact, false);
 			((MessengerForm)openwins[contact.UserID]).SetMessage(contact, content);
 		}
 

@@ -710,7 +710,8 @@ namespace LeafMessenger.windows
 
 			if (IsShowing)
 			{
-				if (fltype == FilterType.All || fltype == FilterType.Incoming)
+				// Shown when the filter admits its direction: incoming exactly when the partner sent it.
+				if (fltype == FilterType.All || fltype == (UserId == Partner.UserID ? FilterType.Incoming : FilterType.Outgoing))
 				{
 					ListViewItem item1 = new ListViewItem(new string[]
 						{

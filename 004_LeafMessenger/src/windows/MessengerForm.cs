@@ -202,6 +202,7 @@ namespace LeafMessenger.windows
 				{
 					components.Dispose();
 				}
+				historyDlg.Dispose();
 			}
 			
 			base.Dispose( disposing );
