@@ -156,7 +156,7 @@ namespace lnservinstaller
 				if(serviceController.Status == ServiceControllerStatus.Stopped || serviceController.Status == ServiceControllerStatus.StopPending)
 				{
 					serviceController.Start();
-					serviceController.WaitForStatus(ServiceControllerStatus.Running);
+					serviceController.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
 				}
 			}
 

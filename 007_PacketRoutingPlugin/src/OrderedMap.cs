@@ -15,8 +15,8 @@ namespace PacketRoutingPlugin
 		}
 		public void Put(object key,object val)
 		{
-			list.Add(val);
 			map.Add(key,val);
+			list.Add(val);
 		}
 		public int Count()
 		{

@@ -113,12 +113,14 @@ namespace PacketRoutingPlugin
 			Console.WriteLine("Getting devices");
 			deviceMap = new OrderedMap() ;
 			deviceList = dotnetWinpCap.FindAllDevs();
-			// FindAllDevs can return null on the first call; if the retry also returns null, the
-			// Count below throws.
+			// FindAllDevs can return null on the first call; if the retry also returns null, there
+			// is no adapter to route.
 			if(deviceList == null)
 			{
 				// one more time can fix, don't know why.
 				deviceList = dotnetWinpCap.FindAllDevs();
+				if(deviceList == null)
+					deviceList = new ArrayList();
 			}
 			Console.WriteLine("Got devices");
 			Console.WriteLine("deviceList count "+deviceList.Count);
