@@ -480,8 +480,9 @@ namespace client
 						result = false;
 					}
 
-					// Only a negative Init code counts as failure. Zero or positive is accepted.
-					if (code < 0)
+					// A missing manager or a negative Init code counts as failure. Zero or positive
+					// is accepted.
+					if (p2pmanager == null || code < 0)
                     {
 						result = false;
                     }

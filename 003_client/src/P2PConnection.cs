@@ -40,8 +40,15 @@ namespace ui
 			private object p2pConnect(object state)
 			{
 				OnStartThread();
-				p2pconnDelg.Invoke(parametrs,GetProgressHandler(),ref connError);
-				OnStopedThread();	
+				try
+				{
+					p2pconnDelg.Invoke(parametrs,GetProgressHandler(),ref connError);
+				}
+				finally
+				{
+					// Ends the attempt also when the delegate throws, so the lock is released.
+					OnStopedThread();	
+				}
 				return null;
 			}
 
@@ -76,15 +83,22 @@ namespace ui
 			private void OnStartThread()
 			{
 				// countThread is static and shared by every attempt. With two attempts, the count
-				// goes 1, 2, 1, 0: the lock is set at 1 and released at 0.
-				countThread++;				
-				if (countThread==1) LeafClientApp.Locker.P2PLocker.IsLocked=true;
+				// goes 1, 2, 1, 0: the lock is set at 1 and released at 0. The count and the lock
+				// change together under the lock's monitor.
+				lock (LeafClientApp.Locker.P2PLocker)
+				{
+					countThread++;				
+					if (countThread==1) LeafClientApp.Locker.P2PLocker.IsLocked=true;
+				}
 			}
 			
 			private void OnStopedThread()
 			{
-				countThread--;
-				if (countThread == 0) LeafClientApp.Locker.P2PLocker.IsLocked=false;
+				lock (LeafClientApp.Locker.P2PLocker)
+				{
+					countThread--;
+					if (countThread == 0) LeafClientApp.Locker.P2PLocker.IsLocked=false;
+				}
 				
 				parametrs.Clear();
 			}

@@ -6,6 +6,7 @@ using client;
 using client.CalmeTrovc;
 using client.services;
 using client.ui;
+using client.ui.controls;
 using client.ui.helpers;
 using client.ui.msgwindow;
 using DataModelBase.Beans;
@@ -249,6 +250,37 @@ namespace Leaf.Tests
 			Assert.Equal(new[] { "quin" }, lookup(new Contact { email = "QUIN@example.com" }));
 			Assert.Empty(lookup(new Contact { username = "nobody" }));
 			session.LogOut();
+		}
+
+		[Fact]
+		public void AMemberNodeComesBackFromSerializationWithItsTextAndMember()
+		{
+			ReallyP2PConnMap.AddUser("zoe", "Zoe", "Other");
+			try
+			{
+				var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+				var stream = new System.IO.MemoryStream();
+				formatter.Serialize(stream, new MemberNode("zoe", "zoe Other", 1, 2));
+				stream.Position = 0;
+				MemberNode copy = (MemberNode)formatter.Deserialize(stream);
+				Assert.Equal("zoe Other", copy.Text);
+				copy.VirtualConn.IsVirtualConn = true;
+				Assert.Equal(1, ReallyP2PConnMap.GetConn("zoe").CountVirtualP2PConn);
+			}
+			finally
+			{
+				ReallyP2PConnMap.RemoveUser("zoe");
+			}
+		}
+
+		[Fact]
+		public void ANetworkListWithoutDuplicatesTakesAnIdOnce()
+		{
+			var list = new client.ui.helpers.Collections.NetworkHelperCollection(false);
+			list.Add(new NetworkHelper("den", "1", StateMember.New));
+			list.Add(new NetworkHelper("den", "1", StateMember.New));
+			list.Insert(0, new NetworkHelper("den", "1", StateMember.New));
+			Assert.Single(list);
 		}
 	}
 }

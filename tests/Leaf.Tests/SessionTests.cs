@@ -66,6 +66,12 @@ namespace Leaf.Tests
 			Assert.Equal(Session.Password("rita"), next.Password);
 			Assert.True(next.AutoLogin);
 
+			// Without a stored password there is nothing to log in with.
+			DBConnection.Instance.RemoveUser("rita");
+			next = new LoginManager();
+			next.LoadRegistrySettings();
+			Assert.False(next.AutoLogin);
+
 			session.Form.LoginManager.OnChangeSettings("rita", Session.Password("rita"), false, false);
 			session.LogOut();
 			LeafRegistryHelper.AutoLogin = false;

@@ -32,8 +32,7 @@ namespace client.ui
 			if(lastUser != string.Empty)
 				rememberID = true;
 
-			// Becomes null when the last user has no stored entry, which keeps AutoLogin false
-			// only if that null is never compared as empty.
+			// Becomes null when the last user has no stored entry, which keeps AutoLogin false.
 			password = (string) userMap[LeafRegistryHelper.LastUser];
 
 			autoLogin = LeafRegistryHelper.AutoLogin;
@@ -112,7 +111,7 @@ namespace client.ui
 			{
 				// Auto-login needs the flag plus a non-empty user and password; for example a
 				// remembered ID with an empty password returns false.
-				return lastUser != string.Empty && password != string.Empty
+				return lastUser != string.Empty && !StringUtils.IsEmpty(password)
 					&& autoLogin == true;
 			}
 		}

@@ -518,6 +518,12 @@ namespace client.ui
 
 		private void UpdateProgressBar(bool full)
 		{
+			// The look-up's pool thread moves the bar through the form's thread.
+			if (InvokeRequired)
+			{
+				Invoke(new Action<bool>(UpdateProgressBar), full);
+				return;
+			}
 			if (!full)
 				this.prBar.PerformStep();
 			else
@@ -612,8 +618,7 @@ namespace client.ui
 				//check if local p2p node has been initialized
 				LeafClientApp.Locker.P2PLocker.Check();
 					
-				// This runs on a pool thread. Every control update after this point must go
-				// through Invoke.
+				// This runs on a pool thread. Every control update goes through Invoke.
 				lstht.AddRange(LeafClientApp.CalmeTroervice.lookupContacts(lcontact));
 				
 				this.UpdateProgressBar(false);

@@ -152,7 +152,7 @@ namespace client.ui
     /// </summary>
     ~MainForm()
     {
-      Dispose(true);
+      Dispose(false);
     }
 
     #endregion
@@ -888,7 +888,7 @@ namespace client.ui
 
     private void miHelp_About_Click(object sender, System.EventArgs e)
     {
-      client.ui.controls.AboutForm about = new client.ui.controls.AboutForm();
+      using (client.ui.controls.AboutForm about = new client.ui.controls.AboutForm())
 			about.ShowDialog(this);
     }
 

@@ -715,6 +715,7 @@ namespace client.ui
 
          SaveSettings();
       
+         this.DialogResult = DialogResult.OK;
          this.Close();
 		}
 

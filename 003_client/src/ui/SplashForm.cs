@@ -24,7 +24,7 @@ namespace client.ui
 		
 		~SplashForm()
 		{
-			Dispose();
+			Dispose(false);
 		}
 
 		protected override void Dispose(bool disposing)

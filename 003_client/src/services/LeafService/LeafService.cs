@@ -456,6 +456,7 @@ namespace client.services.LeafService
             try
             {
                 isBusy = true;
+                mtx.WaitOne();
                 userId = ConfigurationManager.GetLeafUserId(userId);
                 if (Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL && userId == ConfigurationManager.UserSettings.Name)
                 {
@@ -471,6 +472,7 @@ namespace client.services.LeafService
             }
             finally
             {
+                mtx.ReleaseMutex();
                 isBusy = false;
             }
 

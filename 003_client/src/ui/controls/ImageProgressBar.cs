@@ -27,6 +27,8 @@ namespace client.ui.controls
 				
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+				flashTimer.Dispose();
 			base.Dispose(disposing);
 		}						
 		
@@ -113,6 +115,8 @@ namespace client.ui.controls
 
 		private void flashTimer_Tick(object sender, System.EventArgs e)
 		{
+			// Nothing flashes before an image is appended.
+			if (this.pboxList.Count == 0) return;
 			if (tickIndex == this.pboxList.Count)
 			{
 				tickIndex = 0;
@@ -220,6 +224,8 @@ namespace client.ui.controls
 			Bitmap disabledBitmap = Bitmap.FromFile(disabled) as Bitmap;
 			if (!(enabledBitmap.Size.Equals(disabledBitmap.Size)))
 			{
+				enabledBitmap.Dispose();
+				disabledBitmap.Dispose();
 				throw new ArgumentException("Images must be have same dimensions");
 			}
 

@@ -81,12 +81,11 @@ namespace client.ui.controls
         }
 
         /// <summary>
-        /// The finalizer calls Dispose(true) because Dispose(true) is what unsubscribes the
-        /// handlers.
+        /// The finalizer releases no controls: they belong to the thread that made them.
         /// </summary>
         ~MainPanel()
         {
-            Dispose(true);
+            Dispose(false);
         }
 
         #endregion Construction
@@ -346,9 +345,9 @@ namespace client.ui.controls
             this.miCon_Connect.Click -= new System.EventHandler(this.miCon_Connect_Click);
 
 			this.statusBar.DoubleClick -= new System.EventHandler(this.statusBar_DoubleClick);
-			this.statusBar.MouseMove -= new System.Windows.Forms.MouseEventHandler(this.statusBar_MouseDown);
+			this.statusBar.MouseDown -= new System.Windows.Forms.MouseEventHandler(this.statusBar_MouseDown);
        
-			base.Dispose( true );
+			base.Dispose( disposing );
 		}
 		#endregion
         
@@ -710,9 +709,10 @@ namespace client.ui.controls
                 return;
             }
 
-            if (cont != null && cont.Status == Convert.ToInt32(NETSTATUS.ONLINE) && cont.InviteStatus == Convert.ToInt32(CONTSTATUS.ACCEPT) && cont.UserID != DEFAULTID.DefMember)
+            if (cont != null)
             {
-                cont.VirtualConn.ConnTask = P2PCONN_TASK.More;
+                if (cont.Status == Convert.ToInt32(NETSTATUS.ONLINE) && cont.InviteStatus == Convert.ToInt32(CONTSTATUS.ACCEPT) && cont.UserID != DEFAULTID.DefMember)
+                    cont.VirtualConn.ConnTask = P2PCONN_TASK.More;
                 return;
             }
 

@@ -79,7 +79,7 @@ namespace client.ui.controls
 			virtualConn = new VirtualP2PConn(userID);
 		}
 
-		protected MemberNode(SerializationInfo info, StreamingContext context)
+		protected MemberNode(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
 			userID = info.GetString("UserID");
 			firstName = info.GetString("FirstName");
@@ -423,6 +423,8 @@ namespace client.ui.controls
 
 		public void GetObjectData(SerializationInfo info, StreamingContext context)
 		{
+			// The node's own text and images first, as TreeNode writes them.
+			Serialize(info, context);
 			info.AddValue("UserID", UserID);
 			info.AddValue("FirstName", FirstName);
 			info.AddValue("LastName", LastName);

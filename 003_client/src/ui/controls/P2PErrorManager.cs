@@ -45,15 +45,15 @@ namespace client.ui.controls
 
 		public static string GetStringErrors()
 		{
-			// Example: errors "a" and "b" give "Error code: a, b ."; with no errors the prefix
-			// loses its last two characters instead.
+			// Example: errors "a" and "b" give "Error code: a, b ."; with no errors "Error code:  .".
 			StringBuilder sb = new StringBuilder("Error code: ");
 			foreach (string error in errors)
 			{
 				sb.Append(error);
 				sb.Append(", ");
 			}
-			sb.Length -= 2;
+			if (errors.Count > 0)
+				sb.Length -= 2;
 			return sb.Append(" .").ToString();
 		}
 

@@ -405,6 +405,10 @@ namespace client.ui.controls
 						this.EnablePanel(false, false, false);
 					}
 				}
+				else
+				{
+					this.EnablePanel(false, false, false);
+				}
 			}
 		}
 

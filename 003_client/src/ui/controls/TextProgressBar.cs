@@ -27,11 +27,13 @@ namespace client.ui.controls
 
 		~TextProgressBar()
 		{
-			this.Dispose();
+			this.Dispose(false);
 		}
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+				flashTimer.Dispose();
 			base.Dispose(disposing);
 		}
 

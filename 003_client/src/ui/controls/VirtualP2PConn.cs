@@ -25,7 +25,7 @@ namespace client.ui.controls
 
 		protected VirtualP2PConn(SerializationInfo info, StreamingContext context)
 		{
-			// Only the flag is restored, so userId stays empty after deserializing.
+			userId = info.GetString("UserId");
 			isVrtConn = info.GetBoolean("IsVirtualConn");
 		}
 
@@ -120,6 +120,7 @@ namespace client.ui.controls
 
 		public void GetObjectData(SerializationInfo info, StreamingContext context)
 		{
+			info.AddValue("UserId", userId);
 			info.AddValue("IsVirtualConn", IsVirtualConn.ToString());
 		}
 		#endregion

@@ -96,15 +96,16 @@ namespace client.ui.controls
 		/// </summary>
 		public void VerifyListUser()
 		{
-			foreach (IShare share in GetRemoteShares())
+			ShareCollection shares = GetRemoteShares();
 			{
-				// The owner is skipped so his rule survives while members missing from a share are
-				// reset.
+				// The owner is skipped so his rule survives while members missing from every share
+				// are reset; without a share nobody is.
 				foreach (string userId in LeafShareContainer.SCManager.GetUserList(network.NetID))
 				{
-					if (userId == network.NetworkOwner) continue;
+					if (userId == network.NetworkOwner || shares.Count == 0) continue;
 					bool exist = false;
 
+					foreach (IShare share in shares)
 					foreach (string key in share.Contacts)
 					{
 						if (userId == key)

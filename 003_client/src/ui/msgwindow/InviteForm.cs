@@ -437,6 +437,8 @@ namespace client.ui.msgwindow
                 // Gives focus back to the parent after the modal dialog closes.
                 parent.Activate();
             }
+            else
+                frm.Dispose();
 
 			return result;
         }

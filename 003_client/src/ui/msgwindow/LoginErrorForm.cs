@@ -205,8 +205,8 @@ namespace client.ui.msgwindow
         /// <returns>the dialogresult</returns>
         public static DialogResult Show( IWin32Window parent, string text, string caption)
         {
-            LoginErrorForm frm = new LoginErrorForm();
-
+            using (LoginErrorForm frm = new LoginErrorForm())
+            {
             // A null caption throws here, so callers must pass a string, which may be empty.
             if ( !caption.Equals(string.Empty)) frm.Text = caption;
 
@@ -220,6 +220,7 @@ namespace client.ui.msgwindow
                     return frm.ShowDialog(parent);
             }
             return frm.ShowDialog();
+            }
 
 
         }

@@ -26,7 +26,7 @@ namespace client.ui.helpers.Collections
 		{
 			// Duplicates are judged by the overridden IndexOf, which compares network IDs, so two
 			// distinct objects with equal IDs count as the same network.
-			if ( !_AllowDuplicates && _Items.IndexOf ( obj ) != -1 )
+			if ( !_AllowDuplicates && IndexOf ( obj ) != -1 )
 				return ;
 			
 			base.Add ( obj ); 
@@ -53,7 +53,7 @@ namespace client.ui.helpers.Collections
 		{
 			// When duplicates are barred, an insert of a network already present is silently
 			// ignored and the index is not used.
-			if ( !_AllowDuplicates && _Items.IndexOf ( obj ) != -1 )
+			if ( !_AllowDuplicates && IndexOf ( obj ) != -1 )
 				return ;
 			
 			base.Insert ( index , obj ); 
