@@ -350,13 +350,13 @@ namespace LeafShareContainer.ui
 		{
 			using (FolderBrowserDialog dlgBrowser = new FolderBrowserDialog())
 			{
-			dlgBrowser.Description = "Select the directory that you want to use as the share.";
-			dlgBrowser.ShowNewFolderButton = false;
-			dlgBrowser.RootFolder = System.Environment.SpecialFolder.Desktop;
-			DialogResult result = dlgBrowser.ShowDialog(this);
+				dlgBrowser.Description = "Select the directory that you want to use as the share.";
+				dlgBrowser.ShowNewFolderButton = false;
+				dlgBrowser.RootFolder = System.Environment.SpecialFolder.Desktop;
+				DialogResult result = dlgBrowser.ShowDialog(this);
 
-			if(result == DialogResult.OK)
-				this.tbShared.Text = dlgBrowser.SelectedPath;
+				if(result == DialogResult.OK)
+					this.tbShared.Text = dlgBrowser.SelectedPath;
 			}
 		}
 		/// <summary>

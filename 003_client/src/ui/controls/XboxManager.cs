@@ -96,16 +96,19 @@ namespace client.ui.controls
 		/// </summary>
 		public void VerifyListUser()
 		{
+			// Without a share nobody is reset.
 			ShareCollection shares = GetRemoteShares();
-			{
-				// The owner is skipped so his rule survives while members missing from every share
-				// are reset; without a share nobody is.
-				foreach (string userId in LeafShareContainer.SCManager.GetUserList(network.NetID))
-				{
-					if (userId == network.NetworkOwner || shares.Count == 0) continue;
-					bool exist = false;
+			if (shares.Count == 0) return;
 
-					foreach (IShare share in shares)
+			// The owner is skipped so his rule survives while members missing from every share are
+			// reset.
+			foreach (string userId in LeafShareContainer.SCManager.GetUserList(network.NetID))
+			{
+				if (userId == network.NetworkOwner) continue;
+				bool exist = false;
+
+				foreach (IShare share in shares)
+				{
 					foreach (string key in share.Contacts)
 					{
 						if (userId == key)
@@ -113,13 +116,13 @@ namespace client.ui.controls
 							exist = true;
 						}
 					}
+				}
 
-					// если пользователь в списке не существует то отключаем 
-					// фильтрацию для него если она была активирована
-					if (!exist)
-					{
-						LeafShareContainer.SCManager.SetXBoxRule(userId, network.NetID, false, true, null);
-					}
+				// если пользователь в списке не существует то отключаем 
+				// фильтрацию для него если она была активирована
+				if (!exist)
+				{
+					LeafShareContainer.SCManager.SetXBoxRule(userId, network.NetID, false, true, null);
 				}
 			}
 		}

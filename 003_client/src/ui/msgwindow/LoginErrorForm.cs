@@ -207,19 +207,19 @@ namespace client.ui.msgwindow
         {
             using (LoginErrorForm frm = new LoginErrorForm())
             {
-            // A null caption throws here, so callers must pass a string, which may be empty.
-            if ( !caption.Equals(string.Empty)) frm.Text = caption;
+                // A null caption throws here, so callers must pass a string, which may be empty.
+                if ( !caption.Equals(string.Empty)) frm.Text = caption;
 
-            frm.lblErrorMessage.Text = text;
+                frm.lblErrorMessage.Text = text;
 
-            // A hidden parent, or none, gives an ownerless modal dialog. The parent must be a
-            // Control, or the cast throws.
-            if (parent!=null) 
-            {
-                if (((Control)parent).Visible)
-                    return frm.ShowDialog(parent);
-            }
-            return frm.ShowDialog();
+                // A hidden parent, or none, gives an ownerless modal dialog. The parent must be a
+                // Control, or the cast throws.
+                if (parent!=null) 
+                {
+                    if (((Control)parent).Visible)
+                        return frm.ShowDialog(parent);
+                }
+                return frm.ShowDialog();
             }
 
 
