@@ -218,7 +218,7 @@ namespace client
 						// null. Dispose swallows the exception from Destroy.
 						using (AppUpdateManager appManager = new AppUpdateManager())
 						{
-							if (appManager.CheckVersion(LeafClientApp.MainWindow, false, Options.WebProxy) == UpdateState.UpdateCancel)
+							if (appManager.CheckVersion(LeafClientApp.MainWindow, false, Options.WebProxy) == UpdateState.CRITICAL)
 								return;
 						}
 					
@@ -239,7 +239,7 @@ namespace client
 				// The dialog owner is MainWindow, which may still be the splash form or null at
 				// this point.
 				cfg.ToConsole(ex.StackTrace);
-				utils.controls.MessageForm.Show(LeafClientApp.MainWindow, ex.Message, ConfigurationManager.GetString("DEFAULT_CAPTION"), utils.controls.TypeIcon.Error);
+				utils.controls.MessageForm.Show(LeafClientApp.MainWindow, ex.Message, ConfigurationManager.GetString("DEFAULT_CAPTION"), utils.controls.TypeIcon.ERROR);
 			}
 			finally
 			{
@@ -518,7 +518,7 @@ namespace client
 					           ConfigurationManager.GetString( "P2PINIT_ERROR"),
 							   detail,
 					           ConfigurationManager.GetString( "DEFAULT_CAPTION"),
-					           utils.controls.TypeIcon.Error);
+					           utils.controls.TypeIcon.ERROR);
 			}
 			
 			return result;

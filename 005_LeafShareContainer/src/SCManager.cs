@@ -26,7 +26,7 @@ namespace LeafShareContainer
 
 		static SCManager()
 		{
-			PLUGINS[TypeOfShare.Xbox] = "PacketRoutingPlugin";
+			PLUGINS[TypeOfShare.Game] = "PacketRoutingPlugin";
 		}
 
 		public static global::ShareManager.p2p.Share.ShareManager ShareManager
@@ -137,18 +137,18 @@ namespace LeafShareContainer
 
 		public static void SetVpnRule(string userId, string netId, bool enable, bool indirection)
 		{
-			foreach (Share share in shareManager.GetShares(netId, (int)TypeOfShare.Media))
-				SetRule(TypeOfShare.Media, userId, enable, indirection, share);
+			foreach (Share share in shareManager.GetShares(netId, (int)TypeOfShare.Video))
+				SetRule(TypeOfShare.Video, userId, enable, indirection, share);
 		}
 
 		public static void SetXBoxRule(string userId, bool enable, bool indirection, IShare share)
 		{
-			SetRule(TypeOfShare.Xbox, userId, enable, indirection, (Share)share);
+			SetRule(TypeOfShare.Game, userId, enable, indirection, (Share)share);
 		}
 
 		public static void SetXBoxRule(string userId, string netId, bool enable, bool indirection, IShare share)
 		{
-			SetRule(TypeOfShare.Xbox, userId, enable, indirection, (Share)share);
+			SetRule(TypeOfShare.Game, userId, enable, indirection, (Share)share);
 		}
 
 		private static void SetRule(TypeOfShare type, string userId, bool enable, bool indirection, Share share)

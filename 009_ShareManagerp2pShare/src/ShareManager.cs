@@ -89,7 +89,7 @@ namespace ShareManager.p2p.Share
 
 						for(int f = 0 ; f < filesPath.Length ; f++)
 						{
-							if(((int)ShareTypes.AUDIO_VIDEO).ToString() == this.GetNameFolder(folders[i]))
+							if(((int)ShareTypes.SharedFolder).ToString() == this.GetNameFolder(folders[i]))
 								share = new FileShare();
 							else if( ((int)ShareTypes.XBOX).ToString() == this.GetNameFolder(folders[i]))
 								share = new XboxShare();
@@ -879,7 +879,7 @@ namespace ShareManager.p2p.Share
 			body = body[1].Split('+');
 			string type = GetType(body);
 
-			if(((int)ShareTypes.AUDIO_VIDEO).ToString() == type)
+			if(((int)ShareTypes.SharedFolder).ToString() == type)
 				remshare = new FileShare();
 			else if(((int)ShareTypes.XBOX).ToString() == type)
 				remshare = new XboxShare();
@@ -1119,7 +1119,7 @@ namespace ShareManager.p2p.Share
 					return false;
                 
 				IContact contact = net.SyncContacts.GetObjectById(userId);
-				if(contact == null || contact.Status == (int)ContactStatuses.OFFLINE || contact.InviteStatus == (int)InviteStatuses.INVITED)
+				if(contact == null || contact.Status == (int)NETSTATUS.OFFLINE || contact.InviteStatus == (int)CONTSTATUS.INVITE)
 					return false;
                 
 				return true;

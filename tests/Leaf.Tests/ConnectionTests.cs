@@ -233,7 +233,7 @@ namespace Leaf.Tests
 			Session.Until(() => Member(id, "lars") != null && Member(id, "mona") != null);
 			Connect(id, true);
 			Session.Until(() => MemberText(id, "mona") == "mona Off [offline]");
-			Session.Until(() => Member(id, "lars") != null && Member(id, "lars").VirtualConn.ConnStatus == P2PCONN_STATUS.Error);
+			Session.Until(() => Member(id, "lars") != null && Member(id, "lars").VirtualConn.ConnStatus == P2PCONN_STATUS.ERROR);
 			StatusBarPanel warning = (StatusBarPanel)typeof(MainPanel).GetField("stbPnlPicture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session.Form.Data);
 			Session.Until(() => session.OnUI(() => warning.Icon != null));
 			End();

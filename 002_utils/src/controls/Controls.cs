@@ -27,12 +27,7 @@ namespace utils.controls
         WARNING,
         MESSAGE,
         QUESTION,
-        NONE,
-        Error = ERROR,
-        Warning = WARNING,
-        Information = MESSAGE,
-        INFORMATION = MESSAGE,
-        Question = QUESTION
+        NONE
     }
     #endregion
 

@@ -24,16 +24,13 @@ namespace utils.helpers
 	}
 
 	/// <summary>
-	/// Outcome of AppUpdateManager.CheckVersion. Updated means no newer version; UpdateCancel and
-	/// Finish mean an update was started, so the program does not go on.
+	/// Outcome of AppUpdateManager.CheckVersion. NOTHING means no newer version; CRITICAL means an
+	/// update was started, so the program does not go on; VALID means an offer was declined.
 	/// </summary>
 	public enum UpdateState
 	{
 		NOTHING = 0,
-		Updated = NOTHING,
 		CRITICAL = 1,
-		UpdateCancel = CRITICAL,
-		Finish = CRITICAL,
 		VALID = 2
 	}
 

@@ -381,7 +381,7 @@ namespace client.ui
 				MessageForm.Show(this,
 					ConfigurationManager.GetString("ERR_TB_ID_OR_PASSWORD"),
 					ConfigurationManager.GetString("CAPTION_TB_ID_OR_PASSWORD"),
-					TypeIcon.Warning);
+					TypeIcon.WARNING);
 				cbUserName.Focus();
 				return false;
 			}

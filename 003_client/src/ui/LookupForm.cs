@@ -426,7 +426,7 @@ namespace client.ui
 				if (!ConfigurationManager.Constraint.VerifyEmail(tbEmail.Text))
 				{
 					this.UpdateTabPage(LookUpPage.Email);
-					MessageForm.Show(this, ConfigurationManager.GetString("REGISTRATION_DLG_ERR_EMAIL_FORMAT", "Email" ),ConfigurationManager.GetString("MSGBOX_CAPTION_VALIDATE"),TypeIcon.Warning);
+					MessageForm.Show(this, ConfigurationManager.GetString("REGISTRATION_DLG_ERR_EMAIL_FORMAT", "Email" ),ConfigurationManager.GetString("MSGBOX_CAPTION_VALIDATE"),TypeIcon.WARNING);
 					return;
 				}
 				
@@ -601,7 +601,7 @@ namespace client.ui
 		#region Methods to show form and do asynchronous updates
 		private void ShowMessageWindow(Object param)
 		{
-			ConnectionErrorForm.Show( this, ConfigurationManager.GetString("WEB_CONNECTION_ERROR"), null, ConfigurationManager.GetString("CONNECTION_ERROR_CAPTION"), TypeIcon.Warning );	
+			ConnectionErrorForm.Show( this, ConfigurationManager.GetString("WEB_CONNECTION_ERROR"), null, ConfigurationManager.GetString("CONNECTION_ERROR_CAPTION"), TypeIcon.WARNING );	
 		}
 	
 		//start searching at web service

@@ -13,9 +13,7 @@ namespace client.ui
     {
         Login,     
         Main,
-        None,
-        LogIn = Login,
-        NORMAL = Login
+        None
     }
 
     /// <summary>

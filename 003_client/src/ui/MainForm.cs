@@ -598,7 +598,7 @@ namespace client.ui
       // false.
       if (EnabledImages.Count == 0 || DesabledImages.Count == 0 || (DesabledImages.Count > 0 && EnabledImages.Count != DesabledImages.Count))
       { 
-        MessageForm.Show(LeafClientApp.MainWindow, "It isn't possible to load resources", "Leaf Client", TypeIcon.Error);
+        MessageForm.Show(LeafClientApp.MainWindow, "It isn't possible to load resources", "Leaf Client", TypeIcon.ERROR);
         return null;
       }
 
@@ -872,14 +872,14 @@ namespace client.ui
       {
         UpdateState state = appManager.CheckVersion(this, false, client.ui.helpers.Options.WebProxy);
 
-        // Updated means no newer version was found. Finish closes the form directly, without going
+        // NOTHING means no newer version was found. CRITICAL closes the form directly, without going
         // through PreLogOut.
-        if (state == UpdateState.Updated)
+        if (state == UpdateState.NOTHING)
         {
-          MessageForm.Show(this, ConfigurationManager.GetString("MESSAGE_NO_UPDATE"), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.Information);
+          MessageForm.Show(this, ConfigurationManager.GetString("MESSAGE_NO_UPDATE"), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.MESSAGE);
         }
 
-        if (state == UpdateState.Finish)
+        if (state == UpdateState.CRITICAL)
         {
           this.Close();
         }
@@ -1148,7 +1148,7 @@ namespace client.ui
         this,
         ConfigurationManager.GetString("APP_INIT_ERROR"), 
         ConfigurationManager.GetString("DEFAULT_CAPTION"), 
-        TypeIcon.Question,
+        TypeIcon.QUESTION,
         new string[] { "Restart Application", "Quit" }) == DialogResult.Yes)
       {
         LeafClientApp.IsRestartApp = true;
@@ -1470,7 +1470,7 @@ namespace client.ui
       client.services.LeafService.LeafService.NotifyLocker(false);
       LeafClientApp.Locker.LoginLocker.Notify();
 
-      DialogResult drRes = ConnectionErrorForm.Show(this, ConfigurationManager.GetString("NET_CONNECTION_ERROR"), ConfigurationManager.GetString("CONNECTION_ERROR_CAPTION"), TypeIcon.Information);
+      DialogResult drRes = ConnectionErrorForm.Show(this, ConfigurationManager.GetString("NET_CONNECTION_ERROR"), ConfigurationManager.GetString("CONNECTION_ERROR_CAPTION"), TypeIcon.MESSAGE);
 
       if (drRes == DialogResult.OK)
       {

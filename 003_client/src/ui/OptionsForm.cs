@@ -658,7 +658,7 @@ namespace client.ui
 			// One message covers both bad cases. The field's Tag is passed as the name shown in
 			// the error text.
 			if(!retValue)
-				MessageForm.Show(this, ConfigurationManager.GetString("ERROR_VALUE",(string) txtBox.Tag), ConfigurationManager.GetString("MSGBOX_CAPTION_VALIDATE"), TypeIcon.Error);
+				MessageForm.Show(this, ConfigurationManager.GetString("ERROR_VALUE",(string) txtBox.Tag), ConfigurationManager.GetString("MSGBOX_CAPTION_VALIDATE"), TypeIcon.ERROR);
  
 			return retValue;
 		}
@@ -755,7 +755,7 @@ namespace client.ui
          // check means that clearing the Tag suppresses the notice rather than throwing on the
          // unboxing cast.
          if(((CheckBox)sender).Checked && ((CheckBox)sender).Tag != null && (bool)((CheckBox)sender).Tag)
-            MessageForm.Show(this, ConfigurationManager.GetString("ENABLE_PORT_FORWARDING"), ConfigurationManager.GetString("DEFAULT_CAPTION", "1.0.0.1"), TypeIcon.Information);
+            MessageForm.Show(this, ConfigurationManager.GetString("ENABLE_PORT_FORWARDING"), ConfigurationManager.GetString("DEFAULT_CAPTION", "1.0.0.1"), TypeIcon.MESSAGE);
             
          txtPort.Enabled = cbProtocol.Enabled = ((CheckBox)sender).Checked; 
       }

@@ -82,7 +82,7 @@ namespace client.ui
 
 			if (error != null)
 			{
-				MessageForm.Show(this, error, ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.Error);
+				MessageForm.Show(this, error, ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.ERROR);
 				return;
 			}
 

@@ -405,7 +405,7 @@ namespace client.ui
 				result = false;
 			}
 			if(!result)
-				MessageForm.Show(this, utilsHelpers.ConfigurationManager.GetString("ERROR_VALUE", (string)txtBox.Tag), utilsHelpers.ConfigurationManager.GetString("MSGBOX_CAPTION_VALIDATE"),TypeIcon.Error);
+				MessageForm.Show(this, utilsHelpers.ConfigurationManager.GetString("ERROR_VALUE", (string)txtBox.Tag), utilsHelpers.ConfigurationManager.GetString("MSGBOX_CAPTION_VALIDATE"),TypeIcon.ERROR);
 			return result;
 		}
 

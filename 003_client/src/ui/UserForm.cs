@@ -141,7 +141,7 @@ namespace client.ui
 			{
 				if (StringUtils.IsEmpty(tbFirst.Text.Trim()))
 				{
-					MessageForm.Show(this, ConfigurationManager.GetString("ERROR_VALUE", "Network name"), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.Error);
+					MessageForm.Show(this, ConfigurationManager.GetString("ERROR_VALUE", "Network name"), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.ERROR);
 					return;
 				}
 				new UserManager().CreateNetworkThread(tbFirst.Text.Trim());
@@ -202,7 +202,7 @@ namespace client.ui
 			catch (Exception ex)
 			{
 				ConfigurationManager.ToConsole("Inviting a member threw exception - {0}", ex.Message);
-				MessageForm.Show(this, ex.Message, ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.Error);
+				MessageForm.Show(this, ex.Message, ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.ERROR);
 			}
 			return false;
 		}

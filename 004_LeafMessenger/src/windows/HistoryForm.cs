@@ -752,7 +752,7 @@ namespace LeafMessenger.windows
 					this,
 					ConfigurationManager.GetString("MESSAGE_BIG_DBSIZE"),
 					ConfigurationManager.GetString("DEFAULT_CAPTION"),
-					TypeIcon.Warning);
+					TypeIcon.WARNING);
 			}
 
 			EnableSaveMenu();

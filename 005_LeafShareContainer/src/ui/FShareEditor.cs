@@ -421,13 +421,13 @@ namespace LeafShareContainer.ui
 				foreach (Share each in SCManager.ShareManager.GetShares())
 				if(each.NetId == selectNetwork.NetID && each.Path == tbShared.Text)
 				{
-					MessageForm.Show(this, ConfigurationManager.GetString("SHARE_ALREADY_EXIST_CURR_NET"), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.INFORMATION);
+					MessageForm.Show(this, ConfigurationManager.GetString("SHARE_ALREADY_EXIST_CURR_NET"), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.MESSAGE);
 					ok = true;
 				}
 				foreach (Share each in SCManager.ShareManager.GetShares())
 				if(each.NetId != selectNetwork.NetID && each.Path == tbShared.Text && each.Type != (byte)TypeOfShareList.SHARE_PLUGIN)
 				{
-					MessageForm.Show(this, ConfigurationManager.GetString("SHARE_ALREADY_EXIST_OTHER_NET", each.Name, description, selectNetwork.NetworkName), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.INFORMATION);
+					MessageForm.Show(this, ConfigurationManager.GetString("SHARE_ALREADY_EXIST_OTHER_NET", each.Name, description, selectNetwork.NetworkName), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.MESSAGE);
 					ok = true;
 				}
 					
@@ -680,12 +680,12 @@ namespace LeafShareContainer.ui
 				// For these codes a specific message is shown, followed by the general error
 				// message.
 				if((NetError)2114 == netError)
-					MessageForm.Show(owner, ConfigurationManager.GetString("ERR_ADD_SHARE2", pathtofolder), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.INFORMATION);
+					MessageForm.Show(owner, ConfigurationManager.GetString("ERR_ADD_SHARE2", pathtofolder), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.MESSAGE);
 				else if((NetError)2116 == netError)
-					MessageForm.Show(owner, ConfigurationManager.GetString("ERR_ADD_SHARE3", pathtofolder), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.INFORMATION);
+					MessageForm.Show(owner, ConfigurationManager.GetString("ERR_ADD_SHARE3", pathtofolder), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.MESSAGE);
 				#endregion
 
-				MessageForm.Show(owner, ConfigurationManager.GetString("ERR_ADD_SHARE1", pathtofolder), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.INFORMATION);
+				MessageForm.Show(owner, ConfigurationManager.GetString("ERR_ADD_SHARE1", pathtofolder), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.MESSAGE);
 				return false;
 			}
 		}

@@ -160,7 +160,7 @@ namespace LeafShareContainer.ui
 			if(!ValidateName(txbName.Text))
 			{
 				// The form stays open after the warning, so the user can correct the name.
-				MessageForm.Show(this.Owner, ConfigurationManager.GetString("NEW_NAME_ERROR"), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.Warning);
+				MessageForm.Show(this.Owner, ConfigurationManager.GetString("NEW_NAME_ERROR"), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.WARNING);
 				txbName.Focus();
 			}
 			else

@@ -95,7 +95,7 @@ namespace client.services.LeafService
                 isBusy = true;
                 mtx.WaitOne();
                 userId = ConfigurationManager.GetLeafUserId(userId);
-                if (Kernel != null && Kernel.DISPLAY_MODE == DISPLAY_MODE.NORMAL)
+                if (Kernel != null && Kernel.DISPLAY_MODE == DISPLAY_MODE.Login)
                 {
                     foreach (UserInfo user in CreateUserList(friendids.Split(';')))
                         if (user.UserId == userId)
@@ -134,20 +134,20 @@ namespace client.services.LeafService
                 isBusy = true;
                 mtx.WaitOne();
                 userId = ConfigurationManager.GetLeafUserId(userId);
-                if (Kernel != null && Kernel.DISPLAY_MODE == DISPLAY_MODE.NORMAL)
+                if (Kernel != null && Kernel.DISPLAY_MODE == DISPLAY_MODE.Login)
                 {
                     bRet = LogInHelper(userId);
                     if (bRet)
                         CreateNetworkHelper(userId, friendsId);
                 }
-                else if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL && userId != ConfigurationManager.UserSettings.Name)
+                else if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.Login && userId != ConfigurationManager.UserSettings.Name)
                 {
                     LogOutHelper();
                     bRet = LogInHelper(userId);
                     if (bRet)
                         CreateNetworkHelper(userId, friendsId);
                 }
-                else if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL && userId == ConfigurationManager.UserSettings.Name)
+                else if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.Login && userId == ConfigurationManager.UserSettings.Name)
                 {
                     return true;
                 }
@@ -176,16 +176,16 @@ namespace client.services.LeafService
                 isBusy = true;
                 mtx.WaitOne();
                 userId = ConfigurationManager.GetLeafUserId(userId);
-                if (Kernel != null && Kernel.DISPLAY_MODE == DISPLAY_MODE.NORMAL)
+                if (Kernel != null && Kernel.DISPLAY_MODE == DISPLAY_MODE.Login)
                 {
                     bRet = LogInHelper(userId);
                 }
-                else if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL && userId != ConfigurationManager.UserSettings.Name)
+                else if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.Login && userId != ConfigurationManager.UserSettings.Name)
                 {
                     LogOutHelper();
                     bRet = LogInHelper(userId);
                 }
-                else if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL && userId == ConfigurationManager.UserSettings.Name)
+                else if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.Login && userId == ConfigurationManager.UserSettings.Name)
                 {
                     return true;
                 }
@@ -211,7 +211,7 @@ namespace client.services.LeafService
             {
                 isBusy = true;
                 mtx.WaitOne();
-                if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL)
+                if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.Login)
                 {
                     ConfigurationManager.ToConsole("Logout from user.");
                     LogOutHelper();
@@ -258,7 +258,7 @@ namespace client.services.LeafService
                 isBusy = true;
                 mtx.WaitOne();
                 userId = ConfigurationManager.GetLeafUserId(userId);
-                if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL)
+                if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.Login)
                 {
                     ConfigurationManager.ToConsole("p2p connection to owner of network {0}.", userId);
                     foreach (INetwork n in Kernel.Data.Networks)
@@ -286,7 +286,7 @@ namespace client.services.LeafService
                 isBusy = true;
                 mtx.WaitOne();
                 userId = ConfigurationManager.GetLeafUserId(userId);
-                if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL)
+                if (Kernel != null && Kernel.DISPLAY_MODE != DISPLAY_MODE.Login)
                 {
                     ConfigurationManager.ToConsole("p2p disconnection from owner of network - {0}.", userId);
                     foreach (INetwork n in Kernel.Data.Networks)
@@ -335,7 +335,7 @@ namespace client.services.LeafService
                 isBusy = true;
                 mtx.WaitOne();
                 userId = ConfigurationManager.GetLeafUserId(userId);
-                if (Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL && userId == ConfigurationManager.UserSettings.Name)
+                if (Kernel.DISPLAY_MODE != DISPLAY_MODE.Login && userId == ConfigurationManager.UserSettings.Name)
                 {
                     GameInfo game = new GameInfo(DBConnection.Instance.GetGameInfo(userId));
                     if (game.Name != string.Empty)
@@ -398,7 +398,7 @@ namespace client.services.LeafService
 
                 string[] sGameInfo = new string[3];
                 GameInfo gameinfo = new GameInfo();
-                if (Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL && userid == ConfigurationManager.UserSettings.Name)
+                if (Kernel.DISPLAY_MODE != DISPLAY_MODE.Login && userid == ConfigurationManager.UserSettings.Name)
                 {
                     if (userid == ownerid && Kernel.Data.FBNetworks.Count > 0)
                     {
@@ -458,7 +458,7 @@ namespace client.services.LeafService
                 isBusy = true;
                 mtx.WaitOne();
                 userId = ConfigurationManager.GetLeafUserId(userId);
-                if (Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL && userId == ConfigurationManager.UserSettings.Name)
+                if (Kernel.DISPLAY_MODE != DISPLAY_MODE.Login && userId == ConfigurationManager.UserSettings.Name)
                 {
                     foreach (INetwork n in Kernel.Data.Networks)
                         if (n.NetworkOwner == userId && n.NetworkName == ConfigurationManager.DefaultFBNetworkName)
@@ -488,7 +488,7 @@ namespace client.services.LeafService
             try
             {
                 userid = ConfigurationManager.GetLeafUserId(userid);
-                if (Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL)
+                if (Kernel.DISPLAY_MODE != DISPLAY_MODE.Login)
                 {
                     UserInfo user = new UserInfo(userid, fname, lname);
                     return (bool)new UserManager().AddMember(user);
@@ -536,7 +536,7 @@ namespace client.services.LeafService
             mtx.WaitOne();
             try
             {
-                if (Kernel.DISPLAY_MODE != DISPLAY_MODE.NORMAL)
+                if (Kernel.DISPLAY_MODE != DISPLAY_MODE.Login)
                 {
                     return CreateNetworkHelper(netName);
                 }

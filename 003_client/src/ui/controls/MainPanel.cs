@@ -380,7 +380,7 @@ namespace client.ui.controls
                 this.ResizeTabCtrl();
             }
 
-            if (((MainForm)Owner).DISPLAY_MODE == DISPLAY_MODE.LogIn)
+            if (((MainForm)Owner).DISPLAY_MODE == DISPLAY_MODE.Login)
             {
                 try
                 {
@@ -691,9 +691,9 @@ namespace client.ui.controls
         #region openp2p and closep2p connection
 
         /// <summary>
-        /// Marks members for connecting by setting their task to More. With a contact given, only
+        /// Marks members for connecting by setting their task to CONECT. With a contact given, only
         /// that online, accepted, real member is marked, and net.P2PConnected is not changed.
-        /// Without one, every eligible member not yet Established is marked and the network is
+        /// Without one, every eligible member not yet CONNECTED is marked and the network is
         /// flagged connected.
         /// </summary>
         private void Openp2pConnection(INetwork net, IContact cont)
@@ -703,7 +703,7 @@ namespace client.ui.controls
                 MessageForm.Show(Owner,
                                  ConfigurationManager.GetString("P2P_CONN_ERROR"),
                                  ConfigurationManager.GetString("DEFAULT_CAPTION"),
-                                 TypeIcon.Error);
+                                 TypeIcon.ERROR);
                 // Nothing is changed when the peer layer is down, so the network's connected flag
                 // keeps its value.
                 return;
@@ -712,7 +712,7 @@ namespace client.ui.controls
             if (cont != null)
             {
                 if (cont.Status == Convert.ToInt32(NETSTATUS.ONLINE) && cont.InviteStatus == Convert.ToInt32(CONTSTATUS.ACCEPT) && cont.UserID != DEFAULTID.DefMember)
-                    cont.VirtualConn.ConnTask = P2PCONN_TASK.More;
+                    cont.VirtualConn.ConnTask = P2PCONN_TASK.CONECT;
                 return;
             }
 
@@ -720,8 +720,8 @@ namespace client.ui.controls
             {
                 if (member.Status == Convert.ToInt32(NETSTATUS.ONLINE) && member.InviteStatus != Convert.ToInt32(CONTSTATUS.INVITE) && member.UserID != DEFAULTID.DefMember)
                 {
-                    if (member.VirtualConn.ConnState != P2PCONN_STATE.Established)
-                        member.VirtualConn.ConnTask = P2PCONN_TASK.More;
+                    if (member.VirtualConn.ConnState != P2PCONN_STATE.CONNECTED)
+                        member.VirtualConn.ConnTask = P2PCONN_TASK.CONECT;
                 }
             }
 
@@ -729,7 +729,7 @@ namespace client.ui.controls
         }
 
         /// <summary>
-        /// Marks every eligible member for disconnecting by setting its task to Less. It also
+        /// Marks every eligible member for disconnecting by setting its task to DISCONNECT. It also
         /// clears each member's pending progress and flags the network disconnected.
         /// </summary>
         private void Closep2pConnection(INetwork net)
@@ -739,7 +739,7 @@ namespace client.ui.controls
                 MessageForm.Show(Owner,
                                  ConfigurationManager.GetString("P2P_CONN_ERROR"),
                                  ConfigurationManager.GetString("DEFAULT_CAPTION"),
-                                 TypeIcon.Error);
+                                 TypeIcon.ERROR);
                 return;
             }
 
@@ -747,8 +747,8 @@ namespace client.ui.controls
             {
                 if (member.Status == Convert.ToInt32(NETSTATUS.ONLINE) && member.InviteStatus != Convert.ToInt32(CONTSTATUS.INVITE) && member.UserID != DEFAULTID.DefMember)
                 {
-                    member.DisableNode(P2PCONN_STATUS.NeedConnected);
-                    member.VirtualConn.ConnTask = P2PCONN_TASK.Less;
+                    member.DisableNode(P2PCONN_STATUS.DISCONNECTED);
+                    member.VirtualConn.ConnTask = P2PCONN_TASK.DISCONNECT;
                     DisableProgress(member.UserID, net.NetID);
                 }
             }
@@ -1014,7 +1014,7 @@ namespace client.ui.controls
                     }
                     if (memeber != null)
                     {
-                        ((NetworkViewer)((ExplorerBarControlHolderItem)exBar.Items[0]).Control).ChangeConnectionStatus(memeber.UserID, P2PCONN_STATUS.NeedConnected, string.Empty);
+                        ((NetworkViewer)((ExplorerBarControlHolderItem)exBar.Items[0]).Control).ChangeConnectionStatus(memeber.UserID, P2PCONN_STATUS.DISCONNECTED, string.Empty);
 
                         ((NetworkViewer)((ExplorerBarControlHolderItem)exBar.Items[0]).Control).Contacts.Remove(memeber);
                     }
@@ -1344,7 +1344,7 @@ namespace client.ui.controls
             // GetConn must already hold an entry for this user, which AddMemberToExpBar or
             // ChangeMemberId creates through AddUser.
             ReallyP2PConnMap.GetConn(userId).IP = ip;
-            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.Established);
+            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.CONNECTED);
 
             if (result == (Int32)NAT_TRAVERSAL_TYPE.ProxyConnection)
             {
@@ -1358,7 +1358,7 @@ namespace client.ui.controls
 
         private void RejectConntction(string userId)
         {
-            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.Closed);
+            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.DISCONECTED);
         }
 
         private void OfflineReallyConnection(string userId, string netId)
@@ -1369,7 +1369,7 @@ namespace client.ui.controls
             {
                 if (net.NetID == netId)
                 {
-                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.Offline, string.Empty);
+                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.OFFLINE, string.Empty);
                 }
 
                 foreach (IContact cont in net.Contacts)
@@ -1377,7 +1377,7 @@ namespace client.ui.controls
                     if (cont.UserID == userId && net.NetID == netId)
                     {
                         cont.VirtualConn.ConnTask = P2PCONN_TASK.Error;
-                        cont.VirtualConn.SetConnState(P2PCONN_STATE.Closed);
+                        cont.VirtualConn.SetConnState(P2PCONN_STATE.DISCONECTED);
 
                         ConfigurationManager.ToConsole("++++++++++++++++++OfflineReallyConnection for member {0}, network {1}+++++++++++++++++++",
                                                        cont.UserID,
@@ -1385,7 +1385,7 @@ namespace client.ui.controls
                     }
                 }
             }
-            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.Closed);
+            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.DISCONECTED);
         }
 
         private void OfflineReallyConnection(string userId)
@@ -1394,20 +1394,20 @@ namespace client.ui.controls
             {
                 DisableProgress(userId, net.NetID);
 
-                net.ChangeConnectionStatus(userId, P2PCONN_STATUS.Offline, string.Empty);
+                net.ChangeConnectionStatus(userId, P2PCONN_STATUS.OFFLINE, string.Empty);
 
                 foreach (IContact cont in net.Contacts)
                 {
                     if (cont.UserID == userId)
                     {
                         cont.VirtualConn.ConnTask = P2PCONN_TASK.Error;
-                        cont.VirtualConn.SetConnState(P2PCONN_STATE.Closed);
+                        cont.VirtualConn.SetConnState(P2PCONN_STATE.DISCONECTED);
 
                         ConfigurationManager.ToConsole("++++++++++++++++++OfflineReallyConnection for member {0}+++++++++++++++++++", cont.UserID);
                     }
                 }
             }
-            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.Closed);
+            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.DISCONECTED);
         }
 
         private void ErrorConnection(string userId, string netId, string error)
@@ -1419,7 +1419,7 @@ namespace client.ui.controls
             {
                 if (net.NetID == netId)
                 {
-                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.Error, string.Empty);
+                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.ERROR, string.Empty);
                 }
 
                 foreach (IContact cont in net.Contacts)
@@ -1427,7 +1427,7 @@ namespace client.ui.controls
                     if (cont.UserID == userId && net.NetID == netId)
                     {
                         cont.VirtualConn.ConnTask = P2PCONN_TASK.Error;
-                        cont.VirtualConn.SetConnState(P2PCONN_STATE.Closed);
+                        cont.VirtualConn.SetConnState(P2PCONN_STATE.DISCONECTED);
 
                         ConfigurationManager.ToConsole("++++++++++++++++++OfflineReallyConnection for member {0}, network {1}+++++++++++++++++++",
                                                        cont.UserID,
@@ -1435,7 +1435,7 @@ namespace client.ui.controls
                     }
                 }
             }
-            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.Closed);
+            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.DISCONECTED);
         }
 
         private void ErrorConnection(string userId, string error)
@@ -1445,20 +1445,20 @@ namespace client.ui.controls
             {
                 DisableProgress(userId, net.NetID);
 
-                net.ChangeConnectionStatus(userId, P2PCONN_STATUS.Error, string.Empty);
+                net.ChangeConnectionStatus(userId, P2PCONN_STATUS.ERROR, string.Empty);
 
                 foreach (IContact cont in net.Contacts)
                 {
                     if (cont.UserID == userId)
                     {
                         cont.VirtualConn.ConnTask = P2PCONN_TASK.Error;
-                        cont.VirtualConn.SetConnState(P2PCONN_STATE.Closed);
+                        cont.VirtualConn.SetConnState(P2PCONN_STATE.DISCONECTED);
 
                         ConfigurationManager.ToConsole("++++++++++++++++++ErrorConnection for member {0}+++++++++++++++++++", cont.UserID);
                     }
                 }
             }
-            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.Closed);
+            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.DISCONECTED);
         }
 
         private void CloseReallyConnection(string userId)
@@ -1468,22 +1468,22 @@ namespace client.ui.controls
                 DisableProgress(userId, net.NetID); 
                 
                 if (!net.P2PConnected)
-                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.NeedConnected, string.Empty);
+                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.DISCONNECTED, string.Empty);
                 else
-                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.Offline, string.Empty);
+                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.OFFLINE, string.Empty);
 
                 foreach (IContact cont in net.Contacts)
                 {
                     if (cont.UserID == userId)
                     {
                         cont.VirtualConn.ConnTask = P2PCONN_TASK.Error;
-                        cont.VirtualConn.SetConnState(P2PCONN_STATE.Closed);
+                        cont.VirtualConn.SetConnState(P2PCONN_STATE.DISCONECTED);
 
                         ConfigurationManager.ToConsole("++++++++++++++++++CloseReallyConnection for member {0}+++++++++++++++++++", cont.UserID);
                     }
                 }
             }
-            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.Closed);
+            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.DISCONECTED);
         }
 
        
@@ -1502,16 +1502,16 @@ namespace client.ui.controls
                 return;
             }
 
-            net.ChangeConnectionStatus(userId, P2PCONN_STATUS.Online, ReallyP2PConnMap.GetConn(userId).IP);
+            net.ChangeConnectionStatus(userId, P2PCONN_STATUS.CONNECTED, ReallyP2PConnMap.GetConn(userId).IP);
 
             // The member is looked up without a null check, so it must exist in the network's
             // contacts.
             IContact cont = net.SyncContacts.GetObjectById(userId);
-            if (cont.VirtualConn.ConnTask == P2PCONN_TASK.More)
+            if (cont.VirtualConn.ConnTask == P2PCONN_TASK.CONECT)
             {
                 cont.VirtualConn.ConnTask = P2PCONN_TASK.Error;
             }
-            cont.VirtualConn.SetConnState(P2PCONN_STATE.Established);
+            cont.VirtualConn.SetConnState(P2PCONN_STATE.CONNECTED);
             
             // For an outgoing connection, every other network is checked as well. That member is
             // retried in any network where it is Offline or in Error, so all shared networks
@@ -1537,8 +1537,8 @@ namespace client.ui.controls
             IContact cont = net.SyncContacts.GetObjectById(userId);
             if (cont != null && cont.UserID == userId)
             {
-                if (cont.VirtualConn.ConnStatus == P2PCONN_STATUS.Offline ||
-                    cont.VirtualConn.ConnStatus == P2PCONN_STATUS.Error)
+                if (cont.VirtualConn.ConnStatus == P2PCONN_STATUS.OFFLINE ||
+                    cont.VirtualConn.ConnStatus == P2PCONN_STATUS.ERROR)
                 {
                     Openp2pConnection(net, cont);
                 }
@@ -1553,14 +1553,14 @@ namespace client.ui.controls
             {
                 if (net.NetID == netId)
                 {
-                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.Offline, string.Empty);
+                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.OFFLINE, string.Empty);
 
                     foreach (IContact cont in net.Contacts)
                     {
                         if (cont.UserID == userId)
                         {
                             cont.VirtualConn.ConnTask = P2PCONN_TASK.Error;
-                            cont.VirtualConn.SetConnState(P2PCONN_STATE.Closed);
+                            cont.VirtualConn.SetConnState(P2PCONN_STATE.DISCONECTED);
                         }
                     }
                 }
@@ -1575,14 +1575,14 @@ namespace client.ui.controls
                 {
                     DisableProgress(userId, net.NetID);
 
-                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.Offline, string.Empty);
+                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.OFFLINE, string.Empty);
 
                     foreach (IContact cont in net.Contacts)
                     {
                         if (cont.UserID == userId)
                         {
                             cont.VirtualConn.ConnTask = P2PCONN_TASK.Error;
-                            cont.VirtualConn.SetConnState(P2PCONN_STATE.Closed);
+                            cont.VirtualConn.SetConnState(P2PCONN_STATE.DISCONECTED);
                         }
                     }
                 }
@@ -1590,9 +1590,9 @@ namespace client.ui.controls
         }
 
         /// <summary>
-        /// When a virtual connection closes, the task is kept in one of three ways. More stays as
-        /// it is, so the member is retried. Less stays as it is when no virtual connections are
-        /// left on the real link. Less becomes Error when other networks still use that link.
+        /// When a virtual connection closes, the task is kept in one of three ways. CONECT stays as
+        /// it is, so the member is retried. DISCONNECT stays as it is when no virtual connections
+        /// are left on the real link. DISCONNECT becomes Error when other networks still use that link.
         /// </summary>
         private void CloseConnection(string userId, string netId)
         {
@@ -1602,25 +1602,25 @@ namespace client.ui.controls
             {
                 if (net.NetID == netId)
                 {
-                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.NeedConnected, string.Empty);
+                    net.ChangeConnectionStatus(userId, P2PCONN_STATUS.DISCONNECTED, string.Empty);
 
                     foreach (IContact cont in net.Contacts)
                     {
                         if (cont.UserID == userId)
                         {
-                            cont.VirtualConn.SetConnState(P2PCONN_STATE.Closed);
+                            cont.VirtualConn.SetConnState(P2PCONN_STATE.DISCONECTED);
                             // The assignments to the same value are intentional. Only the
-                            // Less-with-live-links case actually changes the task.
-                            if (cont.VirtualConn.ConnTask == P2PCONN_TASK.More)
+                            // DISCONNECT-with-live-links case actually changes the task.
+                            if (cont.VirtualConn.ConnTask == P2PCONN_TASK.CONECT)
                             {
-                                cont.VirtualConn.ConnTask = P2PCONN_TASK.More;
+                                cont.VirtualConn.ConnTask = P2PCONN_TASK.CONECT;
                             }
-                            else if (cont.VirtualConn.ConnTask == P2PCONN_TASK.Less &&
+                            else if (cont.VirtualConn.ConnTask == P2PCONN_TASK.DISCONNECT &&
                                         ReallyP2PConnMap.GetConn(userId).CountVirtualP2PConn == 0)
                             {
-                                cont.VirtualConn.ConnTask = P2PCONN_TASK.Less;
+                                cont.VirtualConn.ConnTask = P2PCONN_TASK.DISCONNECT;
                             }
-                            else if (cont.VirtualConn.ConnTask == P2PCONN_TASK.Less &&
+                            else if (cont.VirtualConn.ConnTask == P2PCONN_TASK.DISCONNECT &&
                                         ReallyP2PConnMap.GetConn(userId).CountVirtualP2PConn > 0)
                             {
                                 cont.VirtualConn.ConnTask = P2PCONN_TASK.Error;
@@ -1644,7 +1644,7 @@ namespace client.ui.controls
                         {
                             ConfigurationManager.ToConsole("Connection from remote client {0}.", userId);
 
-                            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.Listning);
+                            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.PROCESSING);
                             
                             ((MainForm)Owner).MsgMap.OpenNamedConn(
                                                                     userId,
@@ -1661,9 +1661,9 @@ namespace client.ui.controls
                 }
             }
 
-            // The real link is set to Listning even when the request is rejected, so it can accept
+            // The real link is set to PROCESSING even when the request is rejected, so it can accept
             // a later attempt.
-            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.Listning);
+            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.PROCESSING);
             
             ((MainForm)Owner).MsgMap.RejectNamedConn(
                                                                 userId,
@@ -1686,7 +1686,7 @@ namespace client.ui.controls
                         {
                             ConfigurationManager.ToConsole("Disconnection from remote client {0}.", userId);
 
-                            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.Listning);
+                            ReallyP2PConnMap.SetNewP2PConnState(userId, P2PCONN_STATE.PROCESSING);
                             ((MainForm)Owner).MsgMap.CloseNamedConn(userId,
                                                                     net.NetID,
                                                                     nconn,
@@ -2113,7 +2113,7 @@ namespace client.ui.controls
                                              ConfigurationManager.GetString("P2PCONNECTION_ERROR", P2PErrorManager.GetStringMembers()),
                                              P2PErrorManager.GetStringErrors(),
                                              ConfigurationManager.GetString("CONNECTION_ERROR_CAPTION"),
-                                             TypeIcon.Error);
+                                             TypeIcon.ERROR);
                 }
                 else
                 {
@@ -2121,7 +2121,7 @@ namespace client.ui.controls
                                              ConfigurationManager.GetString("WEB_CONNECTION_ERROR"),
                                              null,
                                              ConfigurationManager.GetString("CONNECTION_ERROR_CAPTION"),
-                                             TypeIcon.Error);
+                                             TypeIcon.ERROR);
                 }
                 UIResetP2PConnError();
             }
@@ -2219,7 +2219,7 @@ namespace client.ui.controls
             DialogResult res = QuestionForm.Show( Owner, ConfigurationManager.GetString("DELETE_NETWORK_QUESTION",
                                                                                 selectedBar.Text ),
                                                          ConfigurationManager.GetString("DEFAULT_CAPTION"),
-                                                         TypeIcon.Warning);
+                                                         TypeIcon.WARNING);
 
             if (res == (DialogResult)6)
             {
@@ -2258,7 +2258,7 @@ namespace client.ui.controls
             DialogResult res = QuestionForm.Show(Owner, ConfigurationManager.GetString("DELETE_MEMBER_QUESTION",
                                                                                 selectedBar.Text ),
                                                          ConfigurationManager.GetString("DEFAULT_CAPTION"),
-                                                         TypeIcon.Warning);
+                                                         TypeIcon.WARNING);
 
             if (res == (DialogResult)6)
             {
@@ -2468,7 +2468,7 @@ namespace client.ui.controls
                                             ConfigurationManager.GetString("DISCONNECT_NETWORK_QUESTION",
                                             network.NetworkName),
                                             ConfigurationManager.GetString("DEFAULT_CAPTION"),
-                                            TypeIcon.Warning);
+                                            TypeIcon.WARNING);
                 }
                 if (res == (DialogResult)6)
                 {

@@ -121,7 +121,7 @@ namespace client.ui.controls
 			get
 			{
 				ArrayList types = new ArrayList();
-				foreach (TypeOfShare type in new TypeOfShare[] { TypeOfShare.Share, TypeOfShare.Xbox, TypeOfShare.Media })
+				foreach (TypeOfShare type in new TypeOfShare[] { TypeOfShare.File, TypeOfShare.Game, TypeOfShare.Video })
 				{
 					ShareType shareType = new ShareType(type);
 					shareType.IsPermissions = LeafShareContainer.SCManager.ShareManager != null &&
@@ -153,14 +153,14 @@ namespace client.ui.controls
 					member.Nodes.AddRange(nodes);
 				// In a connected network he is connected to as soon as he is online.
 				if (p2pConnected && member.InviteStatus == Convert.ToInt32(CONTSTATUS.ACCEPT))
-					member.VirtualConn.ConnTask = P2PCONN_TASK.More;
+					member.VirtualConn.ConnTask = P2PCONN_TASK.CONECT;
 				// One shown connected keeps his address, which the status redrew without.
-				if (member.VirtualConn.ConnStatus == P2PCONN_STATUS.Online && !StringUtils.IsEmpty(member.IP))
+				if (member.VirtualConn.ConnStatus == P2PCONN_STATUS.CONNECTED && !StringUtils.IsEmpty(member.IP))
 					member.EnableNode();
 			}
 			else
 			{
-				member.DisableNode(P2PCONN_STATUS.Offline);
+				member.DisableNode(P2PCONN_STATUS.OFFLINE);
 			}
 		}
 
@@ -172,7 +172,7 @@ namespace client.ui.controls
 			MemberNode member = GetMember(userId);
 			if (member == null) return;
 
-			if (connStatus == P2PCONN_STATUS.Online)
+			if (connStatus == P2PCONN_STATUS.CONNECTED)
 			{
 				member.IP = ip;
 				member.VirtualConn.ConnStatus = connStatus;
@@ -237,18 +237,18 @@ namespace client.ui.controls
 
 			bool file = false, xbox = false, media = false;
 			if (member.FileShareNode != null) member.FileShareNode.Nodes.Clear();
-			if (member.VirtualConn.IsVirtualConn || member.VirtualConn.ConnStatus == P2PCONN_STATUS.Online)
+			if (member.VirtualConn.IsVirtualConn || member.VirtualConn.ConnStatus == P2PCONN_STATUS.CONNECTED)
 			{
 				foreach (global::ShareManager.p2p.Share.Share share in LeafShareContainer.SCManager.GetRemoteShares(userId, netId))
 				{
-					if (share.Type == (int)TypeOfShare.Share)
+					if (share.Type == (int)TypeOfShare.File)
 					{
 						file = true;
 						if (member.FileShareNode != null)
 							member.FileShareNode.Nodes.Add(new ShareNode(share.Name, 3, 3, DEFAULTID.File));
 					}
-					if (share.Type == (int)TypeOfShare.Xbox) xbox = true;
-					if (share.Type == (int)TypeOfShare.Media) media = true;
+					if (share.Type == (int)TypeOfShare.Game) xbox = true;
+					if (share.Type == (int)TypeOfShare.Video) media = true;
 				}
 			}
 			member.EnableFileShare(file);

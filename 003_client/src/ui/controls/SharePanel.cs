@@ -308,22 +308,22 @@ namespace client.ui.controls
 		{
 			// определяем тип шар для обработки
 			Button btnX = (Button)sender;
-            // Stays Undefined for an unknown button name, and then no dialog opens.
-            TypeOfShare type = TypeOfShare.Undefined;
+            // Stays None for an unknown button name, and then no dialog opens.
+            TypeOfShare type = TypeOfShare.None;
 
 			if (btnX.Name.Equals("btnGame"))
 			{
-                type = TypeOfShare.Xbox;
+                type = TypeOfShare.Game;
 			}
 
 			if (btnX.Name.Equals("btnWMedia"))
 			{
-                type = TypeOfShare.Media;
+                type = TypeOfShare.Video;
 			}
 
 			if (btnX.Name.Equals("btnFiles"))
 			{
-                type = TypeOfShare.Share;
+                type = TypeOfShare.File;
 			}
 
 			// Button names decide the share type, so renaming btnGame, btnWMedia or btnFiles
@@ -338,18 +338,18 @@ namespace client.ui.controls
 			{
 				INetwork network = this.Owner.Networks[index];
 
-                if (type == TypeOfShare.Share)
+                if (type == TypeOfShare.File)
 				{
 					// The network is passed by ref, so the dialog can replace it.
 					LeafShareContainer.SCManager.FShareListDlg(Owner.Owner, ref network, this.Owner.Networks);
 				}
 
-                if (type == TypeOfShare.Xbox)
+                if (type == TypeOfShare.Game)
 				{
 					LeafShareContainer.SCManager.XBoxDlg(Owner.Owner, network);
 				}
 
-                if (type == TypeOfShare.Media)
+                if (type == TypeOfShare.Video)
 				{
 					LeafShareContainer.SCManager.VPNDlg(Owner.Owner, network);
 				}
@@ -381,9 +381,9 @@ namespace client.ui.controls
 			if (netId != null && netId is string)
 			{
 				// проверяем доступность шар в программе
-                bool xFile = LeafShareContainer.SCManager.VerifyShareType(TypeOfShare.Share.GetHashCode());
-                bool xGame = LeafShareContainer.SCManager.VerifyShareType(TypeOfShare.Xbox.GetHashCode());
-                bool xMedia = LeafShareContainer.SCManager.VerifyShareType(TypeOfShare.Media.GetHashCode());
+                bool xFile = LeafShareContainer.SCManager.VerifyShareType(TypeOfShare.File.GetHashCode());
+                bool xGame = LeafShareContainer.SCManager.VerifyShareType(TypeOfShare.Game.GetHashCode());
+                bool xMedia = LeafShareContainer.SCManager.VerifyShareType(TypeOfShare.Video.GetHashCode());
 
 				// получем сеть и проверяем являемся ли мы создателем группы
 				INetwork network = this.Owner.Networks.GetObjectById((string)netId);
@@ -424,7 +424,7 @@ namespace client.ui.controls
 					return false;
 				}
 
-				if (contact.Status == ContactStatus.Offline || contact.InviteStatus == InviteStatus.Invited)
+				if (contact.Status == (int)NETSTATUS.OFFLINE || contact.InviteStatus == (int)CONTSTATUS.INVITE)
 				{
 					cInvited++;
 				}
@@ -468,17 +468,17 @@ namespace client.ui.controls
 				{
 					foreach (ShareType type in network.ShareTypes)
 					{
-						if (type.TypeOfShare.Equals(TypeOfShare.Share))
+						if (type.TypeOfShare.Equals(TypeOfShare.File))
 						{
 							this.chbFiles.Checked = type.IsPermissions;
 						}
 
-						if (type.TypeOfShare.Equals(TypeOfShare.Xbox))
+						if (type.TypeOfShare.Equals(TypeOfShare.Game))
 						{
 							this.chGame.Checked = type.IsPermissions;
 						}
 
-						if (type.TypeOfShare.Equals(TypeOfShare.Media))
+						if (type.TypeOfShare.Equals(TypeOfShare.Video))
 						{
 							this.chWMedia.Checked = type.IsPermissions;
 						}

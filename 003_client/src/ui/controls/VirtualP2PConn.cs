@@ -16,7 +16,7 @@ namespace client.ui.controls
 		private Boolean isVrtConn = false;
 		private P2PCONN_STATE connState = P2PCONN_STATE.NONE;
 		private P2PCONN_TASK connTask = P2PCONN_TASK.NONE;
-		private P2PCONN_STATUS connStatus = P2PCONN_STATUS.ONLINE;
+		private P2PCONN_STATUS connStatus = P2PCONN_STATUS.CONNECTED;
 
 		public VirtualP2PConn(string userId)
 		{

@@ -138,7 +138,7 @@ namespace client.ui.controls
 			{
 				// Only Xbox shares are kept; the caller sees an empty collection when the owner
 				// has none.
-				if (share.ShareType == (int)TypeOfShare.Xbox)
+				if (share.ShareType == (int)TypeOfShare.Game)
 				{
 					shares.Add(share);
 				}
@@ -157,7 +157,7 @@ namespace client.ui.controls
 		/// </summary>
 		public ShareCollection GetLocalShares()
 		{
-			return LeafShareContainer.SCManager.GetLocalShare(this.network.NetID, (int)TypeOfShare.Xbox);
+			return LeafShareContainer.SCManager.GetLocalShare(this.network.NetID, (int)TypeOfShare.Game);
 		}
 
 		/// <summary>

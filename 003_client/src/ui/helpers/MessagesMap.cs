@@ -113,8 +113,8 @@ namespace client.ui.helpers
 		}
 
 		/// <summary>
-		/// On the UI thread each round: members the panel marked More get a connection in that
-		/// network, members marked Less leave it. The work and its messages go to pool threads:
+		/// On the UI thread each round: members the panel marked CONECT get a connection in that
+		/// network, members marked DISCONNECT leave it. The work and its messages go to pool threads:
 		/// posting from here could wait on a worker that holds the main window for UpdateInvoke.
 		/// </summary>
 		private void ProcessConnections()
@@ -125,7 +125,7 @@ namespace client.ui.helpers
 				foreach (IContact member in net.SyncContacts)
 				{
 					string key = net.NetID + "|" + member.UserID;
-					if (member.VirtualConn.ConnTask == P2PCONN_TASK.More && member.VirtualConn.ConnState != P2PCONN_STATE.Established
+					if (member.VirtualConn.ConnTask == P2PCONN_TASK.CONECT && member.VirtualConn.ConnState != P2PCONN_STATE.CONNECTED
 					    && !attempts.ContainsKey(key))
 					{
 						attempts[key] = true;
@@ -134,7 +134,7 @@ namespace client.ui.helpers
 						param["NetID"] = net.NetID;
 						P2PConnection.Start(param, new P2PConnectDelegate(this.ConnectMember));
 					}
-					else if (member.VirtualConn.ConnTask == P2PCONN_TASK.Less && member.VirtualConn.IsVirtualConn)
+					else if (member.VirtualConn.ConnTask == P2PCONN_TASK.DISCONNECT && member.VirtualConn.IsVirtualConn)
 					{
 						member.VirtualConn.SetConnState(P2PCONN_STATE.NONE);
 						Hashtable param = new Hashtable();
