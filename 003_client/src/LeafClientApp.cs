@@ -41,12 +41,12 @@ namespace client
 		}
 
 		/// <summary>
-		/// Public static property for CalmeTroervice.
+		/// Public static property for CalmeTroService.
 		/// </summary>
-		public static CalmeTroervice CalmeTroervice
+		public static CalmeTroService CalmeTroService
 		{
-			get { return calmeTrovc; } 
-			set { calmeTrovc = value; }
+			get { return calmeTroService; } 
+			set { calmeTroService = value; }
 		}
 
 		/// <summary>
@@ -116,9 +116,9 @@ namespace client
 		private static LockManager locker = new LockManager();
 
 		/// <summary>
-		/// Private static field for CalmeTroervice.
+		/// Private static field for CalmeTroService.
 		/// </summary>
-		private static CalmeTroervice calmeTrovc = null;
+		private static CalmeTroService calmeTroService = null;
 
 		/// <summary>
 		/// Private static field for P2PManager.

@@ -44,10 +44,10 @@ namespace Leaf.Tests
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, other, other + ";Peer", other + "@example.com"));
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, me, me + ";Me", me + "@example.com"));
 			string ownerId = meOwns ? me : other, memberId = meOwns ? other : me;
-			CalmeTroervice owner = CalmeTroervice.InitializeService(ownerId, Session.Password(ownerId));
+			CalmeTroService owner = CalmeTroService.InitializeService(ownerId, Session.Password(ownerId));
 			long netId = owner.addNetwork("lab", ownerId, new object[] { ownerId }).id;
 			owner.inviteNetworkMember(netId, memberId);
-			CalmeTroervice member = CalmeTroervice.InitializeService(memberId, Session.Password(memberId));
+			CalmeTroService member = CalmeTroService.InitializeService(memberId, Session.Password(memberId));
 			member.acceptNetworkInvite(netId, memberId);
 			// Accepted here: the invitation does not wait for his client.
 			member.getNotifications(memberId);
@@ -154,7 +154,7 @@ namespace Leaf.Tests
 			UntilPeerSeesMeConnected(netId, "olaf");
 			session.Form.MsgMap.AddMessage(new LocalDeleteMemberNotification { network = Convert.ToInt32(netId), username = "olaf" });
 			Session.Until(() => peer.Ask("member " + netId + " olaf") == string.Empty);
-			CalmeTroervice.InitializeService("pete", Session.Password("pete")).inviteNetworkMember(Convert.ToInt64(netId), "olaf");
+			CalmeTroService.InitializeService("pete", Session.Password("pete")).inviteNetworkMember(Convert.ToInt64(netId), "olaf");
 			NetworkTests.Accept(session);
 			UntilPeerSeesMeConnected(netId, "olaf");
 			End();
@@ -219,12 +219,12 @@ namespace Leaf.Tests
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "mona", "mona;Off", "mona@example.com"));
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "kate", "kate;Me", "kate@example.com"));
 			Assert.Equal("ok", peer.Ask("login lars " + Session.Password("lars")));
-			CalmeTroervice kate = CalmeTroervice.InitializeService("kate", Session.Password("kate"));
+			CalmeTroService kate = CalmeTroService.InitializeService("kate", Session.Password("kate"));
 			long netId = kate.addNetwork("attic", "kate", new object[] { "kate" }).id;
 			foreach (string other in new string[] { "lars", "mona" })
 			{
 				kate.inviteNetworkMember(netId, other);
-				CalmeTroervice service = CalmeTroervice.InitializeService(other, Session.Password(other));
+				CalmeTroService service = CalmeTroService.InitializeService(other, Session.Password(other));
 				service.acceptNetworkInvite(netId, other);
 				service.vrfyLogin();
 			}

@@ -34,13 +34,13 @@ namespace Leaf.Tests
 		/// <summary>
 		/// Logs the program in as a new user, and makes a second user who is online.
 		/// </summary>
-		private CalmeTroervice Start(string me, string other)
+		private CalmeTroService Start(string me, string other)
 		{
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, me, me + ";Me", me + "@example.com"));
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, other, other + ";Other", other + "@example.com"));
 			session.LogIn(me, Session.Password(me));
 			Session.Until(() => session.Form.DISPLAY_MODE == DISPLAY_MODE.Main);
-			CalmeTroervice service = CalmeTroervice.InitializeService(other, Session.Password(other));
+			CalmeTroService service = CalmeTroService.InitializeService(other, Session.Password(other));
 			service.vrfyLogin();
 			return service;
 		}
@@ -73,7 +73,7 @@ namespace Leaf.Tests
 			return session.OnUI(() => { INetwork n = session.Form.Data.Networks.GetObjectById(netId); return n == null ? null : n.SyncContacts.GetObjectById(userId); });
 		}
 
-		private static Notification[] Notifications(CalmeTroervice service, string userId)
+		private static Notification[] Notifications(CalmeTroService service, string userId)
 		{
 			Notification[] found = new Notification[0];
 			Session.Until(() => (found = service.getNotifications(userId).Cast<Notification>().ToArray()).Length > 0);
@@ -95,7 +95,7 @@ namespace Leaf.Tests
 		[Fact]
 		public void AnInvitedMemberWhoAcceptsShowsAsJoinedAndRemovingHimTellsHim()
 		{
-			CalmeTroervice ida = Start("hank", "ida");
+			CalmeTroService ida = Start("hank", "ida");
 			string netId = (string)new UserManager().CreateNetwork("den");
 			Session.Until(() => Network(netId) != null);
 
@@ -128,7 +128,7 @@ namespace Leaf.Tests
 		[Fact]
 		public void ADeclinedInvitationTakesTheMemberOff()
 		{
-			CalmeTroervice jon = Start("kim", "jon");
+			CalmeTroService jon = Start("kim", "jon");
 			string netId = (string)new UserManager().CreateNetwork("loft");
 			Session.Until(() => Network(netId) != null);
 
@@ -142,7 +142,7 @@ namespace Leaf.Tests
 		[Fact]
 		public void AnInvitationFromAnotherUserIsAcceptedAndLeavingTellsTheOwner()
 		{
-			CalmeTroervice lea = Start("max", "lea");
+			CalmeTroService lea = Start("max", "lea");
 			Network network = lea.addNetwork("yard", "lea", new object[] { "lea" });
 			lea.inviteNetworkMember(network.id, "max");
 
@@ -166,11 +166,11 @@ namespace Leaf.Tests
 		[Fact]
 		public void FellowMembersShowAsTheyAreWhenIAcceptAndWhenTheyComeOnlineLater()
 		{
-			CalmeTroervice owner = Start("fay", "gus");
+			CalmeTroService owner = Start("fay", "gus");
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "luke", "luke;Other", "luke@example.com"));
 			Assert.True(RegistrationForm.Run(session.Form.LoginManager, "mia", "mia;Other", "mia@example.com"));
-			CalmeTroervice luke = CalmeTroervice.InitializeService("luke", Session.Password("luke"));
-			CalmeTroervice mia = CalmeTroervice.InitializeService("mia", Session.Password("mia"));
+			CalmeTroService luke = CalmeTroService.InitializeService("luke", Session.Password("luke"));
+			CalmeTroService mia = CalmeTroService.InitializeService("mia", Session.Password("mia"));
 			Network network = owner.addNetwork("barn", "gus", new object[] { "gus" });
 			string netId = network.id.ToString();
 			owner.inviteNetworkMember(network.id, "luke");
@@ -197,7 +197,7 @@ namespace Leaf.Tests
 		[Fact]
 		public void ADeletedNetworkLeavesEveryMembersPanel()
 		{
-			CalmeTroervice ned = Start("olga", "ned");
+			CalmeTroService ned = Start("olga", "ned");
 			Network theirs = ned.addNetwork("shed", "ned", new object[] { "ned" });
 			ned.inviteNetworkMember(theirs.id, "olga");
 			Accept(session);
@@ -242,7 +242,7 @@ namespace Leaf.Tests
 		public void LookUpFindsAUserByIdByNameOrByEMailAndNobodyElse()
 		{
 			Start("pia", "quin");
-			CalmeTroervice service = LeafClientApp.CalmeTroervice;
+			CalmeTroService service = LeafClientApp.CalmeTroService;
 			Func<Contact, string[]> lookup = c => service.lookupContacts(c).Cast<Contact>().Select(f => f.username).ToArray();
 
 			Assert.Equal(new[] { "quin" }, lookup(new Contact { username = "quin" }));

@@ -200,7 +200,7 @@ namespace Leaf.Tests
 			Assert.Equal(DISPLAY_MODE.Login, session.Form.DISPLAY_MODE);
 			// The server keeps both networks of the caller's account.
 			string userId = ConfigurationManager.GetLeafUserId("yara");
-			client.services.CalmeTroervice service = client.services.CalmeTroervice.InitializeService(userId, Session.Password(userId));
+			client.services.CalmeTroService service = client.services.CalmeTroService.InitializeService(userId, Session.Password(userId));
 			Assert.Equal(2, service.getNetworks(userId).Length);
 		}
 	}

@@ -51,7 +51,7 @@ namespace client.ui
             // error flags.
             if(state == EventState.TURN_ON)
             {
-                ((MainForm)LeafClientApp.MainWindow).UpdateBInvoke(new helpers.UIEventArgs(UIEvents.HOME_CONV));
+                ((MainForm)LeafClientApp.MainWindow).UpdateBInvoke(new helpers.UIEventArgs((int)Messages.AutoConnectionToNetwork));
             }
 
         }

@@ -619,7 +619,7 @@ namespace client.ui
 				LeafClientApp.Locker.P2PLocker.Check();
 					
 				// This runs on a pool thread. Every control update goes through Invoke.
-				lstht.AddRange(LeafClientApp.CalmeTroervice.lookupContacts(lcontact));
+				lstht.AddRange(LeafClientApp.CalmeTroService.lookupContacts(lcontact));
 				
 				this.UpdateProgressBar(false);
 			}

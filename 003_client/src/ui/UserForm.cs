@@ -189,8 +189,8 @@ namespace client.ui
 				long netId = Convert.ToInt64(network.NetID);
 				LeafClientApp.Locker.P2PLocker.Check();
 				Member member = StringUtils.IsEmpty(contact.username)
-					? LeafClientApp.CalmeTroervice.inviteNetworkMemberByEmail(netId, contact.email)
-					: LeafClientApp.CalmeTroervice.inviteNetworkMember(netId, contact.username);
+					? LeafClientApp.CalmeTroService.inviteNetworkMemberByEmail(netId, contact.email)
+					: LeafClientApp.CalmeTroService.inviteNetworkMember(netId, contact.username);
 
 				ContactEventArgs contactEvent = new ContactEventArgs((int)EventState.TURN_ON);
 				contactEvent.hash["NetID"] = network.NetID;

@@ -90,7 +90,7 @@ namespace client.ui
 
                 // Every directory service call in this class is preceded by P2PLocker.Check.
                 LeafClientApp.Locker.P2PLocker.Check();
-                Network network = LeafClientApp.CalmeTroervice.addNetwork(netName, (string) param[0], param);
+                Network network = LeafClientApp.CalmeTroService.addNetwork(netName, (string) param[0], param);
 				
 				// network
 				NetworkEventArgs networkEvent = new NetworkEventArgs( (int) EventState.TURN_ON);
@@ -155,7 +155,7 @@ namespace client.ui
 				contact.email = string.Empty;
 				
                 LeafClientApp.Locker.P2PLocker.Check();
-                CalmeTrovc.Member member = LeafClientApp.CalmeTroervice.inviteNetworkMemberByUser( netId, user, contact);
+                CalmeTrovc.Member member = LeafClientApp.CalmeTroService.inviteNetworkMemberByUser( netId, user, contact);
 
 				ContactEventArgs contactEvent = new ContactEventArgs( (int) EventState.TURN_ON);
 				contactEvent.hash["NetID"] = netId.ToString();
@@ -195,7 +195,7 @@ namespace client.ui
 				string owner = uInfo.UserId;
 				
                 LeafClientApp.Locker.P2PLocker.Check();
-                LeafClientApp.CalmeTroervice.deleteNetworkMember( netId, owner); 
+                LeafClientApp.CalmeTroService.deleteNetworkMember( netId, owner); 
 
 				// Removal is signalled with TURN_OFF and identifies the member by UserID instead
 				// of a MemberNode.

@@ -349,12 +349,12 @@ namespace client.ui.helpers
 
 		private void Do(CURRENT_TASK task)
 		{
-			CalmeTroervice service = LeafClientApp.CalmeTroervice;
+			CalmeTroService service = LeafClientApp.CalmeTroService;
 			switch (task)
 			{
 				case CURRENT_TASK.INIT_WEB:
 					SetProgress("Connecting...");
-					LeafClientApp.CalmeTroervice = CalmeTroervice.InitializeService(
+					LeafClientApp.CalmeTroService = CalmeTroService.InitializeService(
 						ConfigurationManager.UserSettings.Name, ConfigurationManager.UserSettings.Password);
 					break;
 				case CURRENT_TASK.INIT_CONN:
@@ -490,7 +490,7 @@ namespace client.ui.helpers
 
 		#region Networks and notifications
 
-		private void LoadNetworks(CalmeTroervice service)
+		private void LoadNetworks(CalmeTroService service)
 		{
 			SetProgress("Loading networks...");
 			foreach (Network network in service.getNetworks(ConfigurationManager.UserSettings.Name))
@@ -510,7 +510,7 @@ namespace client.ui.helpers
 		/// <summary>
 		/// A network's members with their names and whether they are online; the owner included.
 		/// </summary>
-		private static ContactCollection GetMembers(CalmeTroervice service, Network network)
+		private static ContactCollection GetMembers(CalmeTroService service, Network network)
 		{
 			ContactCollection members = new ContactCollection();
 			if (network.members == null) return members;
@@ -519,7 +519,7 @@ namespace client.ui.helpers
 			return members;
 		}
 
-		private static MemberNode GetMemberNode(CalmeTroervice service, string userId, int inviteStatus)
+		private static MemberNode GetMemberNode(CalmeTroService service, string userId, int inviteStatus)
 		{
 			Contact contact = service.getContact(userId);
 			if (contact == null)
@@ -530,7 +530,7 @@ namespace client.ui.helpers
 		/// <summary>
 		/// What another user's action means for this user's panel.
 		/// </summary>
-		private void Receive(CalmeTroervice service, Notification notification)
+		private void Receive(CalmeTroService service, Notification notification)
 		{
 			NetworkNotification networkNotification = notification as NetworkNotification;
 			if (networkNotification == null) return;
@@ -593,7 +593,7 @@ namespace client.ui.helpers
 		/// <summary>
 		/// The user's own network changes, queued by the panel, sent to the service.
 		/// </summary>
-		private void SendLocalMessages(CalmeTroervice service)
+		private void SendLocalMessages(CalmeTroService service)
 		{
 			while (localMessages.Count > 0)
 			{

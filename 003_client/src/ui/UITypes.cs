@@ -44,25 +44,6 @@ namespace client.ui
     }
 
     /// <summary>
-    /// The messages the local control service posts to MainForm.
-    /// </summary>
-    public enum UIEventCodes
-    {
-        LEAF_LOGIN = Messages.Loggin,
-        LEAF_LOGOUT = Messages.ChangeAccount,
-        LEAF_SETFOCUS = Messages.InstanceAlreadyRunning,
-        CLOSE = Messages.CloseWindow
-    }
-
-    /// <summary>
-    /// The message ConnManager posts when the connection is back.
-    /// </summary>
-    public abstract class UIEvents
-    {
-        public const int HOME_CONV = (int)Messages.AutoConnectionToNetwork;
-    }
-
-    /// <summary>
     /// Type of window (AddRemUser, CreateNet, Property).
     /// </summary>
     public enum TypeWindow

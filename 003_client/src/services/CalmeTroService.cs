@@ -5,12 +5,12 @@ using client.ui.helpers;
 
 namespace client.services
 {	
-	public class CalmeTroervice : client.CalmeTrovc.CalmeTroWebServiceService 
+	public class CalmeTroService : client.CalmeTrovc.CalmeTroWebServiceService 
 	{	
 		private string authUser = String.Empty;
 		private string authPass = String.Empty;
 
-		private CalmeTroervice()
+		private CalmeTroService()
 		{
 			this.Url = utils.helpers.ConfigurationManager.GetString("LINK_WEB_SERVICE");
 			this.Proxy = Options.WebProxy;
@@ -36,8 +36,7 @@ namespace client.services
 			if (authUser != String.Empty && authPass != String.Empty)
 			{
 				string basicAuth = authUser + ":" + authPass;
-				byte[] base64Buffer = new byte[basicAuth.Length];
-				base64Buffer = Encoding.UTF8.GetBytes(basicAuth);						
+				byte[] base64Buffer = Encoding.UTF8.GetBytes(basicAuth);
 				basicAuth = Convert.ToBase64String(base64Buffer);
 				basicAuth = "Basic " + basicAuth;
                 request.Headers["AUTHORIZATION"] = basicAuth;
@@ -45,9 +44,9 @@ namespace client.services
 			return request;
 		}
 
-		public static CalmeTroervice InitializeService(string username, string password)
+		public static CalmeTroService InitializeService(string username, string password)
 		{
-			CalmeTroervice service = new CalmeTroervice();
+			CalmeTroService service = new CalmeTroService();
 			service.PreAuthenticate = true;
             service.AuthUser = username;
             service.AuthPass = Crypt.GetHash_SHA1(password);
