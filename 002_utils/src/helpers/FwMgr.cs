@@ -41,7 +41,7 @@ namespace utils.helpers
 		{
 			try
 			{
-				INetFwAuthorizedApplication nfautapp =(INetFwAuthorizedApplication)new NetFwAuthorizedApplication();			
+				INetFwAuthorizedApplication nfautapp = new NetFwAuthorizedApplication();			
 				nfautapp.ProcessImageFileName = Path.Combine(ConfigurationManager.DefaultPath,ConfigurationManager.AppNameExt);
 				nfautapp.Name = ConfigurationManager.AppName;
 				nfautapp.Scope = NET_FW_SCOPE_.NET_FW_SCOPE_ALL;
