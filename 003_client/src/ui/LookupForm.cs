@@ -536,7 +536,7 @@ namespace client.ui
 		{
 			// regPage is changed only after the controls have been switched, so an invalid page
 			// throws and leaves the previous state in place.
-			switch ((LookUpPage)newPage)
+			switch (newPage)
 			{
 				case LookUpPage.Progress:
 					prBar.Value = 1;

@@ -992,7 +992,7 @@ namespace client.ui
             case ((int)Messages.SetProgState):
               // A missing key in the hash yields null, and ToString then throws. That exception,
               // like an invalid cast, is caught below, logged, and the message is dropped.
-              SetNotificationStr((string)args_.hash["PRG_STR"].ToString(), (string)args_.hash["NTFY_STR"].ToString());
+              SetNotificationStr(args_.hash["PRG_STR"].ToString(), args_.hash["NTFY_STR"].ToString());
               break;
             case (int)(Messages.FormClosed):
               Close();

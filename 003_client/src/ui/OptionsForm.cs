@@ -70,7 +70,7 @@ namespace client.ui
       {
          // Escape closes the dialog from any control, because KeyPreview is set and lets the form
          // see the key first.
-         if((int)e.KeyChar == (int)Keys.Escape)
+         if(e.KeyChar == (int)Keys.Escape)
             this.Close();
       }
 

@@ -32,7 +32,7 @@ namespace client.ui
 			{
                 // Only a failure to queue is caught here. Exceptions inside CreateNetwork are
                 // logged by CreateNetwork itself.
-                LeafThreadPool.QueueUserWorkItem( new WorkItemCallback(this.CreateNetwork), (object)netName);
+                LeafThreadPool.QueueUserWorkItem( new WorkItemCallback(this.CreateNetwork), netName);
 			}
 			catch(Exception ex)
 			{
@@ -48,7 +48,7 @@ namespace client.ui
 		{
 			try
 			{
-                LeafThreadPool.QueueUserWorkItem( new WorkItemCallback(this.AddMember), (object)uInfo);
+                LeafThreadPool.QueueUserWorkItem( new WorkItemCallback(this.AddMember), uInfo);
 			}
 			catch(Exception ex)
 			{
@@ -64,7 +64,7 @@ namespace client.ui
 		{
 			try
 			{
-                LeafThreadPool.QueueUserWorkItem( new WorkItemCallback(this.RemoveMember), (object)uInfo);
+                LeafThreadPool.QueueUserWorkItem( new WorkItemCallback(this.RemoveMember), uInfo);
 			}
 			catch(Exception ex)
 			{
@@ -138,7 +138,7 @@ namespace client.ui
 
 				UserInfo uInfo = (UserInfo) state;
 				// Members are always added to the network stored under key 0 in FBNetworks.
-				long netId = Convert.ToInt32(((MainForm)LeafClientApp.MainWindow).Data.FBNetworks[(object)0].NetID);
+				long netId = Convert.ToInt32(((MainForm)LeafClientApp.MainWindow).Data.FBNetworks[0].NetID);
 				string owner = uInfo.UserId;
 
 				CalmeTrovc.User user = new CalmeTrovc.User();
@@ -191,7 +191,7 @@ namespace client.ui
 
 				UserInfo uInfo = (UserInfo) state;
 				// Removal targets the same key-0 network that AddMember uses.
-				long netId = Convert.ToInt32(((MainForm)LeafClientApp.MainWindow).Data.FBNetworks[(object)0].NetID);
+				long netId = Convert.ToInt32(((MainForm)LeafClientApp.MainWindow).Data.FBNetworks[0].NetID);
 				string owner = uInfo.UserId;
 				
                 LeafClientApp.Locker.P2PLocker.Check();

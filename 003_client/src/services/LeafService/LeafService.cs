@@ -104,7 +104,7 @@ namespace client.services.LeafService
                         }
                     
                     ConfigurationManager.ToConsole("Registering step LeafService.Register - {0}.", userId);
-                    bRet = (bool)Kernel.LoginManager.RegisterUser(userId, name, email);
+                    bRet = Kernel.LoginManager.RegisterUser(userId, name, email);
                     Kernel.LoginManager.OnChangeSettings(bRet);
                     if(bRet)
                         Kernel.LoginManager.UpdateRegistrySetting();

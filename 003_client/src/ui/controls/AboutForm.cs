@@ -44,7 +44,7 @@ namespace client.ui.controls
         protected override void OnKeyPress(KeyPressEventArgs e) 
         {
             // Close Window on Esc
-            if ((int)e.KeyChar == 27)
+            if (e.KeyChar == 27)
                 this.Close();
         }
 

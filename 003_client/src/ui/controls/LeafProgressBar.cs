@@ -156,7 +156,7 @@ namespace client.ui.controls
 
         public void StepIt() {        
             if (IsReady())
-                Win32API.SendMessageHelper(this.Handle, (uint)_pbmStepIt, 0, 0);
+                Win32API.SendMessageHelper(this.Handle, _pbmStepIt, 0, 0);
         }
 
         #endregion Methods
@@ -210,15 +210,15 @@ namespace client.ui.controls
 		/// property set before the control is shown therefore forces handle creation.
 		/// </summary>
 		private void SetRange(int min, int max) {
-			Win32API.SendMessageHelper(this.Handle, (uint)_pbmSetRange32, min, max);
+			Win32API.SendMessageHelper(this.Handle, _pbmSetRange32, min, max);
 		}
 
 		private void SetPos(int pos) {
-			Win32API.SendMessageHelper(this.Handle, (uint)_pbmSetPos, pos, 0);
+			Win32API.SendMessageHelper(this.Handle, _pbmSetPos, pos, 0);
 		}
 
 		private void SetStep(int step) {
-			Win32API.SendMessageHelper(this.Handle, (uint)_pbmSetStep, step, 0);
+			Win32API.SendMessageHelper(this.Handle, _pbmSetStep, step, 0);
 		}
 		
 		/// <summary>
@@ -226,15 +226,15 @@ namespace client.ui.controls
 		/// R=0x10, G=0x20, B=0x30 gives 0x00302010. Alpha is dropped.
 		/// </summary>
 		private int Color2ColorRef(Color c) {
-			int r = ((int)c.R) ;
-			int g = ((int)c.G) << 8;
-			int b = ((int)c.B) << 16;
+			int r = c.R;
+			int g = c.G << 8;
+			int b = c.B << 16;
 			return r | g | b;
 		}
 
 		private void SetColors(Color foreColor, Color backColor) {
-            Win32API.SendMessageHelper(this.Handle, (uint)_pbmSetBarColor, 0, Color2ColorRef(foreColor));
-            Win32API.SendMessageHelper(this.Handle, (uint)_pbmSetBkColor, 0, Color2ColorRef(backColor));
+            Win32API.SendMessageHelper(this.Handle, _pbmSetBarColor, 0, Color2ColorRef(foreColor));
+            Win32API.SendMessageHelper(this.Handle, _pbmSetBkColor, 0, Color2ColorRef(backColor));
         }
 
         private bool IsReady() {

@@ -1247,7 +1247,7 @@ namespace client.ui.controls
 
             try
             {
-                if (res == (DialogResult)6 && AddNetworkToExpBar((string)hash["NetID"], (string)hash["NetName"], (string)hash["NetOwner"], false))
+                if (res == DialogResult.Yes && AddNetworkToExpBar((string)hash["NetID"], (string)hash["NetName"], (string)hash["NetOwner"], false))
                 {
                     foreach (IContact cont in (ContactCollection)hash["Contacts"])
                     {
@@ -1262,7 +1262,7 @@ namespace client.ui.controls
                     ((MainForm)Owner).MsgMap.AddMessage(msg);
                 }
 
-                if (res == (DialogResult)7 && Networks.GetObjectById((string)hash["NetID"]) == null)
+                if (res == DialogResult.No && Networks.GetObjectById((string)hash["NetID"]) == null)
                 {
                     LocalDeclineNetworkNotification msg = new LocalDeclineNetworkNotification();
                     msg.network = Convert.ToInt32((string)hash["NetID"]);
@@ -1920,7 +1920,7 @@ namespace client.ui.controls
                     {
                         // Every Network element whose NetId matches is applied in order, so a
                         // later entry overrides an earlier one.
-                        if (((XmlNode)node.Attributes["NetId"]).InnerText.Equals(net.NetID))
+                        if (node.Attributes["NetId"].InnerText.Equals(net.NetID))
                         {
                             net.FromXml(node.OuterXml);
                         }
@@ -2221,7 +2221,7 @@ namespace client.ui.controls
                                                          ConfigurationManager.GetString("DEFAULT_CAPTION"),
                                                          TypeIcon.WARNING);
 
-            if (res == (DialogResult)6)
+            if (res == DialogResult.Yes)
             {
                 LocalDeleteNetworkNotification msg = new LocalDeleteNetworkNotification();
                 msg.network = Convert.ToInt32(selectedBar.Tag);
@@ -2260,7 +2260,7 @@ namespace client.ui.controls
                                                          ConfigurationManager.GetString("DEFAULT_CAPTION"),
                                                          TypeIcon.WARNING);
 
-            if (res == (DialogResult)6)
+            if (res == DialogResult.Yes)
             {
                 LocalDeleteMemberNotification msg = new LocalDeleteMemberNotification();
                 msg.network = Convert.ToInt32(selectedBar.Tag);
@@ -2470,7 +2470,7 @@ namespace client.ui.controls
                                             ConfigurationManager.GetString("DEFAULT_CAPTION"),
                                             TypeIcon.WARNING);
                 }
-                if (res == (DialogResult)6)
+                if (res == DialogResult.Yes)
                 {
                     Closep2pConnection(network);
                 }

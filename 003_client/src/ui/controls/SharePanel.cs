@@ -332,7 +332,7 @@ namespace client.ui.controls
 			
 			// Networks is searched by the selected NetID; -1 means the network vanished since the
 			// combo was filled.
-			int index = this.Owner.Networks.IndexOf((string)this.cmbNetwork.SelectedValue.ToString());
+			int index = this.Owner.Networks.IndexOf(this.cmbNetwork.SelectedValue.ToString());
 
 			if (index != -1)
 			{
@@ -505,7 +505,7 @@ namespace client.ui.controls
 				// ValueMember follows); ComboBoxMember exposes Name and Value.
 				this.cmbNetwork.DisplayMember = "Name";
 				this.cmbNetwork.ValueMember = "Value";
-				this.cmbNetwork.DataSource = (ArrayList)net;
+				this.cmbNetwork.DataSource = net;
 			}
 
 			if (net.Count == 0)

@@ -553,8 +553,8 @@ namespace client.ui.helpers
 				// The owner's pop-up comes with the member's status, which also connects him in a connected network.
 				bool owner = service.getNetwork(networkNotification.network).owner == ConfigurationManager.UserSettings.Name;
 				PostRemoveMember(netId, member, null);
-				PostAddMember(netId, node, owner ? null : (object)CONTACT_MESSAGE_TYPE.ADD_MEMBER_MESSAGE_FOR_BROADCAST);
-				PostMemberStatus(netId, member, node.Status, owner ? (object)CONTACT_MESSAGE_TYPE.ADD_MEMBER_MESSAGE : null);
+				PostAddMember(netId, node, owner ? null : CONTACT_MESSAGE_TYPE.ADD_MEMBER_MESSAGE_FOR_BROADCAST);
+				PostMemberStatus(netId, member, node.Status, owner ? CONTACT_MESSAGE_TYPE.ADD_MEMBER_MESSAGE : null);
 			}
 			else if (notification is SignupNetworkMemberNotification)
 			{

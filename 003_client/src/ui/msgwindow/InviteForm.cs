@@ -108,7 +108,7 @@ namespace client.ui.msgwindow
         protected override void OnKeyPress(KeyPressEventArgs e) 
         {
             // Close Window on Esc
-            if ((int)e.KeyChar == 27)
+            if (e.KeyChar == 27)
                 this.Close();
         }
         #endregion
