@@ -155,7 +155,7 @@ namespace LeafMessenger.windows
 			// the window is visible again.
 			if( m.Msg == Win32API.WM_SYSCOMMAND )
 			{								
-				if( m.WParam.ToInt32() == (int)Win32API.SC_RESTORE )
+				if( m.WParam.ToInt32() == Win32API.SC_RESTORE )
 				{
 					this.WRestore();
 				}		
