@@ -650,13 +650,13 @@ namespace LeafShareContainer.ui
 			NetError netError = NetApi32Helper.AddShareFolder(null, pathtofolder, name, description, false, selectNetwork.NetID);
 			// Only these two codes offer a rename. Any other nonzero code shows an error and
 			// fails.
-			if((NetError)2118 == netError || (NetError)2322 == netError)
+			if(NetError.NERR_DuplicateShare == netError || NetError.NERR_PredefinedName == netError)
 			{
 				string msg = string.Empty;
 
-				if((NetError)2118 == netError)
+				if(NetError.NERR_DuplicateShare == netError)
 					msg = ConfigurationManager.GetString("SHARE_NAME_ALREADY_PRESENT");
-				else if((NetError)2322 == netError)
+				else if(NetError.NERR_PredefinedName == netError)
 					msg = ConfigurationManager.GetString("SHARE_NAME_EQUAL_PREDEFINED");
 
 				#region MessageBox
@@ -672,16 +672,16 @@ namespace LeafShareContainer.ui
 				else
 					return false;
 			}
-			if(netError == (NetError)0)
+			if(netError == NetError.NERR_Success)
 				return true;
 			else
 			{
 				#region MessageBox
 				// For these codes a specific message is shown, followed by the general error
 				// message.
-				if((NetError)2114 == netError)
+				if(NetError.NERR_ServerNotStarted == netError)
 					MessageForm.Show(owner, ConfigurationManager.GetString("ERR_ADD_SHARE2", pathtofolder), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.MESSAGE);
-				else if((NetError)2116 == netError)
+				else if(NetError.NERR_DeviceNotShared == netError)
 					MessageForm.Show(owner, ConfigurationManager.GetString("ERR_ADD_SHARE3", pathtofolder), ConfigurationManager.GetString("DEFAULT_CAPTION"), TypeIcon.MESSAGE);
 				#endregion
 

@@ -97,7 +97,7 @@ namespace LeafShareContainer.ui
   
 		protected override void OnKeyPress(KeyPressEventArgs e)
 		{
-			if((int)e.KeyChar==(int)Keys.Escape)
+			if(e.KeyChar==(int)Keys.Escape)
 				Close();
 		}                 
     
