@@ -101,7 +101,7 @@ namespace PacketRoutingPlugin
 			ushort ua = 0;
 			// Network order: the first byte is the high byte, e.g. 0x08,0x00 gives 0x0800.
 			ua+=(ushort)(s[index]<<8);
-			ua+=(ushort)s[index+1];
+			ua+=s[index+1];
 			return ua;
 		}
 		private string GetIp(byte[] s,int index)
@@ -119,7 +119,7 @@ namespace PacketRoutingPlugin
 		{
 			if(!active)
 				return false;
-			byte[] packet = (byte[])packet_data;
+			byte[] packet = packet_data;
 			string ip_src_addr=null, ip_dst_addr=null;
 			Protocol prot = Protocol.NONE;
 			ushort sp=0, dp=0;
@@ -132,7 +132,7 @@ namespace PacketRoutingPlugin
 			{
 				// Frames shorter than the Ethernet header leave prot NONE and both addresses null,
 				// so protocol and address criteria then fail.
-				ushort ethp = (ushort)(GetUShort(packet,seglen+eth_p_idx));
+				ushort ethp = GetUShort(packet,seglen+eth_p_idx);
 				if(DEBUG)
 					Console.WriteLine("ethernet protocol "+ethp);
 
@@ -148,7 +148,7 @@ namespace PacketRoutingPlugin
 					{
 						// The low nibble of the first IP byte is the header length in 32-bit
 						// words, e.g. 0x45 gives 5*4 = 20 bytes.
-						req_len = (int)((packet[seglen])&0x0f);
+						req_len = (packet[seglen])&0x0f;
 						req_len *= ip_wd;
 						if(DEBUG)
 							Console.WriteLine("ip packet length "+req_len);
@@ -184,7 +184,7 @@ namespace PacketRoutingPlugin
 										{
 											// The TCP data offset is the high nibble of byte 12,
 											// in words, e.g. 0x50 gives 20.
-											req_len = (int)((((packet[seglen+tcp_len_idx])&0xf0)>>4));
+											req_len = ((packet[seglen+tcp_len_idx])&0xf0)>>4;
 											req_len *= tcp_wd;
 											if(DEBUG)
 												Console.WriteLine ("tcp header length "+req_len);
@@ -211,7 +211,7 @@ namespace PacketRoutingPlugin
 									{
 										// Only the low-order byte at offset 4 is read, so this
 										// compares against part of the UDP length field.
-										req_len = (int)(packet[seglen+udp_len_idx]);
+										req_len = packet[seglen+udp_len_idx];
 										if(DEBUG)
 											Console.WriteLine("udp length "+req_len);
 
