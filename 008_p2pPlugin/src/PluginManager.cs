@@ -105,7 +105,7 @@ namespace p2p.Plugin {
 		}
 		
 		public Plugin getPluginByName( string name ) {
-			return (Plugin) plugins.Get( (object) name );
+			return (Plugin) plugins.Get( name );
 		}
 		
 		public void Init()
