@@ -89,11 +89,11 @@ namespace ShareManager.p2p.Share
 
 						for(int f = 0 ; f < filesPath.Length ; f++)
 						{
-							if(((int)ShareTypes.SharedFolder).ToString() == this.GetNameFolder(folders[i]))
+							if(ShareTypes.SharedFolder.ToString() == this.GetNameFolder(folders[i]))
 								share = new FileShare();
-							else if( ((int)ShareTypes.XBOX).ToString() == this.GetNameFolder(folders[i]))
+							else if( ShareTypes.XBOX.ToString() == this.GetNameFolder(folders[i]))
 								share = new XboxShare();
-							else if( ((int)ShareTypes.WINDOWS_MEDIA).ToString() == this.GetNameFolder(folders[i]))
+							else if( ShareTypes.WINDOWS_MEDIA.ToString() == this.GetNameFolder(folders[i]))
 								share = new WindowsMediaShare();
 
 							XmlDocument document = new XmlDocument();
@@ -247,7 +247,7 @@ namespace ShareManager.p2p.Share
 		{
 			string path = string.Format("{0}/{1}/{2}", DefaultPath, "shares/list", share.Type);
             
-			if(share != null && share.Type != (int)ShareTypes.NONE && share.Name != null)
+			if(share != null && share.Type != ShareTypes.NONE && share.Name != null)
 			{
 				string shareRootPath = string.Format("{0}/{1}",path,share.Name);
 				string fileAccessName = string.Format("{0}/{1}{2}",shareRootPath, share.NetId,"access.xml");
@@ -266,7 +266,7 @@ namespace ShareManager.p2p.Share
 		{
 			string path = string.Format("{0}/{1}/{2}", DefaultPath, "shares/list", share.Type);
             
-			if(share != null && share.Type != (int)ShareTypes.NONE && share.Name != null)
+			if(share != null && share.Type != ShareTypes.NONE && share.Name != null)
 			{
 				string shareRootPath = string.Format("{0}/{1}",path,share.Name);
 				string fileAccessName = string.Format("{0}/{1}{2}",shareRootPath, share.NetId,"access.xml");
@@ -285,7 +285,7 @@ namespace ShareManager.p2p.Share
 		{
 			string path = string.Format("{0}/{1}/{2}", DefaultPath, "shares/list", share.Type);
             
-			if(share != null && share.Type != (int)ShareTypes.NONE && share.Name != null)
+			if(share != null && share.Type != ShareTypes.NONE && share.Name != null)
 			{
 				string shareRootPath = string.Format("{0}/{1}",path,share.Name);
 				string fileAccessName = string.Format("{0}/{1}{2}",shareRootPath, share.NetId,"access.xml");
@@ -879,15 +879,15 @@ namespace ShareManager.p2p.Share
 			body = body[1].Split('+');
 			string type = GetType(body);
 
-			if(((int)ShareTypes.SharedFolder).ToString() == type)
+			if(ShareTypes.SharedFolder.ToString() == type)
 				remshare = new FileShare();
-			else if(((int)ShareTypes.XBOX).ToString() == type)
+			else if(ShareTypes.XBOX.ToString() == type)
 				remshare = new XboxShare();
-			else if(((int)ShareTypes.WINDOWS_MEDIA).ToString() == type)
+			else if(ShareTypes.WINDOWS_MEDIA.ToString() == type)
 				remshare = new WindowsMediaShare();
 
 			remshare.Name = GetShareName(body);
-			if(remshare.Type != (int)ShareTypes.XBOX)
+			if(remshare.Type != ShareTypes.XBOX)
 				remshare.Alist.fromXml(GetMembers(body));
 			else
 				remshare.Alist.fromXmlExt(GetMembers(body));       
@@ -981,7 +981,7 @@ namespace ShareManager.p2p.Share
 			if(remShares[userId] != null)
 				foreach(IShare share in (ShareCollection)remShares[userId])
 				{
-					if(share.NetId == netId && share.ShareType == (int)ShareTypes.XBOX)
+					if(share.NetId == netId && share.ShareType == ShareTypes.XBOX)
 					{
 						((Share)share).Alist.Clear();
 						((Share)share).Alist.fromXmlExt(GetMembers(body));
@@ -994,7 +994,7 @@ namespace ShareManager.p2p.Share
 			if(remShares[userId] != null)
 				foreach(IShare share in (ShareCollection)remShares[userId])
 				{
-					if(share.NetId == netId && share.ShareType == (int)ShareTypes.XBOX)
+					if(share.NetId == netId && share.ShareType == ShareTypes.XBOX)
 					{
 						if(isConn)
 							share.ExtContacts[member] = 1;
@@ -1013,7 +1013,7 @@ namespace ShareManager.p2p.Share
 			string userId = this.GetUser(dataArray);
 			string netId = this.GetNetworkId(dataArray);
 
-			ShareCollection shs = this.GetShares(netId, (int)ShareTypes.XBOX);
+			ShareCollection shs = this.GetShares(netId, ShareTypes.XBOX);
 			string body = "NOTHING";
 
 			if(shs.Count > 0)
@@ -1045,7 +1045,7 @@ namespace ShareManager.p2p.Share
 			string userId = this.GetUser(dataArray);
 			string netId = this.GetNetworkId(dataArray);
 
-			ShareCollection shs = this.GetShares(netId, (int)ShareTypes.XBOX);
+			ShareCollection shs = this.GetShares(netId, ShareTypes.XBOX);
 			if(shs.Count > 0)
 				((Share)shs[0]).Alist.SetValue(userId, null);
 
@@ -1191,7 +1191,7 @@ namespace ShareManager.p2p.Share
 			if(((IShare)share).NetId == netId)
 			{
 				onResult = true;
-				if(share.Type != (int)ShareTypes.XBOX)
+				if(share.Type != ShareTypes.XBOX)
 					sendStr = string.Format("{0}|BODY$type~{1}+sharename~{2}+members~{3}", sendStr, share.Type, share.Name, share.Alist.toXml());
 				else
 					sendStr = string.Format("{0}|BODY$type~{1}+sharename~{2}+members~{3}", sendStr, share.Type, share.Name, share.Alist.toXmlExt());
