@@ -187,14 +187,14 @@ namespace client.ui
       // masked with 0xfff0 is compared. The caption X, Alt+F4 and the system menu therefore hide
       // the window instead of closing it. Returning here keeps the message away from base.WndProc,
       // so no WM_CLOSE follows.
-      if (m.Msg == (int)WMESSAGES.WM_SYSCOMMAND &&
-        (((int)m.WParam & 0xfff0) == (int)SYSCOMMAND.Close))
+      if (m.Msg == Win32API.WM_SYSCOMMAND &&
+        (((int)m.WParam & 0xfff0) == Win32API.SC_CLOSE))
       {
         //When received a command to close must hide the Form.
         PreVisibleChange(false);
         return;
       }
-      else if (m.Msg == (int)WMESSAGES.WM_POWERBROADCAST)
+      else if (m.Msg == Win32API.WM_POWERBROADCAST)
       {
         //When the power state changes.
         PrePowerLose(m.WParam);
@@ -202,8 +202,8 @@ namespace client.ui
 
       // On session end the form closes only when PreLogOut reports that nothing is left running.
       // Otherwise the message still reaches base.WndProc and the form stays open.
-      if (m.Msg == (int)WMESSAGES.WM_QUERYENDSESSION ||
-          m.Msg == (int)WMESSAGES.WM_ENDSESSION)
+      if (m.Msg == Win32API.WM_QUERYENDSESSION ||
+          m.Msg == Win32API.WM_ENDSESSION)
       {
         //When the machine will shut down.
         if (PreLogOut(true))
@@ -217,7 +217,7 @@ namespace client.ui
       // This runs after base.WndProc has handled WM_CLOSE, so it follows the framework's own
       // closing steps. It is the only place where the window location is saved and the member
       // folder removed on close.
-      if (m.Msg == (int)WMESSAGES.WM_CLOSE)
+      if (m.Msg == Win32API.WM_CLOSE)
       {
         //Treats of the shutdown.
         PreCloseForm();

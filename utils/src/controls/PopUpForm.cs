@@ -104,13 +104,13 @@ namespace utils.controls
 
 		protected override void WndProc( ref Message m )
 		{
-			if (m.Msg == (int)Messages.WM_SHOWWINDOW)
+			if (m.Msg == Win32API.WM_SHOWWINDOW)
 				LoadWindow();
 			// Swallows the system Move command so the user cannot drag the notice out of its stack
 			// slot.
-			if (m.Msg == (int)Messages.WM_SYSCOMMAND && ((int)m.WParam & 0xFFF0) == (int)SC.SC_MOVE)
+			if (m.Msg == Win32API.WM_SYSCOMMAND && ((int)m.WParam & 0xFFF0) == Win32API.SC_MOVE)
 				return;
-			if (m.Msg == (int)Messages.WM_QUERYENDSESSION || m.Msg == (int)Messages.WM_ENDSESSION || m.Msg == (int)Messages.WM_CLOSE)
+			if (m.Msg == Win32API.WM_QUERYENDSESSION || m.Msg == Win32API.WM_ENDSESSION || m.Msg == Win32API.WM_CLOSE)
 				PreCloseForm();
 			base.WndProc( ref m );
 		}
@@ -208,7 +208,7 @@ namespace utils.controls
 					// Starts one form height below its final slot; MoveWindow raises it one pixel
 					// per tick until it has risen Height pixels.
 					Location = new Point(Screen.PrimaryScreen.WorkingArea.Right - Width, Screen.PrimaryScreen.WorkingArea.Bottom - Height * Number);
-					Win32API.ShowWindowHelper(Handle,(int)SW.SW_SHOWNOACTIVATE);
+					Win32API.ShowWindowHelper(Handle,Win32API.SW_SHOWNOACTIVATE);
 					Readiness=Task.MoveWindow;					
 				}
 			}
@@ -234,7 +234,7 @@ namespace utils.controls
 			if (Height<=increment)
 			{
 				increment = 0;
-				Win32API.SetWindowPosHelper(this.Handle,(IntPtr)Win32API.SWP_HWND_TOPMOST,Location.X,Location.Y,Width,Height,(uint)SWP.SWP_NOACTIVATE);
+				Win32API.SetWindowPosHelper(this.Handle,(IntPtr)Win32API.SWP_HWND_TOPMOST,Location.X,Location.Y,Width,Height,Win32API.SWP_NOACTIVATE);
 				tmrClosingForm.Stop();
 				// Once fully raised, the same timer is reused as a ten second close delay.
 				tmrClosingForm.Interval = 10000;

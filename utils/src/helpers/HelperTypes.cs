@@ -17,38 +17,6 @@ namespace utils.helpers
         void StopedThread(string propertyName, object args);
     }
     #region Windows Defines
-    public enum Messages
-    {
-        WM_CLOSE = 0x0010,
-        WM_QUERYENDSESSION = 0x0011,
-        WM_ENDSESSION = 0x0016,
-        WM_SHOWWINDOW = 0x0018,
-        WM_SYSCOMMAND = 0x0112
-    }
-    public enum WMESSAGES
-    {
-        WM_CLOSE = 0x0010,
-        WM_QUERYENDSESSION = 0x0011,
-        WM_ENDSESSION = 0x0016,
-        WM_SYSCOMMAND = 0x0112,
-        WM_POWERBROADCAST = 0x0218
-    }
-    public enum SYSCOMMAND
-    {
-        Close = 0xF060
-    }
-    public enum SC
-    {
-        SC_MOVE = 0xF010
-    }
-    public enum SW
-    {
-        SW_SHOWNOACTIVATE = 4
-    }
-    public enum SWP : uint
-    {
-        SWP_NOACTIVATE = 0x0010
-    }
     public enum ListViewMessages
     {
         LVM_FIRST = 0x1000,                           // ListView messages

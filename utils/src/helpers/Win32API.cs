@@ -32,11 +32,16 @@ namespace utils.helpers
         /// </summary>
         public const int WM_CLOSE = 0x0010;
         public const int WM_QUERYENDSESSION = 0x0011;
+        public const int WM_ENDSESSION = 0x0016;
         public const int WM_SHOWWINDOW = 0x0018;
         public const int WM_INITDIALOG = 0x0110;
         public const int WM_SYSCOMMAND = 0x0112;
         public const int WM_VSCROLL = 0x0115;
+        public const int WM_POWERBROADCAST = 0x0218;
+        public const int SC_MOVE = 0xF010;
+        public const int SC_CLOSE = 0xF060;
         public const int SC_RESTORE = 0xF120;
+        public const int SW_SHOWNOACTIVATE = 4;
         public const int SB_BOTTOM = 7;
         public const int SWP_HWND_TOPMOST = -1;
         public const uint SWP_NOACTIVATE = 0x0010;

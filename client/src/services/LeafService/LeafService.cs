@@ -60,7 +60,7 @@ namespace client.services.LeafService
         public void SetFocusWindow()
         {
             if (Kernel != null)
-                Kernel.UpdateBInvoke(new UIEventArgs((int)client.ui.Messages.InstanceAlreadyRunning));
+                Kernel.UpdateBInvoke(new UIEventArgs((int)Messages.InstanceAlreadyRunning));
         }
 
         public void ShowShareFolderDlg(IntPtr hWnd, string selectShare)
@@ -227,7 +227,7 @@ namespace client.services.LeafService
 
         private bool LogInHelper(string userId)
         {
-            UIEventArgs uiargs = new UIEventArgs((int)client.ui.Messages.Loggin);
+            UIEventArgs uiargs = new UIEventArgs((int)Messages.Loggin);
             uiargs.hash["userid"] = userId;
             uiargs.hash["password"] = DBConnection.Instance.GetPassword(userId);
             if (uiargs.hash["password"] == string.Empty || uiargs.hash["password"] == null)
@@ -246,7 +246,7 @@ namespace client.services.LeafService
         private void LogOutHelper()
         {   
             LeafClientApp.Locker.RemLocker.IsLocked = true;
-            Kernel.UpdateBInvoke(new UIEventArgs((int)client.ui.Messages.ChangeAccount));
+            Kernel.UpdateBInvoke(new UIEventArgs((int)Messages.ChangeAccount));
             LeafClientApp.Locker.RemLocker.Check();
         }
 
@@ -312,7 +312,7 @@ namespace client.services.LeafService
             {
                 isBusy = true;
                 mtx.WaitOne();
-                UIEventArgs uiargs = new UIEventArgs((int)client.ui.Messages.CloseWindow);
+                UIEventArgs uiargs = new UIEventArgs((int)Messages.CloseWindow);
                 if (Kernel != null)
                     Kernel.UpdateBInvoke(uiargs);
             }

@@ -403,8 +403,8 @@ namespace client.ui.helpers
 					if (!isLoggedIn)
 					{
 						isLoggedIn = true;
-						Post(new UIEventArgs((int)client.ui.Messages.ThrowWaitingConnectionState));
-						Post(new UIEventArgs((int)client.ui.Messages.LoginSucceeded));
+						Post(new UIEventArgs((int)Messages.ThrowWaitingConnectionState));
+						Post(new UIEventArgs((int)Messages.LoginSucceeded));
 						Post(new UIEventArgs((int)MP_MESSAGE_ID.RETRY_CONN));
 					}
 					break;
@@ -454,20 +454,20 @@ namespace client.ui.helpers
 			isLoggedIn = false;
 
 			if (userTask == USER_TASK.EXIT)
-				Post(new UIEventArgs((int)client.ui.Messages.FormClosed));
+				Post(new UIEventArgs((int)Messages.FormClosed));
 			else if (userTask == USER_TASK.STOP)
-				Post(new UIEventArgs((int)client.ui.Messages.LogoutSucceeded));
+				Post(new UIEventArgs((int)Messages.LogoutSucceeded));
 			else if (error == TYPE_ERROR.INIT_P2P || error == TYPE_ERROR.REM_P2P)
-				Post(new UIEventArgs((int)client.ui.Messages.P2PConnectError));
+				Post(new UIEventArgs((int)Messages.P2PConnectError));
 			else if (error == TYPE_ERROR.VALIDATION)
-				Post(new UIEventArgs((int)client.ui.Messages.LoginError));
+				Post(new UIEventArgs((int)Messages.LoginError));
 			else
 			{
-				if (!enableError) Post(new UIEventArgs((int)client.ui.Messages.ConnErrorWindow));
-				Post(new UIEventArgs((int)client.ui.Messages.LogoutSucceeded));
+				if (!enableError) Post(new UIEventArgs((int)Messages.ConnErrorWindow));
+				Post(new UIEventArgs((int)Messages.LogoutSucceeded));
 				// Without the network, the connectivity monitor logs in again once it is back.
 				if ((error & TYPE_ERROR.NET_CONN) != 0)
-					Post(new UIEventArgs((int)client.ui.Messages.SetWaitingConnectionState));
+					Post(new UIEventArgs((int)Messages.SetWaitingConnectionState));
 			}
 		}
 
@@ -679,7 +679,7 @@ namespace client.ui.helpers
 
 		private static void SetProgress(string text)
 		{
-			UIEventArgs args = new UIEventArgs((int)client.ui.Messages.SetProgState);
+			UIEventArgs args = new UIEventArgs((int)Messages.SetProgState);
 			args.hash["PRG_STR"] = text;
 			args.hash["NTFY_STR"] = String.Format("{0} - {1}", ConfigurationManager.AppName, text);
 			Post(args);
@@ -687,7 +687,7 @@ namespace client.ui.helpers
 
 		private static void PostWindow(string text)
 		{
-			UIEventArgs args = new UIEventArgs((int)client.ui.Messages.PopUpWindow);
+			UIEventArgs args = new UIEventArgs((int)Messages.PopUpWindow);
 			args.hash["text"] = text;
 			args.hash["parent"] = true;
 			Post(args);
