@@ -24,9 +24,8 @@ namespace lnservinstaller
 				}
 
 				string arguments = sb.ToString();
-				// x holds the offset of the '/' that began the current switch; counter is the
-				// offset of ch.
-				int x = 0, counter = 0;
+				// counter is the offset of ch.
+				int switchOffset = 0, counter = 0;
 				string pattern = string.Empty;
 				Hashtable ht = new Hashtable();
 
@@ -37,7 +36,7 @@ namespace lnservinstaller
 					if(ch == '/')
 					{
 						pattern += ch;
-						x = counter;
+						switchOffset = counter;
 					}
 					else if(ch != ' ' && pattern != string.Empty)
 					{
@@ -47,7 +46,7 @@ namespace lnservinstaller
 					{
 						// A repeated switch makes Hashtable.Add throw, which ends the run via the
 						// outer catch.
-						ht.Add(pattern, x);
+						ht.Add(pattern, switchOffset);
 						pattern = string.Empty;
 					}
 

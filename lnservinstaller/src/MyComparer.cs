@@ -11,8 +11,8 @@ namespace lnservinstaller
 	{
 		public Int32 Compare(Object x, Object y)
 		{
-			DictionaryEntry dictionary = (DictionaryEntry) x;
-			int xVal = (int) dictionary.Value;
+			DictionaryEntry entry = (DictionaryEntry) x;
+			int xVal = (int) entry.Value;
             return xVal.CompareTo(((DictionaryEntry) y).Value);
         } 
 	}
