@@ -33,16 +33,14 @@ namespace ShareManager.p2p.Share
             get 
             {
                 // Throws if the socket is not connected, because RemoteEndPoint is then null.
-                string remoteAddress = ((IPEndPoint)Client.RemoteEndPoint).Address.ToString();
-				return remoteAddress;
+                return ((IPEndPoint)Client.RemoteEndPoint).Address.ToString();
             }
         }
         public string LocalAddress
         {
             get 
             {
-                string localAddress = ((IPEndPoint)Client.LocalEndPoint).Address.ToString();
-                return localAddress;
+                return ((IPEndPoint)Client.LocalEndPoint).Address.ToString();
             }
         }		
         /// <summary>
@@ -52,8 +50,7 @@ namespace ShareManager.p2p.Share
         {
             get 
             {
-                int localPort = ((IPEndPoint)Client.LocalEndPoint).Port;
-                return localPort;
+                return ((IPEndPoint)Client.LocalEndPoint).Port;
             }
         }
 		public bool IsConnected 

@@ -211,8 +211,7 @@ namespace ShareManager.p2p.Share
 		{
 			try 
 			{
-				string response = manager.Response(request);
-				return response;
+				return manager.Response(request);
 			} 
 			catch (Exception e)
 			{
