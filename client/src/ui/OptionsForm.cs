@@ -627,9 +627,7 @@ namespace client.ui
 
 		private bool ValidateInput()
 		{
-			bool retValue		= ValidtePort(txtPort, chBoxFRWRD.Checked); 
-        
-			return retValue;
+			return ValidtePort(txtPort, chBoxFRWRD.Checked);
 		}
 
 		private bool ValidtePort(TextBox txtBox, bool enable)

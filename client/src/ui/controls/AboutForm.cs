@@ -252,8 +252,7 @@ namespace client.ui.controls
         private string[] GetSubString(string text)
         {
             char[] charNL = "\n".ToCharArray();
-            string[] strs = text.Split(charNL);
-            return strs;
+            return text.Split(charNL);
         }
         private void ArrayClear(string[] Text)
         {

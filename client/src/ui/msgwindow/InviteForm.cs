@@ -344,8 +344,7 @@ namespace client.ui.msgwindow
         {
             char[] charNL = "\n".ToCharArray();
             // Splits on '\n' only, so a '\r' left before it is measured as part of the line.
-            string[] strs = text.Split(charNL);
-            return strs;
+            return text.Split(charNL);
         }
         private void ArrayClear(string[] Text)
         {
