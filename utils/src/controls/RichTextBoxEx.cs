@@ -93,8 +93,7 @@ namespace utils.controls
                 {
                     // The end is endIndex-1 or the text length; callers read only the first
                     // element, the start index.
-                    int[] returnValue=new int[]{beginIndex+1, endIndex==-1 ? Text.Length : endIndex-1};
-                    return returnValue;
+                    return new int[]{beginIndex+1, endIndex==-1 ? Text.Length : endIndex-1};
                 }
             }
             return new int[]{};
