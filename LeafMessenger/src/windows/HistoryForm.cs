@@ -598,7 +598,7 @@ namespace LeafMessenger.windows
 					else
 						fromto = dr["User_ID"].ToString();
 
-					System.Windows.Forms.ListViewItem item1 = new System.Windows.Forms.ListViewItem(new string[]
+					System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(new string[]
 																										{
 																											dr["Date"].ToString(),
 																											fromto,
@@ -606,7 +606,7 @@ namespace LeafMessenger.windows
 																										});
 
 					listView.Items.AddRange(new System.Windows.Forms.ListViewItem[]{
-																						item1
+																						item
 																					});
 				}
 			}
@@ -617,7 +617,7 @@ namespace LeafMessenger.windows
 					return;
 				foreach (System.Data.DataRow dr in dt.Rows)
 				{
-					System.Windows.Forms.ListViewItem item1 = new System.Windows.Forms.ListViewItem(new string[]
+					System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(new string[]
 																										{
 																											dr["Date"].ToString(),
 																											dr["User_ID"].ToString(),
@@ -625,7 +625,7 @@ namespace LeafMessenger.windows
 																										});
 
 					listView.Items.AddRange(new System.Windows.Forms.ListViewItem[]{
-																						item1
+																						item
 																					});
 				}
 			}
@@ -636,7 +636,7 @@ namespace LeafMessenger.windows
 					return;
 				foreach (System.Data.DataRow dr in dt.Rows)
 				{
-					System.Windows.Forms.ListViewItem item1 = new System.Windows.Forms.ListViewItem(new string[]
+					System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(new string[]
 																										{
 																											dr["Date"].ToString(),
 																											dr["Partner_ID"].ToString(),
@@ -644,7 +644,7 @@ namespace LeafMessenger.windows
 																										});
 
 					listView.Items.AddRange(new System.Windows.Forms.ListViewItem[]{
-																						item1
+																						item
 																					});
 				}
 			}
@@ -713,14 +713,14 @@ namespace LeafMessenger.windows
 				// Shown when the filter admits its direction: incoming exactly when the partner sent it.
 				if (fltype == FilterType.All || fltype == (UserId == Partner.UserID ? FilterType.Incoming : FilterType.Outgoing))
 				{
-					ListViewItem item1 = new ListViewItem(new string[]
+					ListViewItem item = new ListViewItem(new string[]
 						{
 							dateTime.ToString(),
 							UserId,
 							text
 						});
 					listView.Items.AddRange(new ListViewItem[]{
-																  item1
+																  item
 															  });
 				}
 			}
