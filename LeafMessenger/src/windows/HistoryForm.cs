@@ -86,7 +86,7 @@ namespace LeafMessenger.windows
 		{
 			// WM_QUERYENDSESSION, WM_ENDSESSION and WM_CLOSE all reset the form, so a Windows
 			// shutdown clears it as a normal close does.
-			if (m.Msg == 0x0011 || m.Msg == 0x0016 || m.Msg == 0x0010)
+			if (m.Msg == Win32API.WM_QUERYENDSESSION || m.Msg == Win32API.WM_ENDSESSION || m.Msg == Win32API.WM_CLOSE)
 			{
 				PreCloseForm();
 			}

@@ -20,7 +20,6 @@ namespace LeafMessenger.windows
 
 		private const int DefMinHeight = 232;
 
-		private const int WM_ENDSESSION = 0x0016;
 
 		private const int HWND_BOTTOM = 1;
 
@@ -137,7 +136,7 @@ namespace LeafMessenger.windows
 			// The partner's id is reported to the parent before the window handles close,
 			// query-end-session or end-session. It happens before base processing, while
 			// historyDlg still holds the partner.
-			if ( m.Msg == Win32API.WM_CLOSE || m.Msg == Win32API.WM_QUERYENDSESSION || m.Msg == WM_ENDSESSION)
+			if ( m.Msg == Win32API.WM_CLOSE || m.Msg == Win32API.WM_QUERYENDSESSION || m.Msg == Win32API.WM_ENDSESSION)
 			{								
 				this.PreCloseForm();
 			}

@@ -93,7 +93,7 @@ namespace LeafShareContainer.ui
 		protected override void WndProc(ref Message m)
 		{
 			//WM_QUERYENDSESSION, WM_ENDSESSION, WM_CLOSE
-			if (m.Msg == 0x0011 || m.Msg == 0x0016 || m.Msg == 0x0010)
+			if (m.Msg == Win32API.WM_QUERYENDSESSION || m.Msg == Win32API.WM_ENDSESSION || m.Msg == Win32API.WM_CLOSE)
 			{
 				// Removes the form from the main form's active list before the close messages,
 				// including session end, are handled by the base.

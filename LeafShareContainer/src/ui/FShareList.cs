@@ -20,9 +20,6 @@ namespace LeafShareContainer.ui
 	/// </summary>
 	public class FShareList:Form
 	{
-		private const int WM_CLOSE = 0x10;
-		private const int WM_QUERYENDSESSION = 0x11;
-		private const int WM_ENDSESSION = 0x16;
 		private const char ESC = (char)27;
 
 		private ListView lvShare;
@@ -75,7 +72,7 @@ namespace LeafShareContainer.ui
 		/// </summary>
 		protected override void WndProc(ref Message m)
 		{
-			if(m.Msg == WM_QUERYENDSESSION || m.Msg == WM_ENDSESSION || m.Msg == WM_CLOSE)
+			if(m.Msg == Win32API.WM_QUERYENDSESSION || m.Msg == Win32API.WM_ENDSESSION || m.Msg == Win32API.WM_CLOSE)
 				PreCloseForm();
 			base.WndProc(ref m);
 		}

@@ -30,9 +30,6 @@ namespace LeafShareContainer.ui
         /// Window message codes checked in WndProc so PreCloseForm runs before the form closes or
         /// the session ends.
         /// </summary>
-        private const int WM_CLOSE = 0x0010;
-        private const int WM_QUERYENDSESSION = 0x0011;
-        private const int WM_ENDSESSION = 0x0016;
 
         /// <summary>
         ///     Required designer variable.
@@ -320,9 +317,9 @@ namespace LeafShareContainer.ui
         protected override void WndProc(ref Message m)
         {
             // PreCloseForm runs before the base handler, so it still sees the live window.
-            if (m.Msg == WM_QUERYENDSESSION ||
-                m.Msg == WM_ENDSESSION ||
-                m.Msg == WM_CLOSE)
+            if (m.Msg == Win32API.WM_QUERYENDSESSION ||
+                m.Msg == Win32API.WM_ENDSESSION ||
+                m.Msg == Win32API.WM_CLOSE)
             {
                 PreCloseForm();
             }

@@ -23,9 +23,6 @@ namespace LeafShareContainer.ui
     {
         #region Constants and Fields
 
-        private const int WM_CLOSE = 0x0010;
-        private const int WM_QUERYENDSESSION = 0x0011;
-        private const int WM_ENDSESSION = 0x0016;
 
         /// <summary>
         ///     Required designer variable.
@@ -227,9 +224,9 @@ namespace LeafShareContainer.ui
         {
             // Also handles session end, so the form leaves the owner's active list even when
             // Windows shuts down.
-            if (m.Msg == WM_QUERYENDSESSION ||
-                m.Msg == WM_ENDSESSION ||
-                m.Msg == WM_CLOSE)
+            if (m.Msg == Win32API.WM_QUERYENDSESSION ||
+                m.Msg == Win32API.WM_ENDSESSION ||
+                m.Msg == Win32API.WM_CLOSE)
             {
                 PreCloseForm();
             }

@@ -33,9 +33,6 @@ namespace LeafShareContainer.ui
 		DataModelBase.Beans.INetwork selectNetwork = null;
 		string shareId=string.Empty;
 
-		private const int WM_CLOSE = 0x0010;
-		private const int WM_QUERYENDSESSION = 0x0011;
-		private const int WM_ENDSESSION = 0x0016;
 
 		#region Constructor
 
@@ -86,9 +83,9 @@ namespace LeafShareContainer.ui
 		{
 			switch (m.Msg)
 			{
-				case WM_CLOSE:
-				case WM_QUERYENDSESSION:
-				case WM_ENDSESSION:
+				case global::utils.helpers.Win32API.WM_CLOSE:
+				case global::utils.helpers.Win32API.WM_QUERYENDSESSION:
+				case global::utils.helpers.Win32API.WM_ENDSESSION:
 					PreCloseForm();
 					break;
 			}

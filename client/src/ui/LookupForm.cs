@@ -14,11 +14,6 @@ namespace client.ui
 	/// </summary>
 	public class LookupForm : System.Windows.Forms.Form
 	{
-		private const int WM_SYSCOMMAND = 0x0112;
-		private const int SC_CLOSE = 0xF060;
-		private const int WM_QUERYENDSESSION = 0x0011;
-		private const int WM_ENDSESSION = 0x0016;
-		private const int WM_CLOSE = 0x0010;
 
 		private System.Windows.Forms.ListView lookupList;
 		private System.Windows.Forms.ColumnHeader chFirstName;
@@ -75,11 +70,11 @@ namespace client.ui
 		
 		protected override void WndProc(ref System.Windows.Forms.Message m)
 		{
-			if (m.Msg == WM_SYSCOMMAND)
+			if (m.Msg == Win32API.WM_SYSCOMMAND)
 			{
 				// The low four bits of an SC_ value are reserved for system use, so they are
 				// masked off before comparing, for example 0xF062 & 0xFFF0 gives 0xF060.
-				if (((int)m.WParam & 0xFFF0) == SC_CLOSE)
+				if (((int)m.WParam & 0xFFF0) == Win32API.SC_CLOSE)
 				{
 					// Close button, system menu close
 					if (VrfyCancelButtonClick())
@@ -88,7 +83,7 @@ namespace client.ui
 			}
 			
 			//catch the session end and the window close
-			if (m.Msg == WM_QUERYENDSESSION || m.Msg == WM_ENDSESSION || m.Msg == WM_CLOSE)
+			if (m.Msg == Win32API.WM_QUERYENDSESSION || m.Msg == Win32API.WM_ENDSESSION || m.Msg == Win32API.WM_CLOSE)
 			{
 				// WM_CLOSE also passes through here when Close() is called, so the form is
 				// unregistered and disposed on every close path.

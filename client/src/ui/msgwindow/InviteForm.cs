@@ -92,9 +92,9 @@ namespace client.ui.msgwindow
             // list loses this form even when Close is not called.
             switch (m.Msg)
             {
-                case	0x0011:	// WM_QUERYENDSESSION
-                case	0x0016:	// WM_ENDSESSION
-                case	0x0010:	// WM_CLOSE
+                case	Win32API.WM_QUERYENDSESSION:
+                case	Win32API.WM_ENDSESSION:
+                case	Win32API.WM_CLOSE:
                     PreCloseForm();
                     break;
                 default:
