@@ -92,6 +92,49 @@ namespace Leaf.Tests
 			}));
 		}
 
+		/// <summary>
+		/// Add Member as the user does it: the menu's dialog looks the user up by id, and the
+		/// look-up window's Select invites him to the dialog's network.
+		/// </summary>
+		private void AddMember(string userId)
+		{
+			System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			session.Form.BeginInvoke(new MethodInvoker(((MenuItem)typeof(MainForm).GetField("miActions_AddMember", field).GetValue(session.Form)).PerformClick));
+			Form add = session.Dialog<UserForm>();
+			Session.Set(add, f => ((TextBox)typeof(UserForm).GetField("tbFirst", field).GetValue(f)).Text = userId);
+			add.BeginInvoke(new MethodInvoker(((Button)typeof(UserForm).GetField("btnOK", field).GetValue(add)).PerformClick));
+			Form lookup = session.Dialog<LookupForm>();
+			Session.Click(lookup, "btnSelect");
+			session.Gone(lookup);
+			session.OnUI(() => { add.Close(); return 0; });
+		}
+
+		/// <summary>
+		/// A look-up window that counts the calls of its finalizer's Dispose that begin and end.
+		/// </summary>
+		private class CountedLookupForm : LookupForm
+		{
+			public static int Begun, Ended;
+
+			protected override void Dispose(bool disposing)
+			{
+				if (!disposing) Interlocked.Increment(ref Begun);
+				base.Dispose(disposing);
+				if (!disposing) Interlocked.Increment(ref Ended);
+			}
+
+			/// <summary>
+			/// Made as LookupForm.Show makes it, with its window, and disposed as its WM_CLOSE does.
+			/// </summary>
+			public static int MakeAndClose()
+			{
+				CountedLookupForm made = new CountedLookupForm();
+				IntPtr handle = made.Handle;
+				made.Dispose(true);
+				return 0;
+			}
+		}
+
 		[Fact]
 		public void AnInvitedMemberWhoAcceptsShowsAsJoinedAndRemovingHimTellsHim()
 		{
@@ -99,8 +142,16 @@ namespace Leaf.Tests
 			string netId = (string)new UserManager().CreateNetwork("den");
 			Session.Until(() => Network(netId) != null);
 
-			Invite(netId, "ida");
+			AddMember("ida");
+			Session.Until(() => Member(netId, "ida") != null);
 			Assert.Equal(1, Member(netId, "ida").InviteStatus);
+			// Closed look-up windows are finalized with the run still going, and no finalizer
+			// fails on the list that it found already torn down.
+			for (int i = 0; i < 10; i++) session.OnUI(CountedLookupForm.MakeAndClose);
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			Assert.NotEqual(0, CountedLookupForm.Begun);
+			Assert.Equal(CountedLookupForm.Begun, CountedLookupForm.Ended);
 			Assert.IsType<InviteNetworkNotification>(Notifications(ida, "ida").Single());
 			ida.acceptNetworkInvite(Convert.ToInt64(netId), "ida");
 			Session.Until(() => Member(netId, "ida") != null && Member(netId, "ida").InviteStatus == 0);

@@ -62,10 +62,13 @@ namespace LeafShareContainer.ui
 		protected override void Dispose(bool disposing)
 		{
 			// Reached from the Closed handler as well as normal disposal. The controls are cleared
-			// and the handlers unhooked before the components are disposed.
-			chbReadWrite.Checked = false;
-			tbShared.Text = string.Empty;
-			chlbHost.Items.Clear();
+			// (not from the finalizer) and the handlers unhooked before the components are disposed.
+			if( disposing )
+			{
+				chbReadWrite.Checked = false;
+				tbShared.Text = string.Empty;
+				chlbHost.Items.Clear();
+			}
 			
 			btnBrowse.Click -= new System.EventHandler(this.btnBrowse_Click);
 			btnDone.Click -= new System.EventHandler(this.btnDone_Click);

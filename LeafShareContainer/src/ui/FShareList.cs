@@ -46,7 +46,8 @@ namespace LeafShareContainer.ui
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
-			lvShare.Items.Clear();
+			if( disposing )
+				lvShare.Items.Clear();
 
 			btnEdit.Click -= new EventHandler(btnEdit_Click);
 			btnAdd.Click -= new EventHandler(btnAdd_Click);

@@ -75,7 +75,8 @@ namespace LeafShareContainer.ui
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            lvUsers.Items.Clear();
+            if (disposing)
+                lvUsers.Items.Clear();
             lvUsers.SelectedIndexChanged -=
                 (lvUsers_SelectedIndexChanged);
             btnDone.Click -= (btnDone_Click);

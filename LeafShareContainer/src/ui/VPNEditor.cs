@@ -39,7 +39,8 @@ namespace LeafShareContainer.ui
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            chlbHost.Items.Clear();
+            if (disposing)
+                chlbHost.Items.Clear();
             btnDone.Click -= (btnDone_Click);
             btnClose.Click -= (btnClose_Click);
             chlbHost.ColumnClick -=

@@ -55,7 +55,8 @@ namespace LeafShareContainer.ui
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
-			lvUsers.Items.Clear();
+			if (disposing)
+				lvUsers.Items.Clear();
   
 			btnDone.Click -= new EventHandler(btnDone_Click);
 			btnClose.Click -= new EventHandler(btnClose_Click);

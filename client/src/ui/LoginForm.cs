@@ -75,7 +75,8 @@ namespace client.ui
 
 			// empty the map
 			UserMap.Clear();
-			cbUserName.Items.Clear();
+			if( disposing )
+				cbUserName.Items.Clear();
 			
 			// call base's Dispose()
 			if( disposing && (components != null) ) 

@@ -55,7 +55,8 @@ namespace client.ui
 		
 		/// <summary>
 		/// This can run twice, once from PreCloseForm and once from the framework. Removing the
-		/// handlers and clearing the list must therefore tolerate a repeat call.
+		/// handlers and clearing the list must therefore tolerate a repeat call. The finalizer runs
+		/// it too, after the list's columns are gone, so the list is cleared only when disposing.
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
@@ -64,7 +65,8 @@ namespace client.ui
 			btnClose.Click -= new EventHandler(this.btnClose_Click);
 			base.Load -= new EventHandler(this.LookupResults_Load);
 			
-			lookupList.Items.Clear();
+			if (disposing)
+				lookupList.Items.Clear();
 			base.Dispose( disposing );
 		}
 		
