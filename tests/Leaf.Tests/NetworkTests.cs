@@ -98,9 +98,9 @@ namespace Leaf.Tests
 		/// </summary>
 		private void AddMember(string userId)
 		{
-			System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-			session.Form.BeginInvoke(new MethodInvoker(((MenuItem)typeof(MainForm).GetField("miActions_AddMember", field).GetValue(session.Form)).PerformClick));
+			session.Menu("miActions_AddMember");
 			Form add = session.Dialog<UserForm>();
+			System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 			Session.Set(add, f => ((TextBox)typeof(UserForm).GetField("tbFirst", field).GetValue(f)).Text = userId);
 			add.BeginInvoke(new MethodInvoker(((Button)typeof(UserForm).GetField("btnOK", field).GetValue(add)).PerformClick));
 			Form lookup = session.Dialog<LookupForm>();

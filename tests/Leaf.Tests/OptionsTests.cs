@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Net;
-using System.Reflection;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Http;
 using System.Windows.Forms;
@@ -31,12 +30,6 @@ namespace Leaf.Tests
 			if (session.Form.DISPLAY_MODE != DISPLAY_MODE.Login) session.LogOut();
 		}
 
-		private void Menu(string name)
-		{
-			MenuItem item = (MenuItem)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session.Form);
-			session.Form.BeginInvoke(new MethodInvoker(item.PerformClick));
-		}
-
 		private static string Text(Form form, string control)
 		{
 			return (string)form.Invoke(new Func<string>(() => form.Controls.Find(control, true)[0].Text));
@@ -47,7 +40,7 @@ namespace Leaf.Tests
 		{
 			try
 			{
-				Menu("miFile_Options");
+				session.Menu("miFile_Options");
 				Form options = session.Dialog<OptionsForm>();
 				Session.Set(options, f =>
 				{
@@ -100,7 +93,7 @@ namespace Leaf.Tests
 			string served = File.ReadAllText(version);
 			try
 			{
-				Menu("miHelp_CheckUpdates");
+				session.Menu("miHelp_CheckUpdates");
 				Form message = session.Dialog<MessageForm>();
 				Assert.Equal(ConfigurationManager.GetString("MESSAGE_NO_UPDATE"), Text(message, "lblMessage"));
 				Session.Click(message, "btnCancel");
@@ -109,7 +102,7 @@ namespace Leaf.Tests
 				// Versions compare part by part as numbers: 1.10.0 follows 1.9.0.
 				Installed("1.9.0");
 				File.WriteAllText(version, served.Replace("<Available>1.0.0<", "<Available>1.10.0<"));
-				Menu("miHelp_CheckUpdates");
+				session.Menu("miHelp_CheckUpdates");
 				Form question = session.Dialog<QuestionForm>();
 				Assert.Equal(ConfigurationManager.GetString("WARNING_CHECK_VERSION1"), Text(question, "lblMessage"));
 				Session.Click(question, "btnNo");
@@ -117,7 +110,7 @@ namespace Leaf.Tests
 				Installed("1.0.0");
 
 				File.WriteAllText(version, served.Replace("1.0.0", "1.1.0"));
-				Menu("miHelp_CheckUpdates");
+				session.Menu("miHelp_CheckUpdates");
 				message = session.Dialog<MessageForm>();
 				Assert.Equal(ConfigurationManager.GetString("WARNING_CHECK_VERSION3"), Text(message, "lblMessage"));
 				Session.Click(message, "btnCancel");
@@ -142,7 +135,7 @@ namespace Leaf.Tests
 		[Fact]
 		public void AboutShowsTheInstalledVersion()
 		{
-			Menu("miHelp_About");
+			session.Menu("miHelp_About");
 			Form about = session.Dialog<AboutForm>();
 			Assert.Equal(ConfigurationManager.GetString("ABOUT_DLG_TEXT", "1.0.0"), Text(about, "lblMessage"));
 			session.OnUI(() => { about.Close(); return 0; });
@@ -151,10 +144,10 @@ namespace Leaf.Tests
 		[Fact]
 		public void StartAutomaticallyWritesAndRemovesTheRunValue()
 		{
-			Menu("miActions_AutoRunApp");
+			session.Menu("miActions_AutoRunApp");
 			Session.Until(() => LeafRegistryHelper.AutoRun);
 			Assert.Equal(Install.Bin + "\\Leaf.exe", Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run").GetValue("Leaf"));
-			Menu("miActions_AutoRunApp");
+			session.Menu("miActions_AutoRunApp");
 			Session.Until(() => !LeafRegistryHelper.AutoRun);
 
 			// Off where the Run key was never made.

@@ -113,6 +113,15 @@ namespace Leaf.Tests
 			form.BeginInvoke(new MethodInvoker(found.PerformClick));
 		}
 
+		/// <summary>
+		/// Clicks the main window's menu item of that field name.
+		/// </summary>
+		public void Menu(string name)
+		{
+			MenuItem item = (MenuItem)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+			Form.BeginInvoke(new MethodInvoker(item.PerformClick));
+		}
+
 		public static void Set(Form form, Action<Form> set)
 		{
 			form.Invoke(new MethodInvoker(() => set(form)));
